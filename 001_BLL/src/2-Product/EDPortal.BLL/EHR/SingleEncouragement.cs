@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using Belbeto.Portal;
+using Belbeto.Portal.BizProcess;
+using Belbeto.Organization;
+
+namespace EDPortal.BLL.EHR
+{
+    /// <summary>
+    /// 个人奖励
+    /// </summary>
+    public class SingleEncouragement
+    {
+        /// <summary>
+        /// 获取相关表数据信息
+        /// </summary>
+        /// <param name="bizId"></param>
+        /// <returns></returns>
+        public static Dictionary<string, string> GetBusinessObjectData(string bizid)
+        {
+            Dictionary<string, string> dataSet = new Dictionary<string, string>();
+            dataSet.Add("EHR_SINGLEENCOURAGEMENT", string.Format("SELECT * FROM EHR_SINGLEENCOURAGEMENT WHERE SINGLEENCOURAGEMENTID='{0}'", (bizid ?? string.Empty).Replace("'", "''")));
+            return dataSet;
+        }
+
+    }
+}

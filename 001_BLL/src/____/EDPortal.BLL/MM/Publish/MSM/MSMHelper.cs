@@ -1,0 +1,10 @@
+namespace EDPortal.BLL.MM.MSM
+{
+    public class MSMHelper : BaseModule
+    {
+        public static ProjectSplitInfo CreateEmptyQualifiedInfo()
+        {
+            return new ProjectSplitInfo();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using EDPortal.DAL.QM;
+
+namespace EDPortal.BLL.MM.QM
+{
+    public class QMHelper : BaseModule
+    {
+        public static QualifiedInfo CreateEmptyQualifiedInfo()
+        {
+            return new QualifiedInfo();
+        }
+    }
+}
