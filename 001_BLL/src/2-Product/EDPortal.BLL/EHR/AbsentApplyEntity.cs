@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Belbeto.Portal.BizProcess;
 using Belbeto.Framework;
 using System.Data.Common;
 

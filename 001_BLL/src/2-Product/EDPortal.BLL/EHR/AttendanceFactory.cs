@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using Belbeto.Framework;
-using Belbeto.Portal.Standard;
 using EDPortal.BLL.EHR.User;
 
 namespace EDPortal.BLL.EHR

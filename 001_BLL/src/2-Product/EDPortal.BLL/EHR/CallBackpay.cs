@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Belbeto.Portal;
-using Belbeto.Portal.BizProcess;
-using Belbeto.Organization;
 
 namespace EDPortal.BLL.EHR
 {

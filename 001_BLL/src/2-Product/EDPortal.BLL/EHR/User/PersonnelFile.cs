@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using Belbeto.Framework;
-using Belbeto.Organization;
 using Belbeto.Portal;
-using Belbeto.Portal.BizProcess;
-using Belbeto.Portal.CommonObject;
 
 namespace EDPortal.BLL.EHR.User
 {

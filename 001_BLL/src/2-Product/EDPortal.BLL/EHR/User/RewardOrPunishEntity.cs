@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using Belbeto.Framework;
 using Belbeto.Portal;
-using Belbeto.Portal.BizProcess;
-using Belbeto.Portal.CommonObject;
 
 namespace EDPortal.BLL.EHR.User
 {

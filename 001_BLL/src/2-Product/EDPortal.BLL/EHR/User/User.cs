@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Data;
 using Belbeto.Framework;
-using Belbeto.Organization;
 using Belbeto.Portal;
-using Belbeto.Portal.BizProcess;
 using System.Data.Common;
 using System;
-using Belbeto.Portal.Standard;
 
 namespace EDPortal.BLL.EHR.User
 {

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using Belbeto.Portal;
-using Belbeto.Portal.BizProcess;
-using Belbeto.SOAService;
-using Belbeto.Organization;
-using EDPortal.BLL.PST;
 using EDPortal.BLL.EHR;
 using Belbeto.Framework;
 using System;

@@ -23,7 +23,7 @@ namespace EDPortal.BLL
                 {
                     continue;
                 }
-                if (attribute.PropertySource != PropertyType.DataBase)
+                if (attribute.PropertySource != PropertyType.DatabaseField)
                 {
                     continue;
                 }
