@@ -98,3 +98,8 @@ CREATE OR REPLACE FUNCTION dateadd(text, numeric, text) RETURNS timestamp LANGUA
 CREATE OR REPLACE FUNCTION year(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT year(tsql_todate($1))';
 CREATE OR REPLACE FUNCTION month(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT month(tsql_todate($1))';
 CREATE OR REPLACE FUNCTION day(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT day(tsql_todate($1))';
+-- SQL Server compares a string with a number by converting it (PARAMSPLITBASEID IN (15,20) on a varchar key).
+CREATE OR REPLACE FUNCTION tsql_eq_text_int(text, int) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 = $2::text';
+DO $$ BEGIN
+    CREATE OPERATOR = (LEFTARG = text, RIGHTARG = int, FUNCTION = tsql_eq_text_int);
+EXCEPTION WHEN duplicate_function THEN NULL; END $$;

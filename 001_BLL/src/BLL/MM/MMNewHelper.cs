@@ -1,4 +1,3 @@
-using EDPortal.Config;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +6,6 @@ using Belbeto.Configuration;
 using System.Web.UI;
 using System.Data;
 
-using EDPortal.Config;
 
 namespace EDPortal.BLL.MM
 {

@@ -539,9 +539,10 @@ GROUP BY CONTRACTID
             StringBuilder sbSql = new StringBuilder();
             sbSql.Append(SqlDialectFactory.DBDialectInstance.FormatSql(@"
                                SELECT M.*,PFIRST.ScheduleBaseName AS FIRSTCARRYFORWARDNAME,
-PFIRST.ScheduleBaseName AS SECCARRYFORWARDNAME,PE.OrganizationID AS OrganizationNew
+PSECOND.ScheduleBaseName AS SECCARRYFORWARDNAME,PE.OrganizationID AS OrganizationNew
 FROM MCM_SPLITPHASEVALUE M
 LEFT JOIN EPMS_ParamScheduleBase PFIRST ON PFIRST.ParamScheduleBaseID=M.FIRSTCARRYFORWARDID
+LEFT JOIN EPMS_ParamScheduleBase PSECOND ON PSECOND.ParamScheduleBaseID=M.SECCARRYFORWARDID
 LEFT JOIN MCM_PARAMSPLITBASE D ON D.PARAMSPLITBASEID=M.PARAMSPLITITEMID
 LEFT JOIN EPMS_ParamProjectPhase E ON E.PhaseName=M.PHASENAME
 JOIN EPMS_ProjectEntity PE ON M.PHASENAME=PE.PhaseName AND PE.MarketProjectID=M.PROJECTID
@@ -570,7 +571,7 @@ JOIN EPMS_ProjectEntity PE ON M.PHASENAME=PE.PhaseName AND PE.MarketProjectID=M.
 
         public DataTable GetRelFileByContractID(string contractID)
         {
-            return SqlHelper.QueryBySingleField("MCM_CONTRACTFILEDETAIL", "CONTRACTID", ContractID);
+            return SqlHelper.QueryBySingleField("MCM_CONTRACTFILEDETAIL", "CONTRACTID", contractID);
         }
 
         /// <summary>
@@ -749,7 +750,7 @@ JOIN EPMS_ProjectEntity PE ON M.PHASENAME=PE.PhaseName AND PE.MarketProjectID=M.
 
         private DataTable GetContractRelFile()
         {
-            string sql = SqlDialectFactory.DBDialectInstance.FormatSql(@"SELECT * FROM MCM_CONTRACTFILEDETAIL WHERE CONTRACTID='{0}'", "contractID");
+            string sql = SqlDialectFactory.DBDialectInstance.FormatSql(@"SELECT * FROM MCM_CONTRACTFILEDETAIL WHERE CONTRACTID={0}", "contractID");
             DbCommand sqlComm = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
             AppConfig.PortalDataBase.AddInParameter(sqlComm, "contractID", DbType.String, ContractID);
             return AppConfig.PortalDataBase.ExecuteDataSet(sqlComm).Tables[0];
@@ -1143,9 +1144,9 @@ JOIN EPMS_ProjectEntity PE ON M.PHASENAME=PE.PhaseName AND PE.MarketProjectID=M.
         {
             string sql = SqlDialectFactory.DBDialectInstance.FormatSql(@" 
                                  --- 合同信息涉及到的所有收费集合
-                                   SELECT  sum(CURRENTCHARGEAMOUNT) FROM  FM_CHARGECONTRACTDETAIL  where  ContractID='{0}' 
+                                   SELECT  sum(CURRENTCHARGEAMOUNT) AS SUMMONEY,ContractID FROM  FM_CHARGECONTRACTDETAIL  where  ContractID={0} GROUP BY ContractID
                                 ----合同信息
-                                SELECT  * FROM MCM_CONTRACTENTITY   WHERE   ContractID='{0}'", "contractId");
+                                SELECT  * FROM MCM_CONTRACTENTITY   WHERE   ContractID={0}", "contractId");
 
             DbCommand sqlComm = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
             AppConfig.PortalDataBase.AddInParameter(sqlComm, "contractId", DbType.String, contractId);

@@ -3,12 +3,9 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using System.Data.Common;
-using EDPortal.Config;
-using Belbeto.Organization.Standard;
 using Belbeto.SqlDialect;
 using EDPortal.BLL.MM.MDM;
 using Belbeto.Portal;
-using Belbeto.Portal.OrganizationUser;
 
 namespace EDPortal.BLL.MM.MCM
 {
@@ -254,7 +251,7 @@ namespace EDPortal.BLL.MM.MCM
                                SELECT M.*,PFIRST.CARRYFORWARDNAME AS FIRSTCARRYFORWARDNAME,PSECOND.CARRYFORWARDNAME AS SECCARRYFORWARDNAME
                                FROM MCM_MIDSPLITPHASEVALUE M
                                LEFT JOIN MCM_PARAMCARRYFORWARD PFIRST ON PFIRST.CARRYFORWARDID=M.FIRSTCARRYFORWARDID
-                               LEFT JOIN MCM_PARAMCARRYFORWARD PSECOND ON PSECOND.CARRYFORWARDID=M.FIRSTCARRYFORWARDID
+                               LEFT JOIN MCM_PARAMCARRYFORWARD PSECOND ON PSECOND.CARRYFORWARDID=M.SECCARRYFORWARDID
                                WHERE M.FOREIGNKEYID={0} ", "foreignkeyID"));
             splitSql.Append(condition);
             splitSql.Append("ORDER BY PARAMSPLITITEMID,PFIRST.SORT");

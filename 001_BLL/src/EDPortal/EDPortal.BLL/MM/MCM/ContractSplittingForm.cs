@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using static AppConfig;
 using Dapper;
-using EDPortal.Common.Utility;
 using System.Data.Common;
 using System.Data;
 using Belbeto.SqlDialect;

@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using static AppConfig;
 using Dapper;
-using EDPortal.Common.Utility;
 using Belbeto.SqlDialect;
 
 namespace EDPortal.BLL.MM.MCM

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dapper;
 using static AppConfig;
 using System.Data.SqlClient;
-using EDPortal.Common.Utility;
 using System.Data.Common;
 using Belbeto.SqlDialect;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dapper;
 using static AppConfig;
 using System.Data.SqlClient;
-using EDPortal.Common.Utility;
 using Belbeto.SqlDialect;
 
 namespace EDPortal.BLL.MM.MCM

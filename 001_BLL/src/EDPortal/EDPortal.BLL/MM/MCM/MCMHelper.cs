@@ -26,9 +26,9 @@ namespace EDPortal.BLL.MM.MCM
                                  " WITH TINVOICE AS(\r\n"
                               + "                                    SELECT SUM(ISNULL(INVOICEMN,0)) AS SUMINVOICEMN,CONTRACTID FROM FM_INVOICECHARGE\r\n"
                               + "                                    WHERE  USESTATE='正常' AND ISBRING=1 GROUP BY CONTRACTID)\r\n"
-                              + "                                 SELECT C.CONTRACTID,C.CONTRACTNAME,C.CONTRACTCODE,C.PARAMCONTRACTTYPEID,P.TYPENAME CONTRACTTYPENAME,C.BELONGPLATE,C.CENTRALISEDDEPTNAME,C.CENTRALISEDDEPTID,C.UNDERTAKEDEPTID,P.TYPENAME,\r\n"
+                              + "                                 SELECT C.CONTRACTID,C.CONTRACTNAME,C.CONTRACTCODE,C.PARAMCONTRACTTYPEID,P.TYPENAME CONTRACTTYPENAME,C.BELONGPLATE,C.CENTRALISEDDEPTNAME AS CENTALISEDDEPTNAME,C.CENTRALISEDDEPTID AS CENTALISEDDEPTID,C.UNDERTAKEDEPTID,P.TYPENAME,\r\n"
                               + "                                        C.UNDERTAKEDEPTNAME,C.UNDERTAKEUSERID,C.UNDERTAKEUSERNAME,C.CONTRACTVALUE,TINVOICE.SUMINVOICEMN AS HADINVOICE,HADCHARGE,HADPAY,HADCOMPLETEVALUE,C.ISSETPLAN,C.ISRETURN,\r\n"
-                              + "                                        C.SIGNDATE,C.RETURNDATE,C.CONTRACTSTATE,C.REGION,NOTBUILD,CHANGESETTLEVALUE,CONTRACTEXESTATE,CHARGESTATE,C.FLAG,PARENTCID,PARENTCNAME,CONTRACTADDSTATE,RETURNUSERID,RETURNUSERNAME\r\n"
+                              + "                                        C.SIGNDATE,C.RETURNDATE,C.CONTRACTSTATE,C.REGION,NOTBUILD AS ISNOTBUILD,CHANGESETTLEVALUE,CONTRACTEXESTATE,CHARGESTATE,C.FLAG,PARENTCID,PARENTCNAME,CONTRACTADDSTATE,RETURNUSERID,RETURNUSERNAME\r\n"
                               + "                                 FROM MCM_CONTRACTENTITY C\r\n"
                               + "                                 LEFT JOIN MCM_PARAMCONTRACTTYPE P ON C.PARAMCONTRACTTYPEID=P.PARAMCONTRACTTYPEID\r\n"
                               + "                                 LEFT JOIN TINVOICE ON C.CONTRACTID=TINVOICE.CONTRACTID\r\n"
@@ -108,7 +108,7 @@ namespace EDPortal.BLL.MM.MCM
 
         public static GridContractAccount CreateContractAccountById(string contractAccountFormID)
         {
-            string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(@"SELECT *
+            string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(@"SELECT *,GRIDCONTRACTACCONTID AS GRIDCONTRACTACCOUNTID
                                                                                FROM  MCM_GRIDCONACCONTFORM
                                                                                WHERE GRIDCONTRACTACCONTID={0}", "contractSplitFormID");
             using (var cnn = PortalDataBase.CreateConnection())

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using static AppConfig;
 using Dapper;
 using System.Data;
-using EDPortal.Common.Utility;
 using System.Data.Common;
 using Belbeto.SqlDialect;
 

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using static AppConfig;
 using Dapper;
-using EDPortal.Common.Utility;
 using System.Data.Common;
 using Belbeto.SqlDialect;
 

@@ -6,7 +6,6 @@ using Dapper;
 using static AppConfig;
 using System.Data;
 using System.Data.SqlClient;
-using EDPortal.Common.Utility;
 using System.Data.Common;
 
 namespace EDPortal.BLL.MM.MCM

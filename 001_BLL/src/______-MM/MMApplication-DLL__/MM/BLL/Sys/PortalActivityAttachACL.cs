@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belbeto.Framework;
-using Belbeto.Organization.Standard;
 using Belbeto.Portal;
 using Belbeto.SqlDialect;
 
