@@ -103,3 +103,5 @@ CREATE OR REPLACE FUNCTION tsql_eq_text_int(text, int) RETURNS boolean LANGUAGE 
 DO $$ BEGIN
     CREATE OPERATOR = (LEFTARG = text, RIGHTARG = int, FUNCTION = tsql_eq_text_int);
 EXCEPTION WHEN duplicate_function THEN NULL; END $$;
+CREATE OR REPLACE FUNCTION isnumeric(text) RETURNS int LANGUAGE sql IMMUTABLE
+    AS $$ SELECT CASE WHEN $1 ~ '^\s*[-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?\s*$' THEN 1 ELSE 0 END $$;

@@ -194,7 +194,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         /// <summary>Runs the command on the given transaction, else the ambient one, else a connection of its own.</summary>
         internal List<DataTable> Run(DbCommand command, DbTransaction transaction, out int affected)
         {
-            var own = command as TSqlCommand ?? throw new ArgumentException("command was not made by this Database");
+            var own = command as TSqlCommand;
+            if (own == null)
+            {
+                // a command of another provider (a SqlCommand built by the caller): its text and parameters
+                own = new TSqlCommand { CommandText = command.CommandText, CommandType = command.CommandType };
+                foreach (DbParameter p in command.Parameters)
+                    AddInParameter(own, p.ParameterName, p.DbType, p.Value);
+            }
             int count = 0;
             List<DataTable> result = Using(transaction, t => own.Run((NpgsqlTransaction)t, (NpgsqlConnection)t.Connection, out count));
             affected = count;

@@ -83,7 +83,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return string.Concat(Lex(sql).Select(p => p.IsCode ? p.Text : (p.IsString ? "'" + new string(' ', Math.Max(0, p.Text.Length - 2)) + (p.Text.Length > 1 ? "'" : "") : new string(' ', p.Text.Length))));
         }
 
-        private static readonly Regex Keyword = new Regex(@"\b(DECLARE|SET|SELECT|INSERT|UPDATE|DELETE|DROP|CREATE|TRUNCATE|WITH|UNION|ALL|EXCEPT|INTERSECT|VALUES|GO)\b|[;()]", I);
+        private static readonly Regex Keyword = new Regex(@"\b(DECLARE|SET|SELECT|INSERT|UPDATE|DELETE|DROP|CREATE|TRUNCATE|WITH|UNION|ALL|EXCEPT|INTERSECT|VALUES|GO|IF)\b|[;()]", I);
 
         /// <summary>Splits a T-SQL batch into its statements (T-SQL needs no ';' between them).</summary>
         public static List<string> Split(string sql)
@@ -100,10 +100,19 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 if (word == ")") { depth--; previous = word; continue; }
                 if (depth > 0) continue;
                 bool split = false;
-                if (word == ";" || word == "GO") split = true;
+                if (word == ";" || word == "GO" || word == "IF") split = true;
                 else if (first == null) { }
+                else if (first == "IF")
+                {
+                    // IF <condition> <one statement>: the statement's first word goes on as the one that rules the split
+                    first = word;
+                    hasSelect = word == "SELECT";
+                    hasSet = word == "SET";
+                    previous = word;
+                    continue;
+                }
                 else if (word == "SELECT")
-                    split = !(previous == "UNION" || previous == "ALL" || previous == "EXCEPT" || previous == "INTERSECT" || previous == ")" && first == "WITH"
+                    split = !(previous == "UNION" || previous == "ALL" || previous == "EXCEPT" || previous == "INTERSECT" || previous == ")" && first == "WITH" && !hasSelect
                               || (first == "INSERT" && !hasSelect) || first == "WITH" && !hasSelect || first == "CREATE" && !hasSelect);
                 else if (word == "SET")
                     split = !(first == "UPDATE" && !hasSet);
@@ -113,6 +122,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                     split = first != "CREATE";
                 else if (word == "CREATE")
                     split = true;
+                else if (word == "WITH")
+                    split = Regex.IsMatch(mask.Substring(m.Index), @"^WITH\s+\w+\s*(\([\w\s,]*\)\s*)?AS\s*\(", I);
                 if (split)
                 {
                     Add(statements, sql.Substring(start, m.Index - start));
@@ -150,13 +161,15 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             public List<string> Values = new List<string>();
             /// <summary>The FROM ... of a SELECT @v = ... FROM ...</summary>
             public string Rest = "";
+            /// <summary>The WITH ... before a SELECT @v = ...</summary>
+            public string With = "";
 
             /// <summary>The SELECT that gives the assigned values in order, each as its variable's declared type; null when nothing is assigned.</summary>
             public string Select(IDictionary<string, string> types)
             {
                 if (Values.Count == 0) return null;
-                return "SELECT " + string.Join(", ", Values.Select((v, i) => types.TryGetValue(Assigned[i], out string type)
-                    ? "CAST((" + v.Trim() + ") AS " + type + ")" : v.Trim())) + Rest;
+                return With + "SELECT " + string.Join(", ", Values.Select((v, i) => types.TryGetValue(Assigned[i], out string type)
+                    ? "CAST((" + v.Trim() + "\n) AS " + type + ")" : v.Trim() + "\n")) + Rest;
             }
         }
 
@@ -184,12 +197,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 result.Assigned.Add(m.Groups[1].Value);
                 result.Values.Add(statement.Substring(m.Length));
             }
-            else if ((m = Regex.Match(mask, @"^\s*SELECT\s+(?=@\w+\s*=)", I)).Success)
+            else if ((m = Regex.Match(mask, @"^\s*SELECT\s+(?=@\w+\s*=)", I)).Success
+                     || Regex.IsMatch(mask, @"^\s*WITH\b", I) && (m = Regex.Match(mask, @"\bSELECT\s+(?=@\w+\s*=)", I)).Success && Depth(mask, m.Index) == 0)
             {
-                int end = mask.Length;
-                foreach (Match f in Regex.Matches(mask.Substring(m.Length), @"\bFROM\b", I))
-                    if (Depth(mask, m.Length + f.Index) == 0) { end = m.Length + f.Index; break; }
-                foreach (var (a, b) in TopLevel(mask, m.Length, end, ','))
+                result.With = statement.Substring(0, m.Index);
+                int start = m.Index + m.Length, end = mask.Length;
+                foreach (Match f in Regex.Matches(mask.Substring(start), @"\bFROM\b", I))
+                    if (Depth(mask, start + f.Index) == 0) { end = start + f.Index; break; }
+                foreach (var (a, b) in TopLevel(mask, start, end, ','))
                 {
                     Match v = Regex.Match(mask.Substring(a, b - a), @"^\s*@(\w+)\s*=", I);
                     if (!v.Success) return null;
@@ -201,6 +216,18 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             else
                 return null;
             return result;
+        }
+
+        /// <summary>IF &lt;condition&gt; &lt;statement&gt;: the condition and the statement; null for another statement.</summary>
+        public static Tuple<string, string> If(string statement)
+        {
+            string mask = CodeMask(statement);
+            Match m = Regex.Match(mask, @"^\s*IF\b", I);
+            if (!m.Success) return null;
+            foreach (Match k in Keyword.Matches(mask, m.Length))
+                if (Regex.IsMatch(k.Value, @"^\w") && Depth(mask, k.Index) == 0)
+                    return Tuple.Create(statement.Substring(m.Length, k.Index - m.Length), statement.Substring(k.Index));
+            return null;
         }
 
         private static int Depth(string mask, int index)
@@ -264,7 +291,30 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             sql = Convert(sql);
             sql = Top(sql);
             sql = SelectInto(sql);
+            sql = UpdateFrom(sql);
             return sql;
+        }
+
+        /// <summary>UPDATE a SET a.x = ... FROM t a JOIN ... WHERE w as UPDATE t AS tsql_target SET x = ... FROM t a JOIN ...
+        /// WHERE tsql_target.ctid = a.ctid AND (w): the FROM stays whole and names the updated row by its alias.</summary>
+        private static string UpdateFrom(string sql)
+        {
+            string mask = CodeMask(sql);
+            Match m = Regex.Match(mask, @"^\s*UPDATE\s+([\w.]+)\s+SET\b", I);
+            if (!m.Success) return sql;
+            Match from = Regex.Matches(mask, @"\bFROM\b", I).Cast<Match>().FirstOrDefault(f => f.Index > m.Index + m.Length && Depth(mask, f.Index) == 0);
+            if (from == null) return sql;
+            string alias = m.Groups[1].Value;
+            Match where = Regex.Matches(mask, @"\bWHERE\b", I).Cast<Match>().FirstOrDefault(w => w.Index > from.Index && Depth(mask, w.Index) == 0);
+            int fromEnd = where?.Index ?? mask.Length;
+            string fromList = mask.Substring(from.Index + from.Length, fromEnd - from.Index - from.Length);
+            Match table = Regex.Match(fromList, @"(?:^|\bJOIN|,)\s*([\w.]+)\s+(?:AS\s+)?" + Regex.Escape(alias) + @"\b", I);
+            string tableName = table.Success ? table.Groups[1].Value : alias;
+            string sets = Regex.Replace(sql.Substring(m.Index + m.Length, from.Index - m.Index - m.Length),
+                @"(^|,)(\s*)" + Regex.Escape(alias) + @"\.(\w+\s*=)", "$1$2$3", I);
+            string condition = "tsql_target.ctid = " + alias + ".ctid" + (where == null ? "" : " AND (" + sql.Substring(where.Index + where.Length).Trim() + ")");
+            return "UPDATE " + tableName + " AS tsql_target SET" + sets + "FROM" + sql.Substring(from.Index + from.Length, fromEnd - from.Index - from.Length)
+                + " WHERE " + condition;
         }
 
         /// <summary>CONVERT(type, value[, style]) as a CAST, through tsql_convert for a style.</summary>

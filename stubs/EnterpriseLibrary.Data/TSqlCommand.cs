@@ -119,8 +119,18 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             string text = CommandType == CommandType.StoredProcedure
                 ? "SELECT * FROM " + CommandText + "(" + string.Join(", ", Parameters.Cast<DbParameter>().Select(p => "@" + p.ParameterName.TrimStart('@', ':', '?'))) + ")"
                 : CommandText;
-            foreach (string statement in TSql.Split(text))
+            var statements = new Queue<string>(TSql.Split(text));
+            while (statements.Count > 0)
             {
+                string statement = statements.Dequeue();
+                var branch = TSql.If(statement);
+                if (branch != null)
+                {
+                    string test = "SELECT CASE WHEN (" + branch.Item1 + ") THEN 1 ELSE 0 END";
+                    if (Equals(Execute(connection, transaction, TSql.Translate(Inline(test, values)), out int _)[0].Rows[0][0], 1))
+                        statements = new Queue<string>(new[] { branch.Item2 }.Concat(statements));
+                    continue;
+                }
                 var variable = TSql.Variables(statement);
                 if (variable != null)
                 {
