@@ -90,6 +90,12 @@ DO $$ BEGIN
     CREATE OPERATOR - (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = tsql_sub_days);
 EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 
+-- A date compared with a number: the number is a count of days since 1900-01-01, as SQL Server converts it.
+CREATE OR REPLACE FUNCTION tsql_eq_days(timestamp, int) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $1 = timestamp '1900-01-01' + make_interval(days => $2) $$;
+DO $$ BEGIN
+    CREATE OPERATOR = (LEFTARG = timestamp, RIGHTARG = int, FUNCTION = tsql_eq_days);
+EXCEPTION WHEN duplicate_function THEN NULL; END $$;
+
 -- A date written as text, as SQL Server converts it where a date is expected.
 CREATE OR REPLACE FUNCTION datediff(text, text, text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT datediff($1, tsql_todate($2), tsql_todate($3))';
 CREATE OR REPLACE FUNCTION datediff(text, timestamp, text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT datediff($1, $2, tsql_todate($3))';

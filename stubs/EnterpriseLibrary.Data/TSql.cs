@@ -241,6 +241,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             (new Regex(@"\b(DATEDIFF|DATEADD|DATENAME|DATEPART)\s*\(\s*(\w+)\s*,", I), "$1('$2',"),
             (new Regex(@"^(\s*)DELETE\s+(?!FROM\b)([\w.]+)(?=\s+WHERE\b|\s*$)", I), "$1DELETE FROM $2"),
             (new Regex(@"(?<![\w.])(\d+)(ORDER|AND|OR|GROUP|UNION)\b", I), "$1 $2"),
+            // ISNULL(x,0)=0 on a column of any type (a date compares with 0 as 1900-01-01, see sqlserver-compat.sql)
+            (new Regex(@"\bISNULL\s*\(\s*([\w.]+)\s*,\s*0\s*\)\s*=\s*0(?![\w.])", I), "($1 IS NULL OR $1 = 0)"),
         };
 
         private static readonly Dictionary<string, string> Types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)

@@ -54,9 +54,9 @@ namespace EDPortal.BLL.EHR.QualifManagement
         /// 获取执业资格部门统计支持类
         /// </summary>
         /// <returns></returns>
-        public static PracticeList_Dept GetPracticeList_Dept()
+        public static PracticeListDept GetPracticeList_Dept()
         {
-            return new PracticeList_Dept();
+            return new PracticeListDept();
         }
         #endregion
 
@@ -65,9 +65,9 @@ namespace EDPortal.BLL.EHR.QualifManagement
         /// 获取执业资格登记 部门统计支持类
         /// </summary>
         /// <returns></returns>
-        public static PracticeList_Unit GetPracticeList_Unit()
+        public static PracticeListUnit GetPracticeList_Unit()
         {
-            return new PracticeList_Unit();
+            return new PracticeListUnit();
         }
         #endregion
 

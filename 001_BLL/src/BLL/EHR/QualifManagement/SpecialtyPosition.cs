@@ -5,10 +5,6 @@ using System.Data.Common;
 using Belbeto.SqlDialect;
 
 using System.Data.SqlClient;
-using EDPortal.BLL.EHR.StaffInfo;
-using EDPortal.BaseBLL;
-using Belbeto.Portal.General;
-using Belbeto.Portal.UI.Constants;
 using Belbeto.Framework;
 
 namespace EDPortal.BLL.EHR.QualifManagement

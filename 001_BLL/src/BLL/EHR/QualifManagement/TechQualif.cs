@@ -4,10 +4,8 @@ using System.Data;
 using System.Data.Common;
 using Belbeto.SqlDialect;
 
-using EDPortal.BaseBLL;
 using Dapper;
 using System.Data.SqlClient;
-using EDPortal.BLL.EHR.StaffInfo;
 using Belbeto.Framework;
 
 namespace EDPortal.BLL.EHR.QualifManagement

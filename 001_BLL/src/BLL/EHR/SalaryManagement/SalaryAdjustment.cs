@@ -1,4 +1,3 @@
-using EDPortal.BaseBLL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Collections.Generic;
 using System.Data;

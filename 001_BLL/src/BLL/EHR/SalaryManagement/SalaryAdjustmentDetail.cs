@@ -1,4 +1,3 @@
-using EDPortal.BaseBLL;
 using System.Collections.Generic;
 using System.Data;
 using Belbeto.Framework;

@@ -54,7 +54,7 @@ namespace EDPortal.BLL.EHR.SalaryManagement
         /// <param name="ids"></param>
         public void DeleteSkillSalaryByIds(List<string> ids)
         {
-            string sqltext = string.Format("DELETE FROM EHR_SKILLSALARY WHERE SKILLSALARYID IN ({1})", 2, SqlDialectFactory.DBDialectInstance.ParameterPrefix + "ids");
+            string sqltext = string.Format("DELETE FROM EHR_SKILLSALARY WHERE SKILLSALARYID IN {1}", 2, SqlDialectFactory.DBDialectInstance.ParameterPrefix + "ids");
             using (DbConnection connection = AppConfig.PortalDataBase.CreateConnection())
             {
                 connection.Open();

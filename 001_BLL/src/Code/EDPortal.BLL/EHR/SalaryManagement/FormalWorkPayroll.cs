@@ -826,7 +826,7 @@ namespace EDPortal.BLL.EHR.SalaryManagement
         {
             string conditionStr = string.Format(@"AND YEAR='{0}' AND MONTH='{1}'",EscapeSql(Year),EscapeSql(Month));
             DataTable dt = GetSalaryDetailById(string.Empty, conditionStr,userId,userName);
-            AppConfig.PortalDataBase.UpdateDataSet(dt.DataSet, "EHR_FORMALWORKSALARYDETAIL", dt.TableName);
+            if (dt != null) AppConfig.PortalDataBase.UpdateDataSet(dt.DataSet, "EHR_FORMALWORKSALARYDETAIL", dt.TableName);
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Belbeto.Portal.CommonOperation;
 using Belbeto.Framework;
 
 namespace EDPortal.BLL.EHR.ExternalAffairs

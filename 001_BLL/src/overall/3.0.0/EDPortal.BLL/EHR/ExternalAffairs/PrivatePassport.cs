@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Belbeto.Portal.CommonOperation;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
 using Dapper;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using Belbeto.Portal.CommonOperation;
 using Belbeto.Framework;
 
 namespace EDPortal.BLL.EHR.ExternalAffairs

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Belbeto.Portal.CommonOperation;
 using Belbeto.Framework;
 
 namespace EDPortal.BLL.EHR.LaborContractManagement

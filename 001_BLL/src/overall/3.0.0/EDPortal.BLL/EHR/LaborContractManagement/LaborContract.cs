@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using Belbeto.Portal.CommonOperation;
 using Belbeto.Framework;
 using Belbeto.Portal;
 using System.Linq.Expressions;
