@@ -98,3 +98,24 @@ CREATE OR REPLACE FUNCTION dateadd(text, numeric, text) RETURNS timestamp LANGUA
 CREATE OR REPLACE FUNCTION year(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT year(tsql_todate($1))';
 CREATE OR REPLACE FUNCTION month(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT month(tsql_todate($1))';
 CREATE OR REPLACE FUNCTION day(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT day(tsql_todate($1))';
+
+-- A string where a number or a date is expected, converted as SQL Server does: DATENAME(YEAR, d) - 4,
+-- DATENAME(...) > n, date > '2024-06-30', date + '08:30' (a time of day added to a date).
+CREATE OR REPLACE FUNCTION tsql_text_minus(text, numeric) RETURNS numeric LANGUAGE sql IMMUTABLE AS 'SELECT $1::numeric - $2';
+CREATE OR REPLACE FUNCTION tsql_text_gt(text, numeric) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1::numeric > $2';
+CREATE OR REPLACE FUNCTION tsql_text_lt(text, numeric) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1::numeric < $2';
+CREATE OR REPLACE FUNCTION tsql_date_gt(timestamp, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 > tsql_todate($2)';
+CREATE OR REPLACE FUNCTION tsql_date_lt(timestamp, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 < tsql_todate($2)';
+CREATE OR REPLACE FUNCTION tsql_date_ge(timestamp, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 >= tsql_todate($2)';
+CREATE OR REPLACE FUNCTION tsql_date_le(timestamp, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 <= tsql_todate($2)';
+CREATE OR REPLACE FUNCTION tsql_add_time(timestamp, text) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 + $2::interval';
+DO $$ BEGIN
+    CREATE OPERATOR - (LEFTARG = text, RIGHTARG = numeric, FUNCTION = tsql_text_minus);
+    CREATE OPERATOR > (LEFTARG = text, RIGHTARG = numeric, FUNCTION = tsql_text_gt);
+    CREATE OPERATOR < (LEFTARG = text, RIGHTARG = numeric, FUNCTION = tsql_text_lt);
+    CREATE OPERATOR > (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_gt);
+    CREATE OPERATOR < (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_lt);
+    CREATE OPERATOR >= (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_ge);
+    CREATE OPERATOR <= (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_le);
+    CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_add_time);
+EXCEPTION WHEN duplicate_function THEN NULL; END $$;

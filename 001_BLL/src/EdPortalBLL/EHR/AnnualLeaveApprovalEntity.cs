@@ -429,10 +429,10 @@ namespace EDPortal.BLL.EHR
                                                 WHEN WorkDate IS NULL THEN 0
 						                        WHEN DATEDIFF(YEAR,WorkDate,@ToYear) < 2 AND WorkDate > (CONVERT(VARCHAR(4), WorkDate,23) + @ToDay)  THEN 0
                                                 WHEN DATEDIFF(YEAR,WorkDate,@ToYear) < 2 AND WorkDate <= (CONVERT(VARCHAR(4), WorkDate,23) + @ToDay)  THEN 5
-                                                WHEN DATEDIFF(YEAR,WorkDate,@ToYear)>1 AND DATEDIFF(YEAR,WorkDate,CONVERT(VARCHAR(4), GETDATE(),23)+@ToDay)<10 THEN 5 
+                                                WHEN DATEDIFF(YEAR,WorkDate,@ToYear)>1 AND DATEDIFF(YEAR,WorkDate,@ToYear+@ToDay)<10 THEN 5 
                                                 WHEN DATEDIFF(YEAR,WorkDate,@ToYear)=10 AND WorkDate > (CONVERT(VARCHAR(4), WorkDate,23) + @ToDay) THEN 5 
                                                 WHEN DATEDIFF(YEAR,WorkDate,@ToYear)=10 AND WorkDate <= (CONVERT(VARCHAR(4), WorkDate,23) + @ToDay) THEN 10
-                                                WHEN DATEDIFF(YEAR,WorkDate,@ToYear)>10 AND DATEDIFF(YEAR,WorkDate,CONVERT(VARCHAR(4), GETDATE(),23)+@ToDay)<20 THEN 10 
+                                                WHEN DATEDIFF(YEAR,WorkDate,@ToYear)>10 AND DATEDIFF(YEAR,WorkDate,@ToYear+@ToDay)<20 THEN 10 
                                                 WHEN DATEDIFF(YEAR,WorkDate,@ToYear)=20 AND WorkDate > (CONVERT(VARCHAR(4), WorkDate,23) + @ToDay) THEN 10 
                                                 WHEN DATEDIFF(YEAR,WorkDate,@ToYear)=20 AND WorkDate <= (CONVERT(VARCHAR(4), WorkDate,23) + @ToDay) THEN 15
                                                 WHEN DATEDIFF(YEAR,WorkDate,@ToYear)>20 THEN 15 

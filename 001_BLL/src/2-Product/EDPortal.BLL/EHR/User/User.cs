@@ -47,7 +47,7 @@ namespace EDPortal.BLL.EHR.User
                                             WHERE FLAG = 1
                                             AND ISNULL(ISINCORP,0)=1
                                             AND DateDiff(day,CAST(dateadd(dd,-day(getdate())+1,getdate()) AS DATE),CAST(INCORPDATE AS DATE)) >=0
-                                            AND DateDiff(day,CAST(INCORPDATE AS DATE),CAST(dateadd(dd,-day(getdate()),dateadd(m,1,getdate())) AS DATE)) >=0;--进入人员
+                                            AND DateDiff(day,CAST(INCORPDATE AS DATE),CAST(dateadd(dd,-day(getdate()),dateadd(m,1,getdate())) AS DATE)) >=0 {0};--进入人员
 
                                             SELECT U.UserId,U.STATE,UC.CHANGEREASON
                                             FROM V_EHR_USERS U LEFT JOIN
@@ -56,7 +56,7 @@ namespace EDPortal.BLL.EHR.User
                                             AND ISNULL(U.ISINCORP,0)=1
                                             AND ISNULL(UC.ISPASS,0) =1
                                             AND DateDiff(day,CAST(dateadd(dd,-day(getdate())+1,getdate()) AS DATE),CAST(UC.CHANGEDATE AS DATE)) >=0
-                                            AND DateDiff(day,CAST(UC.CHANGEDATE AS DATE),CAST(dateadd(dd,-day(getdate()),dateadd(m,1,getdate())) AS DATE)) >=0;--退出人员");
+                                            AND DateDiff(day,CAST(UC.CHANGEDATE AS DATE),CAST(dateadd(dd,-day(getdate()),dateadd(m,1,getdate())) AS DATE)) >=0 {0};--退出人员", condition);
 
             DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
 
