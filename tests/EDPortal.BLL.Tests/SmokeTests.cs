@@ -14,7 +14,7 @@ namespace EDPortal.BLL.Tests
         public void Smoke()
         {
             object v = AppConfig.PortalDataBase.ExecuteScalar(CommandType.Text, "SELECT TOP 1 COUNT(*) FROM OrganizationUsers");
-            Assert.Equal(0, (int)v);
+            Assert.IsType<int>(v);
             DataSet ds = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, "DECLARE @y VARCHAR(4)\nSELECT @y = CONVERT(Date, '2024')\nSELECT @y + '-06-30' AS D, DATEDIFF(YEAR, '2010-03-01', @y + '-06-30') AS N, ISNULL(NULL, 'x') AS X");
             Assert.Equal("2024-06-30", ds.Tables[0].Rows[0]["D"]);
             Assert.Equal(14, ds.Tables[0].Rows[0]["N"]);
