@@ -119,3 +119,9 @@ DO $$ BEGIN
     CREATE OPERATOR <= (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_le);
     CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_add_time);
 EXCEPTION WHEN duplicate_function THEN NULL; END $$;
+
+-- SQL Server compares a string with a number by converting it (PARAMSPLITBASEID IN (15,20) on a varchar key).
+CREATE OR REPLACE FUNCTION tsql_eq_text_int(text, int) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 = $2::text';
+DO $$ BEGIN
+    CREATE OPERATOR = (LEFTARG = text, RIGHTARG = int, FUNCTION = tsql_eq_text_int);
+EXCEPTION WHEN duplicate_function THEN NULL; END $$;
