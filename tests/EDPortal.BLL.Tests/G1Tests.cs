@@ -115,8 +115,14 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("3", list.Rows[0]["ACTLEAVEDAYS"].ToString());
             Assert.Equal("7", list.Rows[0]["SURPLUSLEAVEDAYS"].ToString());
 
+            var query = new AnnualLeaveApprovalEntity { ApprovalYear = Year.ToString(), UserName = "g1u4", DeptId = "g1o" };
+            DataTable found = query.GetAnnaulLeaveApprovalList(query.GetQueryCondition($"{Year - 16}-01-01", $"{Year - 14}-01-01"));
+            Assert.Equal("g1u4", ((DataRow)Assert.Single(found.Rows))["USERID"]);
+
             Assert.True(batch.DeleteAnnualLeaveApprovalByApprovalYear());
             Assert.False(new AnnualLeaveApprovalEntity("g1u4", Year.ToString()).IsHasApprovaled());
+            approval.GetAnnualLeaveDaysAndWorkDate();
+            Assert.Equal(0, approval.AnnualLeaveStDays);
         }
 
         [Fact]
@@ -158,6 +164,11 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("辞职", ds.Tables["UserOut"].Rows[0]["CHANGEREASON"]);
             Assert.Equal(1, user.GetUserChangeCount(" AND UserCode = 'g1u6'").Tables["UserIn"].Rows[0]["INCOUNT"]);
             Assert.Equal(1, user.GetUsersList(" AND UserId = 'g1u6'").Rows.Count);
+            foreach (string sql in new EDPortal.BLL.EHR.User.User("g1u6").GetBusinessObjectData().Values)
+                Assert.Single(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0].Rows);
+
+            db.Exec("INSERT INTO EHR_AcademicDegree VALUES ('g1ad1', 'g1u6', '硕士', 1, 1), ('g1ad2', 'g1u6', '学士', 0, 1), ('g1ad3', 'g1u6', '博士', 1, 2)");
+            Assert.Equal("硕士", ((DataRow)Assert.Single(EDPortal.BLL.EHR.User.User.GetEducation("g1u6").Rows))["CertificateName"]);
         }
 
         [Fact]
