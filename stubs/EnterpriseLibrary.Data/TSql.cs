@@ -261,6 +261,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 return code;
             });
             sql = Regex.Replace(sql, @"\bAS\s+'([^']*)'", "AS \"$1\"", I);
+            // ISNULL(column, number) compared with a string: SQL Server gives the number the column's (string) type.
+            sql = Regex.Replace(sql, @"\bISNULL\s*\(\s*([\w.]+)\s*,\s*(-?\d+(?:\.\d+)?)\s*\)(?=\s*(?:=|<>|!=)\s*N?')", "ISNULL($1,'$2')", I);
             sql = Convert(sql);
             sql = Top(sql);
             sql = SelectInto(sql);

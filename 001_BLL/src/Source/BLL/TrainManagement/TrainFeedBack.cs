@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using EDPortal.DAL.Interfaces;
 using System.Data.Common;
 using Belbeto.Framework;
 using System.Data;
-using EDPortal.Model;
 using Belbeto.Portal;
-using Belbeto.Web;
-using EDPortal.Common.ExcelOper;
 
 namespace EDPortal.BLL.EHR.TrainManagement
 {

@@ -4,13 +4,6 @@ using Belbeto.Framework;
 using System.Data;
 using System.Data.Common;
 using Belbeto.Portal;
-using Belbeto.Organization;
-using Belbeto.Organization.Interface;
-using EDPortal.Model;
-using EDPortal.DAL.Interfaces;
-using EDPortal.Common.StringOper;
-using EDPortal.Common.ExcelOper;
-using EDPortal.Common.DateOper;
 
 namespace EDPortal.BLL.EHR.TrainManagement
 {

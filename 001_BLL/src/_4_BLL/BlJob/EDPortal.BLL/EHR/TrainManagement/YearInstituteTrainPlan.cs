@@ -320,9 +320,9 @@ namespace EDPortal.BLL.EHR.TrainManagement
         /// <returns></returns>
         public int HasSubmit(string id)
         {
-            string strSql = string.Format(@"SELECT * FROM EHR_INSTTRAINPLANADJUSTDT
+            string strSql = string.Format(@"SELECT * FROM EHR_YEARINSTTRAINPLANENTITY
                                                WHERE YEARINSTTRAINPLANENTITYID='{0}'
-                                               AND ISNULL(MARK,0) = '取消'",
+                                               AND ISSUBMIT = 1",
                                                 SqlSafe(id));
             object objRows = AppConfig.PortalDataBase.ExecuteScalar(CommandType.Text, strSql);
             if (objRows != null)

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Belbeto.Portal.CommonHelpers;
-using Belbeto.Portal.Text;
-using Belbeto.Web;
 
 namespace EDPortal.BLL.EHR.TrainManagement
 {
@@ -46,7 +43,7 @@ namespace EDPortal.BLL.EHR.TrainManagement
             var sb = string.Format(@"SELECT TS.*,
                                             DBO.F_PORTAL_GETPID(EXTENDEDATTRIBUTE) AS PId,
                                             DBO.F_PORTAL_GETFID(EXTENDEDATTRIBUTE) AS FId 
-                                            FROM EHR_DEPARTMENTTRAINSURVEYFORM TS
+                                            FROM EHR_DEGREEEDUCATIONFORM TS
                                             LEFT JOIN V_OU_GroupAndDept GAD ON TS.DEPTID = GAD.OrgUnitId 
                                             WHERE ISNULL(TS.FLAG,0) <> 2
                                             {0}

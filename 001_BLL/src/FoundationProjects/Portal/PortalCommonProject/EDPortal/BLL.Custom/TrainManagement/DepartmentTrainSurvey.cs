@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Belbeto.Portal.CommonHelpers;
-using Belbeto.Portal.Text;
-using Belbeto.Web;
 
 namespace EDPortal.BLL.EHR.TrainManagement
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Belbeto.Portal.CommonHelpers;
 
 namespace EDPortal.BLL.EHR.TrainManagement
 {

@@ -4,9 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Xml;
-using EDPortal.BLL.EHR.WorkFlow;
 using Belbeto.Portal;
-using Belbeto.Portal.Text;
 
 namespace EDPortal.BLL.EHR.TrainManagement
 {

@@ -4,9 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Xml;
-using EDPortal.BLL.EHR.WorkFlow;
 using Belbeto.Portal;
-using Belbeto.Portal.Text;
 
 namespace EDPortal.BLL.EHR.TrainManagement
 {
@@ -88,7 +86,7 @@ namespace EDPortal.BLL.EHR.TrainManagement
                     {
                         if (existTable.Rows.Count > 0)
                             if (existTable.Select(string.Format("EDUCATIONTRAINPROJECTID ='{0}'",
-                                                                EscapeSql(node.Attributes["EDUCATIONTRAINPROJECTID"].Value.ToString()))).Length > 0) continue;
+                                                                EscapeSql(node.Attributes["id"].Value.ToString()))).Length > 0) continue;
 
                         DataRow user = leftTable.NewRow();
                         user["TRAINCONTRACTDETAILID"] = Guid.NewGuid();
