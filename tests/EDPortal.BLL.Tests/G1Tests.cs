@@ -178,6 +178,8 @@ namespace EDPortal.BLL.Tests
             db.Exec("INSERT INTO EHR_FAMILYMEMBER VALUES ('g1f1', 'g1u8', now())");
             DataTable dt = FamilyMember.GetFamilyMemberData(" AND A.USERID = 'g1u8'");
             Assert.Equal("人力资源部", dt.Rows[0]["OrgUnitName"]);
+            FamilyMember.DeleteData(new List<string>());
+            Assert.Single(FamilyMember.GetFamilyMemberData(" AND A.USERID = 'g1u8'").Rows);
             FamilyMember.DeleteData(new List<string> { "g1f1" });
             Assert.Empty(FamilyMember.GetFamilyMemberData(" AND A.USERID = 'g1u8'").Rows);
         }
