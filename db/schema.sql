@@ -18,6 +18,8 @@ CREATE TABLE OrganizationOfficial (
     OrgUnitCode varchar(50),
     OrgUnitName varchar(200),
     ParentID varchar(50),
+    OrgUnitLevel int,
+    Sort int,
     Flag int DEFAULT 1
 );
 
@@ -28,6 +30,10 @@ CREATE TABLE OrganizationUsers (
     LoginId varchar(100),
     AbbrName varchar(100),
     OrganizationId varchar(50),
+    Phone varchar(50),
+    MobilePhone varchar(50),
+    Email varchar(100),
+    Sex varchar(10),
     Flag int DEFAULT 1
 );
 
@@ -39,15 +45,32 @@ CREATE TABLE OrganizationUserProfile (
     FormalExternal varchar(50),
     State varchar(50),
     IsInCorp int,
-    InCorpDate timestamp
+    InCorpDate timestamp,
+    IdentityCardNO varchar(50),
+    Specialty varchar(100),
+    BankCardNumber numeric(20,0),
+    ComputerCode varchar(50),
+    PoliticalLandscape varchar(50),
+    UserRank varchar(50),
+    Degree varchar(50),
+    UserGrade varchar(50)
 );
+
+-- Groups and departments of the organization: each unit with its department (a department, level 2 or unlevelled, is its
+-- own DeptID; a unit of level 3 belongs to its parent).
+CREATE VIEW V_OU_GroupAndDept AS
+SELECT O.OrgUnitId, O.OrgUnitCode, O.OrgUnitName, D.OrgUnitId AS DeptID, D.OrgUnitCode AS DeptCode, D.OrgUnitName AS DeptName, O.ParentID
+FROM OrganizationOfficial O
+JOIN OrganizationOfficial D ON D.OrgUnitId = CASE WHEN O.OrgUnitLevel > 2 THEN O.ParentID ELSE O.OrgUnitId END;
 
 -- The HR view of the active users.
 CREATE VIEW V_EHR_USERS AS
 SELECT U.UserId, U.UserCode, U.UserName, U.LoginId, U.Flag, O.OrgUnitId, O.OrgUnitCode, O.OrgUnitName,
-       P.Sex, DATEDIFF('year', P.Birthday, GETDATE()) AS Age, P.WorkDate, P.FormalExternal, P.State, P.IsInCorp, P.InCorpDate
+       P.Sex, DATEDIFF('year', P.Birthday, GETDATE()) AS Age, P.WorkDate, P.FormalExternal, P.State, P.IsInCorp, P.InCorpDate,
+       P.Birthday, P.IdentityCardNO, U.MobilePhone, P.Specialty, G.DeptID
 FROM OrganizationUsers U
 LEFT JOIN OrganizationOfficial O ON O.OrgUnitId = U.OrganizationId
+LEFT JOIN V_OU_GroupAndDept G ON G.OrgUnitId = U.OrganizationId
 LEFT JOIN OrganizationUserProfile P ON P.UserId = U.UserId;
 
 -- The workflow ids kept in a form row's ExtendedAttribute ('PID=<process instance id>;FID=<form id>').
@@ -96,16 +119,663 @@ CREATE FUNCTION USP_Portal_GetSerialNumber(text, text) RETURNS int LANGUAGE sql 
 
 
 -- ==== g1 ====
+-- HR: leave, attendance, personnel records (g1)
+CREATE TABLE EHR_YearLeaveApply (
+    YearLeaveApplyID varchar(50) PRIMARY KEY,
+    UserId varchar(50),
+    UserName varchar(100),
+    DeptName varchar(200),
+    YearlLeaveType int,
+    YearlLeaveTypeName varchar(50),
+    HolidayReason varchar(500),
+    Remark varchar(500),
+    ApplyHolidayDays numeric(18,2),
+    Flag int,
+    CreateDate timestamp
+);
+
+CREATE TABLE EHR_YearLeaveApplyDetail (
+    YearLeaveApplyDetailID varchar(50) PRIMARY KEY,
+    YearLeaveApplyID varchar(50),
+    StartDate timestamp,
+    BeginTime varchar(20),
+    EndDate timestamp,
+    EndTime varchar(20),
+    ApplyHolidayDays numeric(18,2),
+    SameID varchar(50),
+    ApplyHolidayHours numeric(18,2)
+);
+
+CREATE TABLE EHR_AnnualLeaveSet (
+    AnnualLeaveSetID varchar(50) PRIMARY KEY,
+    Years int,
+    UserId varchar(50),
+    AnnualLeave int
+);
+
+CREATE TABLE EHR_SwitchFestivalLeaveDays (
+    SwitchFestivalLeaveDaysID varchar(50) PRIMARY KEY,
+    UserId varchar(50),
+    LoginId varchar(50),
+    SwitchTotalHours numeric(18,2),
+    SwitchUseHours numeric(18,2),
+    SwitchUnUseHours numeric(18,2),
+    FestivalTotalHousrs numeric(18,2),
+    FestivalUseHours numeric(18,2),
+    FestivalUnUseHours numeric(18,2)
+);
+
+CREATE TABLE EHR_ANNUALLEAVEAPPLYFORM (
+    ANNUALLEAVEAPPLYFORMID varchar(50) PRIMARY KEY,
+    APPLYUSERID varchar(50),
+    LEAVEYEAR varchar(4),
+    VACATIONDAYS int,
+    FLAG int,
+    EXTENDEDATTRIBUTE text,
+    CREATEDATE timestamp
+);
+
+CREATE TABLE EHR_ANNUALLEAVEAPPROVAL (
+    ANNUALLEAVEAPPROVALID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    USERCODE varchar(50),
+    USERNAME varchar(100),
+    DEPTID varchar(50),
+    DEPTCODE varchar(50),
+    DEPTNAME varchar(200),
+    SEX varchar(10),
+    AGE int,
+    WORKDATE timestamp,
+    WORKINGAGE int,
+    FORMALEXTERNAL varchar(50),
+    APPROVALYEAR varchar(4),
+    MEMO varchar(500),
+    FLAG int,
+    CREATEUSERID varchar(50),
+    CREATEUSERNAME varchar(100),
+    CREATEDATE timestamp,
+    LASTMODIFYUSERID varchar(50),
+    LASTMODIFYUSERNAME varchar(100),
+    LASTMODIFYDATE timestamp,
+    ANNUALLEAVESTDAYS int
+);
+
+CREATE TABLE EHR_USERCHANGE (
+    USERCHANGEID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    ISPASS int,
+    CHANGEDATE timestamp,
+    CHANGEREASON varchar(500)
+);
+
+CREATE TABLE EHR_AcademicDegree (
+    AcademicDegreeID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    CertificateName varchar(200),
+    IsDegree int,
+    Flag int
+);
+
+CREATE TABLE EHR_Position (
+    POSITIONID varchar(50) PRIMARY KEY,
+    POSITIONNAME varchar(200),
+    FLAG int
+);
+
+CREATE TABLE EHR_PositionUser (
+    POSITIONID varchar(50),
+    USERID varchar(50),
+    PRIMARY KEY (POSITIONID, USERID)
+);
+
+CREATE TABLE EHR_FAMILYMEMBER (
+    FAMILYMEMBERID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    CreateDate timestamp
+);
+
+CREATE TABLE EHR_UB_PersonnelFile (
+    PersonnelFileID varchar(50) PRIMARY KEY,
+    UserID varchar(50),
+    Flag int,
+    CreateDate timestamp
+);
+
+CREATE TABLE EHR_UB_RewardOrPunishEntity (
+    RewardOrPunishID varchar(50) PRIMARY KEY,
+    RewardDate timestamp,
+    PunishDate timestamp,
+    Flag int,
+    CreateDate timestamp
+);
+
+CREATE TABLE EHR_EYPLOERETIREMENTFORM (
+    EMPLOYEERETIREMENTFORMID varchar(50) PRIMARY KEY,
+    Flag int
+);
+
+CREATE TABLE EHR_PERSONALMOVEMENTFORM (
+    PERSONALMOVEMENTFORMID varchar(50) PRIMARY KEY,
+    Flag int
+);
+
+CREATE TABLE EHR_UB_SendForeignApply (
+    SendForeignApplyID varchar(50) PRIMARY KEY,
+    SendState varchar(10),
+    Flag int,
+    CreateDate timestamp,
+    ExtendedAttribute text
+);
+
+CREATE TABLE EHR_UA_OvertimeApplyForm (
+    OvertimeApplyFormID varchar(50) PRIMARY KEY,
+    Flag int,
+    CreateDate timestamp,
+    ExtendedAttribute text
+);
+
+CREATE TABLE EHR_BONUS (BONUSID varchar(50) PRIMARY KEY, FLAG int);
+CREATE TABLE EHR_CALLBACKPAYFORM (CALLBACKPAYFORMID varchar(50) PRIMARY KEY, FLAG int);
+CREATE TABLE EHR_PAYFOROUTEMPLOYER (PAYFOROUTEMPLOYERID varchar(50) PRIMARY KEY, FLAG int);
+CREATE TABLE EHR_SINGLEENCOURAGEMENT (SINGLEENCOURAGEMENTID varchar(50) PRIMARY KEY, FLAG int);
 
 
 
 
 -- ==== g2 ====
 
+-- HR: qualifications, salary and payroll, external affairs, labour contracts.
+-- Ids are varchar (the code writes Guid.NewGuid() and binds ids as strings).
+
+-- J1-J3 practice qualifications / specialists / project managers (TYPEFLAG 1/2/3)
+CREATE TABLE EHR_PRACTICEQUALIF (
+    PRACTICEQUALIFID varchar(50) PRIMARY KEY,
+    PERSONNELINFOID varchar(50),
+    PERSONNELCODE varchar(50),
+    TYPEFLAG int,
+    FLAG int,
+    AGE int,
+    DEPTID varchar(50),
+    QUAFLIFICATIONNAME varchar(200),
+    QUAFLIFICATIONLEVEL varchar(50),
+    QUAFLIFICATIONGETDATE timestamp,
+    EFFECTIVEENDTIME timestamp,
+    ISSUEUNIT varchar(200)
+);
+
+CREATE TABLE EHR_ParamDetail (
+    ParamDetailID varchar(50) PRIMARY KEY,
+    ParamDetailName varchar(200),
+    Flag int,
+    Sort int
+);
+
+-- J4 technical titles
+CREATE TABLE EHR_TECHQUALIF (
+    TECHQUALIFID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    TECHQUALIFNAME varchar(200),
+    TECHQUALIFSERIES varchar(200),
+    TECHQUALIFLEVEL varchar(50),
+    QUALIFYINGTIME timestamp,
+    ISHIGHEST int,
+    ISAPPOINT int,
+    ISSPECIAL int,
+    APPROVALUNIT varchar(200),
+    FLAG int
+);
+
+-- J5/J6 salary grades
+CREATE TABLE EHR_POSITIONSALARY (
+    POSITIONSALARYID varchar(50) PRIMARY KEY,
+    POSITIONSALARYRANK varchar(50),
+    POSITIONSALARY numeric(18,2),
+    FLAG int
+);
+
+CREATE TABLE EHR_SKILLSALARY (
+    SKILLSALARYID varchar(50) PRIMARY KEY,
+    SKILLSALARYRANK varchar(50),
+    SKILLSALARY numeric(18,2),
+    FLAG int
+);
+
+-- J7 salary adjustment
+CREATE TABLE EHR_US_SalaryAdjustment (
+    SalaryAdjustmentID varchar(50) PRIMARY KEY,
+    AdjustedYear int,
+    AdjustedMonth int,
+    Flag int
+);
+
+CREATE TABLE EHR_US_SalaryAdjustmentDetail (
+    SalaryAdjustmentDetailID varchar(50) PRIMARY KEY,
+    SalaryAdjustmentID varchar(50),
+    Flag int,
+    CreateDate timestamp
+);
+
+-- J8 contract-staff attendance
+CREATE TABLE EHR_EXTERNALATTENDANCEFORM (
+    EXTERNALATTENDANCEFORMID varchar(50) PRIMARY KEY,
+    EXTENDEDATTRIBUTE text
+);
+
+CREATE TABLE EHR_EXTERNALATTENDANCEDETAIL (
+    EXTERNALATTENDANCEDETAILID varchar(50) PRIMARY KEY,
+    EXTERNALATTENDANCEFORMID varchar(50),
+    USERID varchar(50),
+    USERCODE varchar(50),
+    USERNAME varchar(100),
+    DEPTID varchar(50),
+    DEPTCODE varchar(50),
+    DEPTNAME varchar(200)
+);
+
+-- J9 formal-staff allowances (EHR_ALLOWANCELIST must have no USERID/YEAR/MONTH)
+CREATE TABLE EHR_FORMALWORKALLOWANCE (
+    FORMALWORKALLOWANCEID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    USERCODE varchar(50),
+    USERNAME varchar(100),
+    DEPTID varchar(50),
+    DEPTCODE varchar(50),
+    DEPTNAME varchar(200),
+    YEAR varchar(10),
+    MONTH varchar(10),
+    FLAG int
+);
+
+CREATE TABLE EHR_ALLOWANCELIST (
+    ALLOWANCELISTID varchar(50) PRIMARY KEY,
+    FORMALWORKALLOWANCEID varchar(50),
+    ALLOWANCECONTENT varchar(200),
+    ALLOWANCEAMOUNT numeric(18,2),
+    ISNEEDTAX varchar(10)
+);
+
+-- J10 basic salary master (no YEAR/MONTH)
+CREATE TABLE EHR_FORMALWORKBASICSALARY (
+    FORMALWORKBASICSALARYID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    USERCODE varchar(50),
+    DEPTID varchar(50),
+    DEPTNAME varchar(200),
+    FLAG int,
+    AJUSTSALARYDATE timestamp,
+    POSITIONSALARY numeric(18,2),
+    SKILLSALARY numeric(18,2),
+    WORKINGAGESALARY numeric(18,2),
+    TARGETAWARD numeric(18,2),
+    HUNDREDALLOWANCE numeric(18,2),
+    PRISEALLOWANCE numeric(18,2),
+    BOOKALLOWANCE numeric(18,2),
+    WATERALLOWANCE numeric(18,2),
+    WASHALLOWANCE numeric(18,2),
+    CHILDALLOWANCE numeric(18,2),
+    HOUSEALLOWANCE numeric(18,2),
+    REGALLOWANCE numeric(18,2),
+    TRAFFICALLOWANCE numeric(18,2),
+    MEALALLOWANCE numeric(18,2),
+    HOUSERENT numeric(18,2),
+    DEDUCTPUBLICFUND numeric(18,2),
+    DEDUCTMEDICARE numeric(18,2),
+    ENTERPRISEANNUITY numeric(18,2),
+    DEDUCTUNEMPLOYEDINS numeric(18,2),
+    DEDUCTENDOWMENTINS numeric(18,2),
+    TAXOFENTERPRISEANNUITY numeric(18,2),
+    OILCARDAMOUNT numeric(18,2)
+);
+
+-- J11 payroll form, its detail (no YEAR/MONTH) and the salary slips
+CREATE TABLE EHR_FORMALWORKPAYROLLFORM (
+    FORMALWORKPAYROLLFORMID varchar(50) PRIMARY KEY,
+    YEAR varchar(10),
+    MONTH varchar(10),
+    EXTENDEDATTRIBUTE text
+);
+
+CREATE TABLE EHR_FORMALWORKPAYROLLDETAIL (
+    FORMALWORKPAYROLLDETAILID varchar(50) PRIMARY KEY,
+    FORMALWORKPAYROLLFORMID varchar(50),
+    USERID varchar(50),
+    USERCODE varchar(50),
+    USERNAME varchar(100),
+    DEPTID varchar(50),
+    DEPTCODE varchar(50),
+    DEPTNAME varchar(200),
+    SICKLEAVE int,
+    PERSONALLEAVE int,
+    WEDFUNHOMELEAVE int,
+    ABSENTEEISM int,
+    MATERNITYLEAVE int,
+    LEGALHOLIDYOVERTIEMDAYS int,
+    WEEKENDOVERTIMEDAYS int,
+    DAILYOVERTIMEDAYS int,
+    MEALALLOWANCEDEDUCT numeric(18,2),
+    TARGETAWARDDEDUCT numeric(18,2),
+    ATTENDENCEAWARDDEDUCT numeric(18,2),
+    POSANDSKIDEDUCT numeric(18,2),
+    ABSENCEDEDUCTSUM numeric(18,2),
+    OVERTIEMSUM numeric(18,2),
+    BONUSINADWANCE numeric(18,2),
+    SINGLEAWARD numeric(18,2),
+    DEPTSINGLEAWARD numeric(18,2),
+    AREAALLOWANCE numeric(18,2),
+    DEPTPERFORMENCEBONUS numeric(18,2)
+);
+
+CREATE TABLE EHR_FORMALWORKSALARYDETAIL (
+    FORMALWORKSALARYDETAILID varchar(50) PRIMARY KEY,
+    COMPUTERCODE varchar(50),
+    USERID varchar(50),
+    USERCODE varchar(50),
+    USERNAME varchar(100),
+    DEPTID varchar(50),
+    DEPTCODE varchar(50),
+    DEPTNAME varchar(200),
+    YEARMONTH varchar(10),
+    YEAR varchar(10),
+    MONTH varchar(10),
+    POSITIONSALARY numeric(18,2),
+    SKILLSALARY numeric(18,2),
+    WORKINGAGESALARY numeric(18,2),
+    TARGETAWARD numeric(18,2),
+    HUNDREDALLOWANCE numeric(18,2),
+    PRISEALLOWANCE numeric(18,2),
+    BOOKALLOWANCE numeric(18,2),
+    WATERALLOWANCE numeric(18,2),
+    WASHALLOWANCE numeric(18,2),
+    CHILDALLOWANCE numeric(18,2),
+    HOUSEALLOWANCE numeric(18,2),
+    REGALLOWANCE numeric(18,2),
+    BONUSINADWANCE numeric(18,2),
+    SINGLEAWARD numeric(18,2),
+    DEPTSINGLEAWARD numeric(18,2),
+    AREAALLOWANCE numeric(18,2),
+    OVERTIEMSUM numeric(18,2),
+    DEPTPERFORMENCEBONUS numeric(18,2),
+    TRAFFICALLOWANCE numeric(18,2),
+    MEALALLOWANCE numeric(18,2),
+    HEATINGALLOWANCE numeric(18,2),
+    YEARLEAVEALLOWANCE numeric(18,2),
+    HOLIDAYALLOWANCE numeric(18,2),
+    OTHERAMOUNT1 numeric(18,2),
+    OTHERAMOUNT2 numeric(18,2),
+    SHOULDBESENTAMOUNT numeric(18,2),
+    ABSENCEDEDUCTSUM numeric(18,2),
+    HOUSERENT numeric(18,2),
+    DEDUCTPUBLICFUND numeric(18,2),
+    DEDUCTMEDICARE numeric(18,2),
+    ENTERPRISEANNUITY numeric(18,2),
+    DEDUCTUNEMPLOYEDINS numeric(18,2),
+    DEDUCTENDOWMENTINS numeric(18,2),
+    HEATINGDEDUCT numeric(18,2),
+    WATERDEDUCT numeric(18,2),
+    OTHERDEDUCT1 numeric(18,2),
+    OTHERDEDUCT2 numeric(18,2),
+    SUMDEDUCT numeric(18,2),
+    ACTUALPAYAMOUNT numeric(18,2),
+    TAXOFENTERPRISEANNUITY numeric(18,2),
+    TAXABLEWAGES numeric(18,2),
+    PERSONALTAX numeric(18,2),
+    INCARDAMOUNT numeric(18,2),
+    OILCARDAMOUNT numeric(18,2),
+    ACTUALINCARDAMOUNT numeric(18,2),
+    FLAG int,
+    CREATEUSERID varchar(50),
+    CREATEUSERNAME varchar(100),
+    CREATEDATE timestamp,
+    LASTMODIFYUSERID varchar(50),
+    LASTMODIFYUSERNAME varchar(100),
+    LASTMODIFYDATE timestamp
+);
+
+-- J13-J15 external affairs
+CREATE TABLE EHR_BUSINESSPASSPORT (
+    BUSINESSPASSPORTID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    USERNAME varchar(100),
+    USERCODE varchar(50),
+    DEPTID varchar(50),
+    DEPTNAME varchar(200),
+    SUBDEPTID varchar(50),
+    SUBDEPTNAME varchar(200),
+    FLAG int
+);
+
+CREATE TABLE EHR_PASSPORTINFO (
+    PASSPORTINFOID varchar(50) PRIMARY KEY,
+    BUSINESSPASSPORTID varchar(50),
+    PASSPORTTYPE varchar(50),
+    PASSPORTNUMBER varchar(50),
+    PASSPORTSTARTDATE timestamp,
+    PASSPORTENDDATE timestamp,
+    ISLOAN varchar(10),
+    LOANDATE timestamp,
+    ISOVERDUE varchar(10)
+);
+
+CREATE TABLE EHR_EXITPROVEINFO (
+    EXITPROVEINFOID varchar(50) PRIMARY KEY,
+    BUSINESSPASSPORTID varchar(50),
+    PASSPORTNUMBER varchar(50),
+    VISITNATION varchar(200),
+    STARTDATE timestamp,
+    ENDDATE timestamp,
+    KIND varchar(50),
+    ISLOAN varchar(10),
+    LOANDATE timestamp,
+    ISOVERDUE varchar(10)
+);
+
+CREATE TABLE EHR_PRIVATEPASSPORT (
+    PRIVATEPASSPORTID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    DEPTID varchar(50),
+    SUBDEPTID varchar(50),
+    PASSPORTSTARTDATE timestamp,
+    PASSPORTENDDATE timestamp,
+    FLAG int
+);
+
+CREATE TABLE EHR_ABROADINSURANCE (
+    ABROADINSURANCEID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    DEPTID varchar(50),
+    INSURANCESTARTDATE timestamp,
+    INSURANCEENDDATE timestamp,
+    FLAG int
+);
+
+-- J16-J18 labour contracts
+CREATE TABLE EHR_LABORCONTRACT (
+    LABORCONTRACTID varchar(50) PRIMARY KEY,
+    USERID varchar(50),
+    USERCODE varchar(50),
+    USERNAME varchar(100),
+    DEPTID varchar(50),
+    DEPTCODE varchar(50),
+    DEPTNAME varchar(200),
+    CONTRACTCODE varchar(50),
+    STARTDATE timestamp,
+    ENDDATE timestamp,
+    SIGNINGTERM timestamp,
+    EMPLOYMENTFORM varchar(50),
+    CONTRACTTYPE varchar(50),
+    CONTRACTSTATE varchar(50),
+    CHANGEREASON varchar(500),
+    MEMO varchar(500),
+    CONTRACTBELONGTO varchar(200),
+    FLAG int
+);
+
+CREATE TABLE EHR_LABORCONTRACTEXPIRENT (
+    LABORCONTRACTEXPIRENTID varchar(50) PRIMARY KEY,
+    FLAG int,
+    EXTENDEDATTRIBUTE text
+);
+
+CREATE TABLE EHR_LABORCONTRACTEXPIRENTDT (
+    LABORCONTRACTEXPIRENTDTID varchar(50) PRIMARY KEY,
+    LABORCONTRACTEXPIRENTID varchar(50),
+    LABORCONTRACTID varchar(50),
+    USERID varchar(50),
+    USERCODE varchar(50),
+    USERNAME varchar(100),
+    DEPTID varchar(50),
+    DEPTCODE varchar(50),
+    DEPTNAME varchar(200),
+    CONTRACTBELONGTO varchar(200),
+    ENDDATE timestamp
+);
+
+CREATE TABLE EHR_UC_ContractBorrowForm (
+    ContractBorrowFormID varchar(50) PRIMARY KEY,
+    BorrowState varchar(20),
+    Flag int,
+    CreateDate timestamp,
+    ExtendedAttribute text
+);
+
+CREATE TABLE EHR_UC_EmployAgreement (
+    EmployAgreementID varchar(50) PRIMARY KEY,
+    Flag int,
+    CreateDate timestamp
+);
+
 
 
 
 -- ==== g3 ====
+-- HR training (TrainManagement) and EPMS scaffolding.
+-- Ids are text (Guids are written as Guid objects and as upper-case strings); flags int; dates timestamp.
+
+CREATE TABLE EHR_COURSEFEEAPPLYFORM (
+    COURSEFEEAPPLYFORMID varchar(50) PRIMARY KEY,
+    DEPTID varchar(50), DEPTCODE varchar(50), FILLDATE timestamp,
+    EXTENDEDATTRIBUTE text, FLAG int);
+
+CREATE TABLE EHR_DEGREEEDUCATIONFORM (
+    DEGREEEDUCATIONFORMID varchar(50) PRIMARY KEY,
+    DEPTID varchar(50), DEPTCODE varchar(50), FILLDATE timestamp,
+    EXTENDEDATTRIBUTE text, FLAG int);
+
+CREATE TABLE EHR_DEPARTMENTTRAINSURVEYFORM (
+    DEPARTMENTTRAINSURVEYFORMID varchar(50) PRIMARY KEY,
+    DEPTID varchar(50), DEPTCODE varchar(50), FILLDATE timestamp,
+    EXTENDEDATTRIBUTE text, FLAG int);
+
+CREATE TABLE EHR_PERSONALTRAINSURVEYFORM (
+    PERSONALTRAINSURVEYFORMID varchar(50) PRIMARY KEY,
+    USERID varchar(50), USERCODE varchar(50), DEPTID varchar(50), DEPTCODE varchar(50),
+    EXTENDEDATTRIBUTE text, FLAG int);
+
+CREATE TABLE EHR_DEPTTRAINREQDECLAREFORM (
+    DEPTTRAINREQDECLAREFORMID varchar(50) PRIMARY KEY,
+    FILLDEPTID varchar(50), FILLDEPTCODE varchar(50), FILLDEPTNAME varchar(200),
+    EXTENDEDATTRIBUTE text, FLAG int);
+
+CREATE TABLE EHR_DEPTTRAINREQDECLAREDT (
+    DEPTTRAINREQDECLAREDTID varchar(50) PRIMARY KEY,
+    DEPTTRAINREQDECLAREFORMID varchar(50),
+    YEAR varchar(10), TRAINMONTH int, CATEGORY varchar(100), TRAINPROJECTNAME varchar(200),
+    TRAINOBJECT varchar(200), TRAININGFORM varchar(100), TRAININGTYPE varchar(100),
+    TRAINGPEOPLES varchar(200), NUMBEROFTRAINING int, ONETRAINGDAYS numeric(18,2),
+    COSTESTIMATING numeric(18,2), UNDERDEPTNAME varchar(200), PLANSTDATE timestamp,
+    MEMO text, FLAG int);
+
+CREATE TABLE EHR_TRAINPLANREQDECLAREFORM (
+    TRAINPLANREQDECLAREFORMID varchar(50) PRIMARY KEY,
+    TYPE varchar(20), EXTENDEDATTRIBUTE text, FLAG int);
+
+-- no EXTENDEDATTRIBUTE: TrainFeedBack joins it with the feedback form on that unqualified name
+CREATE TABLE EHR_EDUCATIONTRAINPROJECT (
+    EDUCATIONTRAINPROJECTID varchar(50) PRIMARY KEY,
+    TRAINPROJECTCODE varchar(50), TRAINPROJECTNAME varchar(200), YEAR varchar(10),
+    TRAINSTDATE timestamp, TRAINENDDATE timestamp, TRAININGFORM varchar(100), TRAININGTYPE varchar(100),
+    TRAINCONTENT text, NUMBEROFTRAINING int, UNDERDEPTCODE varchar(50),
+    INSTRUCTORIDS text, ISPUBLICIZING int, FLAG int);
+
+CREATE TABLE EHR_JOINTRAINEE (
+    JOINTRAINEEID varchar(50) PRIMARY KEY,
+    EDUCATIONTRAINPROJECTID varchar(50), USERID varchar(50), USERCODE varchar(50), USERNAME varchar(100),
+    SEX varchar(10), DEPTID varchar(50), DEPTNAME varchar(200), DUTY varchar(100), EDUCATION varchar(100),
+    TRAININGCLASSHOUR numeric(18,2), SCORE numeric(18,2), COST numeric(18,2),
+    CERTIFICATENO varchar(100), TRAINING text, FLAG int);
+
+CREATE TABLE EHR_TRAININSTRUCTORENTITY (
+    INSTRUCTORID varchar(50) PRIMARY KEY,
+    NAME varchar(100), RESEARCHAREA varchar(200), INSTRUCTORTYPE varchar(50), FLAG int);
+
+CREATE TABLE EHR_JOINTRAINER (
+    JOINTRAINERID varchar(50) PRIMARY KEY,
+    EDUCATIONTRAINPROJECTID varchar(50), INSTRUCTORID varchar(50), INSTRUCTORNAME varchar(100));
+
+CREATE TABLE EHR_TRAINCONTRACTENTITY (
+    TRAINCONTRACTID varchar(50) PRIMARY KEY, FLAG int);
+
+CREATE TABLE EHR_TRAINCONTRACTDETAIL (
+    TRAINCONTRACTDETAILID varchar(50) PRIMARY KEY,
+    TRAINCONTRACTID varchar(50), EDUCATIONTRAINPROJECTID varchar(50),
+    TRAINPROJECTCODE varchar(50), TRAINPROJECTNAME varchar(200), FLAG int);
+
+CREATE TABLE EHR_TRAINFEEDBACKFORM (
+    TRAINFEEDBACKFORMID varchar(50) PRIMARY KEY,
+    EDUCATIONTRAINPROJECTID varchar(50), USERID varchar(50), YEAR varchar(10), TRAINSTDATE timestamp,
+    EXTENDEDATTRIBUTE text, FLAG int);
+
+CREATE TABLE EHR_EVALUATIONTOTEACHER (
+    EVALUATIONTOTEACHERID varchar(50) PRIMARY KEY,
+    TRAINFEEDBACKFORMID varchar(50), INSTRUCTORID varchar(50), INSTRUCTORNAME varchar(100),
+    TEACHINGIDEA int, LANGUAGEEXPRESSION int, LIVECONTROL int, ANSWERPROBLEM int, TEACHINGATTITUDE int,
+    FLAG int);
+
+CREATE TABLE EHR_YEARINSTTRAINPLANFORM (
+    YEARINSTTRAINPLANFORMID varchar(50) PRIMARY KEY,
+    TYPE varchar(20), FILLDEPTCODE varchar(50), EXTENDEDATTRIBUTE text, FLAG int);
+
+-- plan columns shared by the plan line, the plan entity and the adjust record
+CREATE TABLE EHR_YEARINSTTRAINPLANDT (
+    YEARINSTTRAINPLANDTID varchar(50) PRIMARY KEY,
+    YEARINSTTRAINPLANFORMID varchar(50), TYPE varchar(20),
+    YEAR varchar(10), TRAINMONTH int, TRAINPROJECTNAME varchar(200), TRAINOBJECT varchar(200),
+    TRAININGFORM varchar(100), TRAININGTYPE varchar(100), TRAINGPEOPLES varchar(200),
+    NUMBEROFTRAINING int, ONETRAINGDAYS numeric(18,2), COSTESTIMATING numeric(18,2),
+    REQDEPTID varchar(50), REQDEPTNAME varchar(200),
+    PERIOD varchar(100), PLANSTDATE timestamp, PLANENDDATE timestamp, TRAININGCLASS varchar(100),
+    TRAININGLEVEL varchar(100), TRAINCONTENT text, TRAININGCLASSHOUR numeric(18,2),
+    SOURCEOFTEACHERS varchar(200), ASSESSMENT varchar(200),
+    UNDERTAKERID varchar(50), UNDERTAKERCODE varchar(50), UNDERTAKERNAME varchar(100),
+    UNDERDEPTID varchar(50), UNDERDEPTCODE varchar(50), UNDERDEPTNAME varchar(200),
+    MEMO text, FLAG int);
+
+CREATE TABLE EHR_YEARINSTTRAINPLANENTITY (
+    YEARINSTTRAINPLANENTITYID varchar(50) PRIMARY KEY,
+    YEARINSTTRAINPLANDTID varchar(50), TYPE varchar(20),
+    YEAR varchar(10), TRAINPROJECTNAME varchar(200), TRAINOBJECT varchar(200), NUMBEROFTRAINING int,
+    COSTESTIMATING numeric(18,2), PERIOD varchar(100), PLANSTDATE timestamp, PLANENDDATE timestamp,
+    TRAININGCLASS varchar(100), TRAININGLEVEL varchar(100), TRAINCONTENT text,
+    TRAININGCLASSHOUR numeric(18,2), SOURCEOFTEACHERS varchar(200), ASSESSMENT varchar(200),
+    UNDERTAKERID varchar(50), UNDERTAKERCODE varchar(50), UNDERTAKERNAME varchar(100),
+    UNDERDEPTID varchar(50), UNDERDEPTCODE varchar(50), UNDERDEPTNAME varchar(200),
+    MEMO text, MARK varchar(20), ADJUSTCONTENT text, ADJUSTREASON text,
+    ISSUBMIT int, ISEXCUTE int, FLAG int);
+
+CREATE TABLE EHR_TRAINPLANADJUSTFORM (
+    TRAINPLANADJUSTFORMID varchar(50) PRIMARY KEY,
+    EXTENDEDATTRIBUTE text, FLAG int);
+
+CREATE TABLE EHR_INSTTRAINPLANADJUSTDT (
+    INSTTRAINPLANADJUSTDTID varchar(50) PRIMARY KEY,
+    YEARINSTTRAINPLANENTITYID varchar(50), TRAINPLANADJUSTFORMID varchar(50), TYPE varchar(20),
+    YEAR varchar(10), TRAINPROJECTNAME varchar(200), TRAINOBJECT varchar(200), NUMBEROFTRAINING int,
+    COSTESTIMATING numeric(18,2), PERIOD varchar(100), PLANSTDATE timestamp, PLANENDDATE timestamp,
+    TRAININGCLASS varchar(100), TRAININGLEVEL varchar(100), TRAINCONTENT text,
+    TRAININGCLASSHOUR numeric(18,2), SOURCEOFTEACHERS varchar(200), ASSESSMENT varchar(200),
+    UNDERTAKERID varchar(50), UNDERTAKERCODE varchar(50), UNDERTAKERNAME varchar(100),
+    UNDERDEPTID varchar(50), UNDERDEPTCODE varchar(50), UNDERDEPTNAME varchar(200),
+    MEMO text, MARK varchar(20), ADJUSTCONTENT text, ADJUSTREASON text, FLAG int);
 
 
 

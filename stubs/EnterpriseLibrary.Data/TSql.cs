@@ -268,6 +268,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             (new Regex(@"\b(DATEDIFF|DATEADD|DATENAME|DATEPART)\s*\(\s*(\w+)\s*,", I), "$1('$2',"),
             (new Regex(@"^(\s*)DELETE\s+(?!FROM\b)([\w.]+)(?=\s+WHERE\b|\s*$)", I), "$1DELETE FROM $2"),
             (new Regex(@"(?<![\w.])(\d+)(ORDER|AND|OR|GROUP|UNION)\b", I), "$1 $2"),
+            // ISNULL(x,0)=0 on a column of any type (a date compares with 0 as 1900-01-01, see sqlserver-compat.sql)
+            (new Regex(@"\bISNULL\s*\(\s*([\w.]+)\s*,\s*0\s*\)\s*=\s*0(?![\w.])", I), "($1 IS NULL OR $1 = 0)"),
         };
 
         private static readonly Dictionary<string, string> Types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -288,6 +290,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 return code;
             });
             sql = Regex.Replace(sql, @"\bAS\s+'([^']*)'", "AS \"$1\"", I);
+            // ISNULL(column, number) compared with a string: SQL Server gives the number the column's (string) type.
+            sql = Regex.Replace(sql, @"\bISNULL\s*\(\s*([\w.]+)\s*,\s*(-?\d+(?:\.\d+)?)\s*\)(?=\s*(?:=|<>|!=)\s*N?')", "ISNULL($1,'$2')", I);
             sql = Convert(sql);
             sql = Top(sql);
             sql = SelectInto(sql);
