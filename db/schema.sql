@@ -403,6 +403,9 @@ CREATE TABLE EHR_INSTTRAINPLANADJUSTDT (
 
 
 
+-- EPMS notify form (workflow smoke-test form)
+CREATE TABLE EPMS_PROJECTNOTIFYFORM (PROJECTNOTIFYFORMID varchar(50) PRIMARY KEY);
+
 -- ==== g4 ====
 
 

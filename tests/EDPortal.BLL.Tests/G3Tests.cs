@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using EDPortal.BLL.EHR.TrainManagement;
+using EDPortal.BLL.EPMS.Test;
 using Xunit;
 
 namespace EDPortal.BLL.Tests
@@ -204,6 +205,16 @@ namespace EDPortal.BLL.Tests
             InTransaction(t => adjust.UpdateYearInstTrainPlanEntity(entities, adjust.GetAdjustRecordByAdjustFormId(""), cancels, "G3A1", t));
             Assert.Equal(0, adjust.GetDetailListOfAdjustmentForm(" AND YEAR='2034'").Rows.Count);
             Assert.Equal(0, adjust.HasCanceledInEntity("G3E1"));
+        }
+
+        [Fact]
+        public void J13_NotifyForm_WorkflowDataAndProjectsThroughTheLoadedDal()
+        {
+            db.Exec("INSERT INTO EPMS_ProjectEntity (OrganizationID, ProjectCode, ProjectName) VALUES ('G3O13', 'G3-13', '规划项目');");
+            ProjectNotifyForm form = EPMSHelper.CreateProjectNotifyForm();
+            form.ProjectNotifyFormId = "N1";
+            Assert.Equal("SELECT * FROM EPMS_PROJECTNOTIFYFORM WHERE PROJECTNOTIFYFORMID='N1'", form.GetBussinessObjectData()["EPMS_PROJECTNOTIFYFORM"]);
+            Assert.Contains(form.GetProject().Rows.Cast<DataRow>(), r => (string)r["ProjectCode"] == "G3-13");
         }
     }
 }

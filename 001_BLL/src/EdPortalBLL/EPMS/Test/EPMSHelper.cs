@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using EDPortal.BLL.EPMS.NOTApply;
-using Belbeto.Configuration.Data;
 using Belbeto.Portal;
 using Belbeto.SOA;
 using Belbeto.SqlDialect;
