@@ -218,6 +218,11 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(3610m, slip["shouldbesentamount"]);
             Assert.Equal(3.3m, slip["personaltax"]);
 
+            detail.Rows[0]["PERSONALLEAVE"] = 2;
+            payroll.Calculate(detail);
+            Assert.Equal(20m, detail.Rows[0]["MEALALLOWANCEDEDUCT"]);
+            Assert.Equal(0m, detail.Rows[0]["OVERTIEMSUM"]);
+
             new FormalWorkPayroll { Year = "2016", Month = "2" }.CalculateSalary("g2U9", "admin");
             Assert.Equal(45, payroll.CalculateTax(5000), 6);
             Assert.Equal(745, payroll.CalculateTax(10000), 6);
@@ -286,6 +291,28 @@ namespace EDPortal.BLL.Tests
             DataSet notice = Belbeto.Portal.CommonHelper.GetTableStruct("EHR_LABORCONTRACTEXPIRENTDT").DataSet;
             contract.AddLaborContractToExpireNotice("<x><o LABORCONTRACTID='g2LC1' id='g2U1' USERCODE='g2001' name='张三' DEPTID='g2D1a' DEPTCODE='g2-0101' DEPTNAME='设计一室' CONTRACTBELONGTO='' ENDDATE='2030-01-01'/></x>", "g2N1", notice);
             Assert.Equal("g2N1", ((DataRow)Assert.Single(contract.GetLaborExpireContractList("").Rows))["LABORCONTRACTEXPIRENTID"]);
+        }
+
+        [Fact]
+        public void J16_ExpireNoticeSkipsEmptyXmlAndContractsAlreadyListed()
+        {
+            var contract = new LaborContract();
+            DataSet notice = Belbeto.Portal.CommonHelper.GetTableStruct("EHR_LABORCONTRACTEXPIRENTDT").DataSet;
+            contract.AddLaborContractToExpireNotice("", "g2N1", notice);
+            string xml = "<x><o LABORCONTRACTID='g2LC1' id='g2U1' USERCODE='g2001' name='张三' DEPTID='g2D1a' DEPTCODE='' DEPTNAME='' CONTRACTBELONGTO='' ENDDATE=''/></x>";
+            contract.AddLaborContractToExpireNotice(xml, "g2N1", notice);
+            contract.AddLaborContractToExpireNotice(xml, "g2N1", notice);
+            DataRow row = (DataRow)Assert.Single(contract.GetLaborExpireContractList("").Rows);
+            Assert.Equal(DBNull.Value, row["ENDDATE"]);
+        }
+
+        [Fact]
+        public void EmptyIdListsRunNoStatement()
+        {
+            QualifManagementHelper.GetSpecialtyPosition().DeleteSpecialty(new List<string>());
+            SalaryAdjustmentDetail.DeleteData(new List<string>());
+            EmployAgreement.DeleteData(new List<string>());
+            new FormalWorkPayroll().DeleteSalaryDetailByTable(new DataTable());
         }
 
         [Fact]
