@@ -84,10 +84,18 @@ CREATE OR REPLACE FUNCTION tsql_convert(numeric, int) RETURNS text LANGUAGE sql 
 -- `+` on strings, and a number of days added to or taken from a date.
 CREATE OR REPLACE FUNCTION tsql_add_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 + make_interval(secs => $2 * 86400)';
 CREATE OR REPLACE FUNCTION tsql_sub_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 - make_interval(secs => $2 * 86400)';
+-- A string mixed with a number, as SQL Server converts it: ISNULL keeps the type of its first argument, `number + string`
+-- and `string = number` read the string as the number.
+CREATE OR REPLACE FUNCTION isnull(text, text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
+CREATE OR REPLACE FUNCTION isnull(text, integer) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2::text)';
+CREATE OR REPLACE FUNCTION tsql_int_plus_text(integer, text) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT $1 + $2::integer';
+CREATE OR REPLACE FUNCTION tsql_text_eq_int(text, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1::integer = $2';
 DO $$ BEGIN
     CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
     CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = tsql_add_days);
     CREATE OPERATOR - (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = tsql_sub_days);
+    CREATE OPERATOR + (LEFTARG = integer, RIGHTARG = text, FUNCTION = tsql_int_plus_text);
+    CREATE OPERATOR = (LEFTARG = text, RIGHTARG = integer, FUNCTION = tsql_text_eq_int);
 EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 
 -- A date written as text, as SQL Server converts it where a date is expected.

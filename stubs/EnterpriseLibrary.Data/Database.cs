@@ -45,7 +45,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             DbParameter parameter = command.CreateParameter();
             parameter.ParameterName = name;
             parameter.DbType = dbType;
-            parameter.Value = value ?? DBNull.Value;
+            // an enum given as a string goes as its name, as SqlClient sends it
+            parameter.Value = value is Enum && (dbType == DbType.String || dbType == DbType.AnsiString) ? value.ToString() : value ?? DBNull.Value;
             command.Parameters.Add(parameter);
         }
 

@@ -262,6 +262,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             });
             sql = Regex.Replace(sql, @"\bAS\s+'([^']*)'", "AS \"$1\"", I);
             sql = Convert(sql);
+            sql = ForXmlPath(sql);
             sql = Top(sql);
             sql = SelectInto(sql);
             return sql;
@@ -301,6 +302,24 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 else if (mask[i] == ')' && --depth == 0) return i;
             }
             return mask.Length - 1;
+        }
+
+        /// <summary>STUFF((SELECT 'sep' + x FROM ... FOR XML PATH('')), 1, n, '') as (SELECT string_agg(x, 'sep') FROM ...).</summary>
+        private static string ForXmlPath(string sql)
+        {
+            while (true)
+            {
+                string mask = CodeMask(sql);
+                Match m = Regex.Match(mask, @"\bSTUFF\s*\(\s*\(\s*SELECT\s+('[^']*')\s*\+\s*", I);
+                if (!m.Success) return sql;
+                int open = mask.IndexOf('(', m.Index), inner = mask.IndexOf('(', open + 1), close = Close(mask, open);
+                Match x = Regex.Match(mask.Substring(0, Close(mask, inner)), @"\bFOR\s+XML\s+PATH\s*\(\s*'\s*'\s*\)\s*$", I);
+                int start = m.Index + m.Length, depth = Depth(mask, start);
+                Match from = Regex.Matches(mask.Substring(0, x.Index), @"\bFROM\b", I).Cast<Match>().FirstOrDefault(f => f.Index > start && Depth(mask, f.Index) == depth);
+                if (!x.Success || from == null) return sql;
+                sql = sql.Substring(0, m.Index) + "(SELECT string_agg(CAST(" + sql.Substring(start, from.Index - start).Trim() + " AS text), "
+                    + sql.Substring(m.Groups[1].Index, m.Groups[1].Length) + ") " + sql.Substring(from.Index, x.Index - from.Index).Trim() + ")" + sql.Substring(close + 1);
+            }
         }
 
         /// <summary>SELECT [DISTINCT] TOP n ... as ... LIMIT n at the end of that SELECT; TOP n PERCENT as no limit.</summary>

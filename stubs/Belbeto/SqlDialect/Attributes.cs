@@ -1,4 +1,4 @@
-// Stand-in for the Belbeto platform's ORM markers (Belbeto.SqlDialect): a mapped object, its table, its key and the
+// Stand-in for the Belbeto platform's ORM markers (Belbeto.SqlDialect, Belbeto.Framework): a mapped object, its table, its key and the
 // properties that are not written.
 using System;
 
@@ -8,6 +8,21 @@ namespace Belbeto.SqlDialect
     {
     }
 
+    [AttributeUsage(AttributeTargets.Property)]
+    public class WriteAttribute : Attribute
+    {
+        public WriteAttribute(bool write)
+        {
+            Write = write;
+        }
+
+        public bool Write { get; private set; }
+    }
+}
+
+// Table and Key stand in Belbeto.Framework: every mapped class imports it, some import nothing else.
+namespace Belbeto.Framework
+{
     [AttributeUsage(AttributeTargets.Class)]
     public class TableAttribute : Attribute
     {
@@ -22,16 +37,5 @@ namespace Belbeto.SqlDialect
     [AttributeUsage(AttributeTargets.Property)]
     public class KeyAttribute : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Property)]
-    public class WriteAttribute : Attribute
-    {
-        public WriteAttribute(bool write)
-        {
-            Write = write;
-        }
-
-        public bool Write { get; private set; }
     }
 }

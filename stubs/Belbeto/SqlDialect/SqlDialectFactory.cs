@@ -24,9 +24,9 @@ namespace Belbeto.SqlDialect
         public string NowDateFunction { get { return "GETDATE()"; } }
 
         /// <summary>Fills {0}, {1} ... of the SQL with the parameters' placeholders.</summary>
-        public string FormatSql(string sql, params string[] paramNames)
+        public string FormatSql(string sql, params object[] paramNames)
         {
-            return string.Format(sql, paramNames.Select(n => (object)(ParameterPrefix + n.TrimStart('@'))).ToArray());
+            return string.Format(sql, paramNames.Select(n => (object)(ParameterPrefix + Convert.ToString(n).TrimStart('@'))).ToArray());
         }
     }
 

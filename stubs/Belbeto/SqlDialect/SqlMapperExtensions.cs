@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using Belbeto.Framework;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace Belbeto.SqlDialect
@@ -108,6 +109,7 @@ namespace Belbeto.SqlDialect
             List<PropertyInfo> written = map.Properties
                 .Where(p => propertyNames == null ? p.GetCustomAttribute<WriteAttribute>()?.Write != false : propertyNames.Contains(p.Name, StringComparer.OrdinalIgnoreCase))
                 .Where(p => p != map.Key && columns.Contains(p.Name.ToLowerInvariant()))
+                .GroupBy(p => p.Name.ToLowerInvariant()).Select(g => g.First()) // one column under two property names
                 .ToList();
             string sql;
             if (insert)

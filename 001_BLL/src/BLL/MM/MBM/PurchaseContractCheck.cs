@@ -2,14 +2,9 @@ using static AppConfig;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Belbeto.Client;
 using System.Data;
 using System.Data.Common;
 using Dapper;
-using Belbeto.Portal.Client;
-using Belbeto.Portal.DataConvert;
-using Belbeto.Organization.Standard.IService;
-using Belbeto.Organization.Standard.Model;
 using Belbeto.SqlDialect;
 
 namespace EDPortal.BLL.MM.MBM

@@ -5,11 +5,6 @@ using System.Data.Common;
 using System.Text;
 using Belbeto.Framework;
 using Belbeto.Portal;
-using Belbeto.Portal.Bpm;
-using Belbeto.Portal.Bpm.Entity;
-using Belbeto.Portal.Bpm.Service;
-using Belbeto.Portal.Data;
-using Belbeto.Portal.Domain;
 using Belbeto.SqlDialect;
 
 namespace EDPortal.BLL.MM.MBM
@@ -92,7 +87,7 @@ namespace EDPortal.BLL.MM.MBM
         /// <param name="packageDetailID"></param>
         public void DeletePackageDetailByID(string packageDetailID)
         {
-            this.SqlHelper.DeleteBySingleField("MBM_PACKAGEDETAIL", "PACKAGEDETAILID", packageDetailID);
+            SqlHelper.DeleteBySingleField("MBM_PACKAGEDETAIL", "PACKAGEDETAILID", packageDetailID);
         }
         /// <summary>
         /// 根据流程id修改计划状态  仅在流程结束第一步覆盖stausUpdate.js中方法
@@ -100,7 +95,7 @@ namespace EDPortal.BLL.MM.MBM
         /// <param name="status"></param>
         public void UpdatePlanStatus(int status)
         {
-            this.SqlHelper.UpdateSingleField("MBM_BIDPLANFIXORCHANGE", "BIDPLANFIXORCHANGEID", this.BidPlanFixOrChangeId, "PLANSTATUS", DbType.Int16, status);
+            SqlHelper.UpdateSingleField("MBM_BIDPLANFIXORCHANGE", "BIDPLANFIXORCHANGEID", this.BidPlanFixOrChangeId, "PLANSTATUS", DbType.Int16, status);
         }
         /// <summary>
         /// 获取项目信息
@@ -134,7 +129,7 @@ namespace EDPortal.BLL.MM.MBM
         public DataTable GetProjectInfoById(string projectId)
         {
             string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(@"
-                                SELECT P.MARKETPROJECTCODE,P.MARKETPROJECTNAME,B.INVITEPHASE FROM MDM_MIDMARKETPROJECT P,MBM_BIDPLANFIXORCHANGE B WHERE PROJECTINFOID={0} AND BIDPLANFIXORCHANGEID={1} ", "projectId", "BidPlanFixOrChangeId");
+                                SELECT P.MARKETPROJECTCODE,P.MARKETPROJECTNAME,B.INVITEPHASE FROM MDM_MIDMARKETPROJECT P,MBM_BIDPLANFIXORCHANGE B WHERE P.PROJECTINFOID={0} AND B.BIDPLANFIXORCHANGEID={1} ", "projectId", "BidPlanFixOrChangeId");
             DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
             AppConfig.PortalDataBase.AddInParameter(cmd, "projectId", DbType.String, projectId);
             AppConfig.PortalDataBase.AddInParameter(cmd, "BidPlanFixOrChangeId", DbType.String, BidPlanFixOrChangeId);
@@ -225,7 +220,7 @@ namespace EDPortal.BLL.MM.MBM
                 sql.AppendFormat("UPDATE MDM_MIDMARKETPROJECT SET ISBID='{1}' WHERE MIDMARKETPROJECTID IN ({0});"
                                  , ids, EscapeSqlValue(state));
             }
-            AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
+            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
         }
 
         /// <summary>
@@ -246,7 +241,7 @@ namespace EDPortal.BLL.MM.MBM
                 sql.AppendFormat("DELETE FROM MBM_BIDPRODUCTATTACHMENT WHERE OUTLINEATTACHMENTID IN ({0});"
                                  ,  ids);
             }
-            AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
+            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
         }
 
         /// <summary>
@@ -267,7 +262,7 @@ namespace EDPortal.BLL.MM.MBM
                 sql.AppendFormat("DELETE FROM MBM_BIDNOTICES WHERE BIDNOTICESID IN ({0});"
                                  , ids);
             }
-            AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
+            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
         }
 
         /// <summary>
@@ -446,7 +441,7 @@ namespace EDPortal.BLL.MM.MBM
             {
                 str = string.Format("DELETE FROM MBM_BIDNOTICES WHERE BIDNOTICESID IN ({0});", ids);
             }
-            AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, str.ToString());
+            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, str.ToString());
         }
 
         /// <summary>
@@ -513,7 +508,7 @@ namespace EDPortal.BLL.MM.MBM
             {
                 str = string.Format("DELETE FROM MBM_BIDPRODUCTATTACHMENT WHERE OUTLINEATTACHMENTID IN ({0});", ids);
             }
-            AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, str.ToString());
+            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, str.ToString());
         }
 
         /// <summary>

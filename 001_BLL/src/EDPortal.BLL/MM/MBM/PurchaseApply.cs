@@ -4,16 +4,10 @@ using System.Data;
 using System.Data.Common;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
-using Belbeto.Portal.UI;
-using Belbeto.Portal.General;
-using Belbeto.Config;
 using Belbeto.XPDL.Standard;
 using System.Web;
 using System.Xml.Serialization;
-using EDPortal.Weixin;
-using EDPortal.DAL.SM.OM;
 using EDPortal.DAL;
-using ESD.Common.DataFormat.Kit;
 using Dapper;
 namespace EDPortal.BLL.MM.MBM
 {

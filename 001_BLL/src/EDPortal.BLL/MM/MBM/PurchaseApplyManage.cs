@@ -2,22 +2,13 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
-using Belbeto.Portal.UI;
-using Belbeto.Portal.General;
-using Belbeto.Config;
 using Belbeto.Configuration;
 using Belbeto.XPDL.Standard;
-using Belbeto.Portal.UI.Controls;
 using System.Web;
 using System.Xml.Serialization;
 using System.Net.Mail;
-using EDPortal.Weixin;
-using EDPortal.DAL.SM.OM;
 using EDPortal.DAL;
-using ESD.Common.DataFormat.Kit;
-using Belbeto.Organization.Standard;
 using Dapper;
-using EDPortal.DAL.SM.CM;
 namespace EDPortal.BLL.MM.MBM
 {
     public class PurchaseApplyManage

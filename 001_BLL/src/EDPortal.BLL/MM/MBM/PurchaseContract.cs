@@ -2,21 +2,12 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
-using Belbeto.Portal.UI;
-using Belbeto.Portal.General;
-using Belbeto.Config;
 using Belbeto.XPDL.Standard;
 using System.Web;
 using System.Xml.Serialization;
 using System.Net.Mail;
-using EDPortal.Weixin;
-using EDPortal.DAL.SM.OM;
 using EDPortal.DAL;
-using ESD.Common.DataFormat.Kit;
-using Belbeto.Organization.Standard;
 using Dapper;
-using EDPortal.DAL.SM.CM;
-using EDPortal.DAL.SM.PDM;
 
 namespace EDPortal.BLL.MM.MBM
 {

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.Common;
 
 using Belbeto.SqlDialect;
-using AppConfig;
+using static AppConfig;
 
 namespace EDPortal.BLL.MM.MBM
 {

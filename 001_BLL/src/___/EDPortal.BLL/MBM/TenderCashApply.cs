@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using AppConfig;
+using static AppConfig;
 using Belbeto.Framework;
 
 

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Belbeto.SqlDialect;
-using Belbeto.Portal.UI.Controls;
 using Belbeto.Framework;
 using Dapper;
 using Belbeto.Portal;
-using Belbeto.SqlDialect.Linq;
-using Belbeto.Organization.Standard;
 
 namespace EDPortal.BLL.MM.MBM
 {

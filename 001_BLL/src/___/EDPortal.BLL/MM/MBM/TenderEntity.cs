@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
-using AppConfig;
+using static AppConfig;
 using Belbeto.SqlDialect;
 using Belbeto.Framework;
 
