@@ -98,6 +98,12 @@ DO $$ BEGIN
     CREATE OPERATOR = (LEFTARG = text, RIGHTARG = integer, FUNCTION = tsql_text_eq_int);
 EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 
+-- A date compared with a number: the number is a count of days since 1900-01-01, as SQL Server converts it.
+CREATE OR REPLACE FUNCTION tsql_eq_days(timestamp, int) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $1 = timestamp '1900-01-01' + make_interval(days => $2) $$;
+DO $$ BEGIN
+    CREATE OPERATOR = (LEFTARG = timestamp, RIGHTARG = int, FUNCTION = tsql_eq_days);
+EXCEPTION WHEN duplicate_function THEN NULL; END $$;
+
 -- A date written as text, as SQL Server converts it where a date is expected.
 CREATE OR REPLACE FUNCTION datediff(text, text, text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT datediff($1, tsql_todate($2), tsql_todate($3))';
 CREATE OR REPLACE FUNCTION datediff(text, timestamp, text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT datediff($1, $2, tsql_todate($3))';
@@ -106,3 +112,30 @@ CREATE OR REPLACE FUNCTION dateadd(text, numeric, text) RETURNS timestamp LANGUA
 CREATE OR REPLACE FUNCTION year(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT year(tsql_todate($1))';
 CREATE OR REPLACE FUNCTION month(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT month(tsql_todate($1))';
 CREATE OR REPLACE FUNCTION day(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT day(tsql_todate($1))';
+
+-- A string where a number or a date is expected, converted as SQL Server does: DATENAME(YEAR, d) - 4,
+-- DATENAME(...) > n, date > '2024-06-30', date + '08:30' (a time of day added to a date).
+CREATE OR REPLACE FUNCTION tsql_text_minus(text, numeric) RETURNS numeric LANGUAGE sql IMMUTABLE AS 'SELECT $1::numeric - $2';
+CREATE OR REPLACE FUNCTION tsql_text_gt(text, numeric) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1::numeric > $2';
+CREATE OR REPLACE FUNCTION tsql_text_lt(text, numeric) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1::numeric < $2';
+CREATE OR REPLACE FUNCTION tsql_date_gt(timestamp, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 > tsql_todate($2)';
+CREATE OR REPLACE FUNCTION tsql_date_lt(timestamp, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 < tsql_todate($2)';
+CREATE OR REPLACE FUNCTION tsql_date_ge(timestamp, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 >= tsql_todate($2)';
+CREATE OR REPLACE FUNCTION tsql_date_le(timestamp, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 <= tsql_todate($2)';
+CREATE OR REPLACE FUNCTION tsql_add_time(timestamp, text) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 + $2::interval';
+DO $$ BEGIN
+    CREATE OPERATOR - (LEFTARG = text, RIGHTARG = numeric, FUNCTION = tsql_text_minus);
+    CREATE OPERATOR > (LEFTARG = text, RIGHTARG = numeric, FUNCTION = tsql_text_gt);
+    CREATE OPERATOR < (LEFTARG = text, RIGHTARG = numeric, FUNCTION = tsql_text_lt);
+    CREATE OPERATOR > (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_gt);
+    CREATE OPERATOR < (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_lt);
+    CREATE OPERATOR >= (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_ge);
+    CREATE OPERATOR <= (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_date_le);
+    CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_add_time);
+EXCEPTION WHEN duplicate_function THEN NULL; END $$;
+
+-- SQL Server compares a string with a number by converting it (PARAMSPLITBASEID IN (15,20) on a varchar key).
+CREATE OR REPLACE FUNCTION tsql_eq_text_int(text, int) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 = $2::text';
+DO $$ BEGIN
+    CREATE OPERATOR = (LEFTARG = text, RIGHTARG = int, FUNCTION = tsql_eq_text_int);
+EXCEPTION WHEN duplicate_function THEN NULL; END $$;

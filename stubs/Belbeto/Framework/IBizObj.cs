@@ -1,5 +1,5 @@
-// Stand-in for the Belbeto platform's Belbeto.Framework.IBizObj: the marker of a business object whose data the workflow
-// engine loads; each class names its own business-object method.
+// Stand-in for the Belbeto platform's Belbeto.Framework.IBizObj: the marker of a business object that the workflow engine
+// loads through its GetBusinessObjectData.
 namespace Belbeto.Framework
 {
     public interface IBizObj
