@@ -38,5 +38,13 @@ namespace Belbeto.Portal
         {
             return DatabaseFactory.CreateDatabase("PortalDataBase").ExecuteDataSet(CommandType.Text, "SELECT * FROM " + tableName + " WHERE 1=0").Tables[0];
         }
+
+        /// <summary>An amount in yuan as ten-thousands of yuan with the given number of decimals ("" stays "").</summary>
+        public static string ChangeToViewNumber(string originalValue, int decimals)
+        {
+            if (string.IsNullOrEmpty(originalValue))
+                return originalValue ?? string.Empty;
+            return Math.Round(Convert.ToDecimal(originalValue) / 10000, decimals).ToString("F" + decimals);
+        }
     }
 }
