@@ -115,6 +115,20 @@ CREATE FUNCTION USP_Portal_GetSerialNumber(text, text) RETURNS int LANGUAGE sql 
     ON CONFLICT (SerialName, Flag) DO UPDATE SET CurrentNumber = PortalSerialNumber.CurrentNumber + 1
     RETURNING CurrentNumber $$;
 
+-- SQL Server's catalog as SqlHelper.GetTableColumn reads it: the tables of dbo and their columns (names compared
+-- case-insensitively, as SQL Server's collation does).
+CREATE EXTENSION IF NOT EXISTS citext SCHEMA public;
+CREATE VIEW sysobjects AS
+    SELECT c.oid::int AS id, c.relname::citext AS name, (CASE c.relkind WHEN 'r' THEN 'U' ELSE 'V' END)::varchar AS xtype
+    FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace WHERE n.nspname = 'dbo' AND c.relkind IN ('r', 'v');
+CREATE VIEW syscolumns AS
+    SELECT attrelid::int AS id, attname::varchar AS name, atttypid::int AS xtype, attnum::int AS colid, 0 AS cdefault
+    FROM pg_attribute WHERE attnum > 0 AND NOT attisdropped;
+CREATE VIEW systypes AS SELECT oid::int AS xusertype, typname::varchar AS name FROM pg_type;
+CREATE VIEW syscomments AS SELECT 0 AS id, ''::text AS text WHERE false;
+CREATE SCHEMA IF NOT EXISTS sys;
+CREATE VIEW sys.extended_properties AS SELECT 0 AS major_id, 0 AS minor_id, ''::varchar AS name, ''::text AS value WHERE false;
+
 -- Roles of the portal's users in units and projects.
 CREATE TABLE OrganizationRoles (
     RoleId varchar(50) PRIMARY KEY,

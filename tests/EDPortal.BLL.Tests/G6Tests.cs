@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using EDPortal.BLL.MM;
 using EDPortal.BLL.MM.MCM;
 using EDPortal.BLL.Sys;
@@ -272,6 +273,9 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(7, holiday.Ignored);
             Exception missing = Assert.ThrowsAny<Exception>(() => DALFactory.GetDALType<Holiday>());
             Assert.Contains("EDPortal.DALSql", missing.Message);
+            Assert.Equal(new[] { "currencyid", "currencyname", "sort" }, SqlHelper.GetTableColumn("MCM_PARAMCURRENCY").Rows.Cast<DataRow>().Select(r => r["COLUMNNAME"]).OrderBy(n => n));
+            Assert.Equal("HT0001", SqlHelper.GetSerialCode("g6合同", "2024", "HT", 4));
+            Assert.Equal("HT0002", SqlHelper.GetSerialCode("g6合同", "2024", "HT", 4));
         }
     }
 }
