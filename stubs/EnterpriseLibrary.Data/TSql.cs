@@ -268,6 +268,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             (new Regex(@"\b(DATEDIFF|DATEADD|DATENAME|DATEPART)\s*\(\s*(\w+)\s*,", I), "$1('$2',"),
             (new Regex(@"^(\s*)DELETE\s+(?!FROM\b)([\w.]+)(?=\s+WHERE\b|\s*$)", I), "$1DELETE FROM $2"),
             (new Regex(@"(?<![\w.])(\d+)(ORDER|AND|OR|GROUP|UNION)\b", I), "$1 $2"),
+            // a bare column alias that PostgreSQL reads as a keyword: MONTH(SIGNDATE) MONTH
+            (new Regex(@"\)\s+(YEAR|MONTH|DAY|HOUR|MINUTE|SECOND)\b(?=\s*,|\s+FROM\b|\s*$)", I), ") AS $1"),
             // ISNULL(x,0)=0 on a column of any type (a date compares with 0 as 1900-01-01, see sqlserver-compat.sql)
             (new Regex(@"\bISNULL\s*\(\s*([\w.]+)\s*,\s*0\s*\)\s*=\s*0(?![\w.])", I), "($1 IS NULL OR $1 = 0)"),
         };

@@ -30,6 +30,7 @@ namespace EDPortal.BLL.Tests
             db.Exec(@"INSERT INTO MCM_PARAMCONTRACTTYPE (PARAMCONTRACTTYPEID, TYPENAME, FLAG) VALUES ('g6T1', '施工承包', 0);
                       INSERT INTO MCM_CONTRACTENTITY (CONTRACTID, CONTRACTNAME, CONTRACTCODE, PARAMCONTRACTTYPEID, CONTRACTVALUE, FLAG, BASETYPE, SIGNDATE)
                       VALUES ('g6C1', '合同A', 'XY007', 'g6T1', 100000, 1, '合同', now()), ('g6C2', '合同B', 'XY012', 'g6T1', 5, 1, '合同', now());
+                      UPDATE MCM_CONTRACTENTITY SET ISRETURN = 1, UNDERTAKEDEPTID = 'g6U' WHERE CONTRACTID = 'g6C2';
                       INSERT INTO FM_INVOICECHARGE VALUES ('g6I1', 'g6C1', 300, '正常', 1), ('g6I2', 'g6C1', 50, '作废', 1)");
             var contract = new ContractEntity { ContractID = "g6C1" };
             DataRow listed = contract.GetContractByCon(" AND C.CONTRACTID='g6C1'").Rows[0];
@@ -37,6 +38,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(300m, listed["HADINVOICE"]);
             Assert.Equal("12", contract.GetMaxContractCode("XY", "XY%"));
             Assert.Equal("00", contract.GetMaxContractCode("QQ", "QQ%"));
+            Assert.Equal(DateTime.Now.Month, contract.GetContractByUndertakeDept().Select("UNDERTAKEDEPTID='g6U'")[0]["MONTH"]);
 
             contract.ContractName = "合同A2";
             contract.ContractValue = 200000;
