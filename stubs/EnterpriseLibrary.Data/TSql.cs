@@ -110,7 +110,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 else if (word == "DECLARE" || word == "INSERT" || word == "DROP" || word == "TRUNCATE")
                     split = true;
                 else if (word == "UPDATE" || word == "DELETE")
-                    split = first != "CREATE";
+                    split = first != "CREATE" && !(first == "WITH" && !hasSelect);
                 else if (word == "CREATE")
                     split = true;
                 if (split)
@@ -123,7 +123,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 }
                 else
                 {
-                    if (first == null && word != ";" && word != "GO") first = word;
+                    if (first == null && word != ";" && word != "GO" || first == "WITH" && (word == "UPDATE" || word == "DELETE")) first = word;
                     if (word == "SELECT" || word == "VALUES") hasSelect = true;
                     if (word == "SET") hasSet = true;
                 }
@@ -269,6 +269,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             sql = ForXmlPath(sql);
             sql = Top(sql);
             sql = SelectInto(sql);
+            sql = UpdateFrom(sql);
             return sql;
         }
 
@@ -346,6 +347,33 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 string limit = m.Groups[5].Success ? "" : " LIMIT " + n;
                 sql = sql.Substring(0, top.Index) + sql.Substring(top.Index + top.Length, end - top.Index - top.Length).TrimEnd() + limit + sql.Substring(end);
             }
+        }
+
+        /// <summary>UPDATE a SET ... FROM t a [JOIN t2 ON c ...] [WHERE w] as UPDATE t a SET ... [FROM t2 ...] WHERE c AND (w).</summary>
+        private static string UpdateFrom(string sql)
+        {
+            string mask = CodeMask(sql);
+            Match u = Regex.Match(mask, @"\bUPDATE\s+(\w+)\s+SET\b", I);
+            if (!u.Success || Depth(mask, u.Index) != 0) return sql;
+            string alias = u.Groups[1].Value;
+            Match f = Regex.Matches(mask, @"\bFROM\s+([\w.]+)\s+(?:AS\s+)?(\w+)\b", I).Cast<Match>()
+                .FirstOrDefault(x => x.Index > u.Index && Depth(mask, x.Index) == 0 && x.Groups[2].Value.Equals(alias, StringComparison.OrdinalIgnoreCase));
+            if (f == null) return sql;
+            string head = sql.Substring(0, u.Index) + "UPDATE " + sql.Substring(f.Groups[1].Index, f.Groups[1].Length) + " " + alias
+                + sql.Substring(u.Groups[1].Index + u.Groups[1].Length, f.Index - u.Groups[1].Index - u.Groups[1].Length).TrimEnd();
+            int rest = f.Index + f.Length;
+            Match j = Regex.Match(mask.Substring(rest), @"^\s*(?:INNER\s+)?JOIN\s+", I);
+            if (!j.Success) return head + sql.Substring(rest);
+            Func<Regex, int, Match> next = (r, from) => r.Matches(mask).Cast<Match>().FirstOrDefault(x => x.Index >= from && Depth(mask, x.Index) == 0);
+            Match on = next(new Regex(@"\bON\b", I), rest + j.Length);
+            if (on == null) return sql;
+            Match end = next(new Regex(@"\b(?:(?:INNER|LEFT|RIGHT|FULL|CROSS)\s+(?:OUTER\s+)?)?JOIN\b|\bWHERE\b", I), on.Index);
+            int stop = end == null ? sql.Length : end.Index;
+            string condition = sql.Substring(on.Index + on.Length, stop - on.Index - on.Length).Trim();
+            string from = " FROM " + sql.Substring(rest + j.Length, on.Index - rest - j.Length).Trim();
+            Match where = next(new Regex(@"\bWHERE\b", I), on.Index);
+            if (where == null) return head + from + " " + sql.Substring(stop).Trim() + " WHERE " + condition;
+            return head + from + " " + sql.Substring(stop, where.Index - stop).Trim() + " WHERE " + condition + " AND (" + sql.Substring(where.Index + where.Length).Trim() + ")";
         }
 
         /// <summary>SELECT ... INTO t FROM ... as CREATE [TEMP] TABLE t AS SELECT ... FROM ...</summary>
