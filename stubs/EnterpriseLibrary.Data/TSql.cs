@@ -300,13 +300,13 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return sql;
         }
 
-        /// <summary>UPDATE a SET a.x = ... FROM t a JOIN ... WHERE w as UPDATE t AS tsql_target SET x = ... FROM t a JOIN ...
+        /// <summary>[WITH ...] UPDATE a SET a.x = ... FROM t a JOIN ... WHERE w as [WITH ...] UPDATE t AS tsql_target SET x = ... FROM t a JOIN ...
         /// WHERE tsql_target.ctid = a.ctid AND (w): the FROM stays whole and names the updated row by its alias.</summary>
         private static string UpdateFrom(string sql)
         {
             string mask = CodeMask(sql);
-            Match m = Regex.Match(mask, @"^\s*UPDATE\s+([\w.]+)\s+SET\b", I);
-            if (!m.Success) return sql;
+            Match m = Regex.Match(mask, @"\bUPDATE\s+([\w.]+)\s+SET\b", I);
+            if (!m.Success || Depth(mask, m.Index) != 0) return sql;
             Match from = Regex.Matches(mask, @"\bFROM\b", I).Cast<Match>().FirstOrDefault(f => f.Index > m.Index + m.Length && Depth(mask, f.Index) == 0);
             if (from == null) return sql;
             string alias = m.Groups[1].Value;
@@ -318,7 +318,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             string sets = Regex.Replace(sql.Substring(m.Index + m.Length, from.Index - m.Index - m.Length),
                 @"(^|,)(\s*)" + Regex.Escape(alias) + @"\.(\w+\s*=)", "$1$2$3", I);
             string condition = "tsql_target.ctid = " + alias + ".ctid" + (where == null ? "" : " AND (" + sql.Substring(where.Index + where.Length).Trim() + ")");
-            return "UPDATE " + tableName + " AS tsql_target SET" + sets + "FROM" + sql.Substring(from.Index + from.Length, fromEnd - from.Index - from.Length)
+            return sql.Substring(0, m.Index) + "UPDATE " + tableName + " AS tsql_target SET" + sets + "FROM" + sql.Substring(from.Index + from.Length, fromEnd - from.Index - from.Length)
                 + " WHERE " + condition;
         }
 
@@ -396,33 +396,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 string limit = m.Groups[5].Success ? "" : " LIMIT " + n;
                 sql = sql.Substring(0, top.Index) + sql.Substring(top.Index + top.Length, end - top.Index - top.Length).TrimEnd() + limit + sql.Substring(end);
             }
-        }
-
-        /// <summary>UPDATE a SET ... FROM t a [JOIN t2 ON c ...] [WHERE w] as UPDATE t a SET ... [FROM t2 ...] WHERE c AND (w).</summary>
-        private static string UpdateFrom(string sql)
-        {
-            string mask = CodeMask(sql);
-            Match u = Regex.Match(mask, @"\bUPDATE\s+(\w+)\s+SET\b", I);
-            if (!u.Success || Depth(mask, u.Index) != 0) return sql;
-            string alias = u.Groups[1].Value;
-            Match f = Regex.Matches(mask, @"\bFROM\s+([\w.]+)\s+(?:AS\s+)?(\w+)\b", I).Cast<Match>()
-                .FirstOrDefault(x => x.Index > u.Index && Depth(mask, x.Index) == 0 && x.Groups[2].Value.Equals(alias, StringComparison.OrdinalIgnoreCase));
-            if (f == null) return sql;
-            string head = sql.Substring(0, u.Index) + "UPDATE " + sql.Substring(f.Groups[1].Index, f.Groups[1].Length) + " " + alias
-                + sql.Substring(u.Groups[1].Index + u.Groups[1].Length, f.Index - u.Groups[1].Index - u.Groups[1].Length).TrimEnd();
-            int rest = f.Index + f.Length;
-            Match j = Regex.Match(mask.Substring(rest), @"^\s*(?:INNER\s+)?JOIN\s+", I);
-            if (!j.Success) return head + sql.Substring(rest);
-            Func<Regex, int, Match> next = (r, from) => r.Matches(mask).Cast<Match>().FirstOrDefault(x => x.Index >= from && Depth(mask, x.Index) == 0);
-            Match on = next(new Regex(@"\bON\b", I), rest + j.Length);
-            if (on == null) return sql;
-            Match end = next(new Regex(@"\b(?:(?:INNER|LEFT|RIGHT|FULL|CROSS)\s+(?:OUTER\s+)?)?JOIN\b|\bWHERE\b", I), on.Index);
-            int stop = end == null ? sql.Length : end.Index;
-            string condition = sql.Substring(on.Index + on.Length, stop - on.Index - on.Length).Trim();
-            string from = " FROM " + sql.Substring(rest + j.Length, on.Index - rest - j.Length).Trim();
-            Match where = next(new Regex(@"\bWHERE\b", I), on.Index);
-            if (where == null) return head + from + " " + sql.Substring(stop).Trim() + " WHERE " + condition;
-            return head + from + " " + sql.Substring(stop, where.Index - stop).Trim() + " WHERE " + condition + " AND (" + sql.Substring(where.Index + where.Length).Trim() + ")";
         }
 
         /// <summary>SELECT ... INTO t FROM ... as CREATE [TEMP] TABLE t AS SELECT ... FROM ...</summary>
