@@ -119,7 +119,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 else if (word == "DECLARE" || word == "INSERT" || word == "DROP" || word == "TRUNCATE")
                     split = true;
                 else if (word == "UPDATE" || word == "DELETE")
-                    split = first != "CREATE";
+                    split = first != "CREATE" && !(first == "WITH" && !hasSelect);
                 else if (word == "CREATE")
                     split = true;
                 else if (word == "WITH")
@@ -134,7 +134,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 }
                 else
                 {
-                    if (first == null && word != ";" && word != "GO") first = word;
+                    if (first == null && word != ";" && word != "GO" || first == "WITH" && (word == "UPDATE" || word == "DELETE")) first = word;
                     if (word == "SELECT" || word == "VALUES") hasSelect = true;
                     if (word == "SET") hasSet = true;
                 }
@@ -302,13 +302,13 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return sql;
         }
 
-        /// <summary>UPDATE a SET a.x = ... FROM t a JOIN ... WHERE w as UPDATE t AS tsql_target SET x = ... FROM t a JOIN ...
+        /// <summary>[WITH ...] UPDATE a SET a.x = ... FROM t a JOIN ... WHERE w as [WITH ...] UPDATE t AS tsql_target SET x = ... FROM t a JOIN ...
         /// WHERE tsql_target.ctid = a.ctid AND (w): the FROM stays whole and names the updated row by its alias.</summary>
         private static string UpdateFrom(string sql)
         {
             string mask = CodeMask(sql);
-            Match m = Regex.Match(mask, @"^\s*UPDATE\s+([\w.]+)\s+SET\b", I);
-            if (!m.Success) return sql;
+            Match m = Regex.Match(mask, @"\bUPDATE\s+([\w.]+)\s+SET\b", I);
+            if (!m.Success || Depth(mask, m.Index) != 0) return sql;
             Match from = Regex.Matches(mask, @"\bFROM\b", I).Cast<Match>().FirstOrDefault(f => f.Index > m.Index + m.Length && Depth(mask, f.Index) == 0);
             if (from == null) return sql;
             string alias = m.Groups[1].Value;
@@ -320,7 +320,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             string sets = Regex.Replace(sql.Substring(m.Index + m.Length, from.Index - m.Index - m.Length),
                 @"(^|,)(\s*)" + Regex.Escape(alias) + @"\.(\w+\s*=)", "$1$2$3", I);
             string condition = "tsql_target.ctid = " + alias + ".ctid" + (where == null ? "" : " AND (" + sql.Substring(where.Index + where.Length).Trim() + ")");
-            return "UPDATE " + tableName + " AS tsql_target SET" + sets + "FROM" + sql.Substring(from.Index + from.Length, fromEnd - from.Index - from.Length)
+            return sql.Substring(0, m.Index) + "UPDATE " + tableName + " AS tsql_target SET" + sets + "FROM" + sql.Substring(from.Index + from.Length, fromEnd - from.Index - from.Length)
                 + " WHERE " + condition;
         }
 
