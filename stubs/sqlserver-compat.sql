@@ -4,6 +4,9 @@
 CREATE SCHEMA IF NOT EXISTS dbo;
 
 CREATE OR REPLACE FUNCTION isnull(anycompatible, anycompatible) RETURNS anycompatible LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
+-- A string checked against a number keeps the string's type, as in SQL Server (the text form keeps '' a string).
+CREATE OR REPLACE FUNCTION isnull(text, numeric) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2::text)';
+CREATE OR REPLACE FUNCTION isnull(text, text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
 CREATE OR REPLACE FUNCTION getdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';
 CREATE OR REPLACE FUNCTION newid() RETURNS varchar LANGUAGE sql VOLATILE AS 'SELECT upper(gen_random_uuid()::text)';
 CREATE OR REPLACE FUNCTION len(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT length(rtrim($1))';
@@ -84,10 +87,13 @@ CREATE OR REPLACE FUNCTION tsql_convert(numeric, int) RETURNS text LANGUAGE sql 
 -- `+` on strings, and a number of days added to or taken from a date.
 CREATE OR REPLACE FUNCTION tsql_add_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 + make_interval(secs => $2 * 86400)';
 CREATE OR REPLACE FUNCTION tsql_sub_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 - make_interval(secs => $2 * 86400)';
+-- A number plus a string adds the string's value, as in SQL Server (the number decides the type).
+CREATE OR REPLACE FUNCTION tsql_add_number(numeric, text) RETURNS numeric LANGUAGE sql IMMUTABLE AS 'SELECT $1 + $2::numeric';
 DO $$ BEGIN
     CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
     CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = tsql_add_days);
     CREATE OPERATOR - (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = tsql_sub_days);
+    CREATE OPERATOR + (LEFTARG = numeric, RIGHTARG = text, FUNCTION = tsql_add_number);
 EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 
 -- A date written as text, as SQL Server converts it where a date is expected.

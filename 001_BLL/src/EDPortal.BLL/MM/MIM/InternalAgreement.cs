@@ -5,9 +5,6 @@ namespace EDPortal.BLL.MM.MIM
     using System.Collections.Generic;
     using System.Data;
     using System.Data.Common;
-    using Belbeto.Portal.BusinessView;
-    using Belbeto.Portal.General.Service;
-    using EDPortal.DAL.MM.MIM;
     using Belbeto.SqlDialect;
     using Dapper;
     using EDPortal.BLL.GENERAL;

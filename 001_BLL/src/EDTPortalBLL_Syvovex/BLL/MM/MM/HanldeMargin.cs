@@ -1,6 +1,5 @@
 using System.Data;
 using System.Text;
-using Belbeto.Data;
 using System.Collections.Generic;
 using Belbeto.Framework;
 namespace EDPortal.BLL.MM.MM

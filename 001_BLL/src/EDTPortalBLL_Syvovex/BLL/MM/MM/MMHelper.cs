@@ -63,9 +63,9 @@ namespace EDPortal.BLL.MM.MM
         /// 获取办理保函建议
         /// </summary>
         /// <returns></returns>
-        public static HandleMargin GetHandleMargin()
+        public static HandleMarginEd GetHandleMargin()
         {
-            HandleMargin handleMargin = new HandleMargin();
+            HandleMarginEd handleMargin = new HandleMarginEd();
             return handleMargin;
         }
 
@@ -180,7 +180,7 @@ namespace EDPortal.BLL.MM.MM
             string sql = string.Format(
                                         @"declare @FormCode INT
                                                     --现有系统最大的编号
-                                                    select @FormCode=count({0})+1
+                                                    select @FormCode=count({0})
                                                     from {1}  
                                                     where 1=1  {2}
                                                     --如果初始编号不存在，则默认为001

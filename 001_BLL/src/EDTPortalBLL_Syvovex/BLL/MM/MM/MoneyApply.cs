@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Collections.Generic;
-using Belbeto.Data;
 using Belbeto.SqlDialect;
 using System.Text;
 using System.Data.Common;

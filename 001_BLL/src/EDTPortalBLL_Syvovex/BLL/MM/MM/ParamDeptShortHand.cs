@@ -1,6 +1,5 @@
 using System.Data;
 using System.Text;
-using Belbeto.Data;
 
 namespace EDPortal.BLL.MM.MM
 {

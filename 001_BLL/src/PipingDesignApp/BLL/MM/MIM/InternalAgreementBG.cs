@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Data.Common;
-using Belbeto.Portal.General;
 using Belbeto.SqlDialect;
 
 
-using Belbeto.Portal.General.Service;
-using Belbeto.Portal.General.Entity;
 using Belbeto.Configuration;
-using Belbeto.Portal.UI.Controls;
-using AppConfig;
+using static AppConfig;
 using Dapper;
 using EDPortal.BLL.GENERAL;
 namespace EDPortal.BLL.MM.MIM

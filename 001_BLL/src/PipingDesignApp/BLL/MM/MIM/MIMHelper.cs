@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using AppConfig;
+using static AppConfig;
 using Dapper;
 using Belbeto.SqlDialect;
 using EDPortal.BLL.GENERAL;
@@ -152,8 +152,8 @@ namespace EDPortal.BLL.MM.MIM
 
             DbCommand dbCommand = PortalDataBase.GetSqlStringCommand(sql);
 
-            PortalDataBase.AddInParameter(dbCommand, "RoleName", DbType.String, id);
-            PortalDataBase.AddInParameter(dbCommand, "ORGUNITID", DbType.String, roleName);
+            PortalDataBase.AddInParameter(dbCommand, "RoleName", DbType.String, roleName);
+            PortalDataBase.AddInParameter(dbCommand, "ORGUNITID", DbType.String, id);
 
             return PortalDataBase.ExecuteDataSet(dbCommand).Tables[0];
         }

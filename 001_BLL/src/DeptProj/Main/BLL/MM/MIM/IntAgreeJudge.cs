@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using EDPortal.BLL.BaseBLL;
 using Dapper;
 using System.Data;
 using System.Data.Common;

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Common;
 using System.Data;
-using Belbeto.Portal.Data;
-using EDPortal.DAL;
 using System.Xml;
 using Belbeto.SqlDialect;
-using EDPortal.ConstCode;
 
 namespace EDPortal.BLL.MM.MIM
 {
