@@ -40,6 +40,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("1", plan.GetBidSecurityNotBackNum());
             Assert.Equal("500.00", plan.GetBidSecurityNotBackMoney());
             Assert.Equal("G7B1", plan.GetBidPlanInfo("").Rows[0]["BIDPLANFIXORCHANGEID"]);
+            Assert.Single(plan.GetProjectInfoById("G7B1").Rows);
 
             plan.ChangeBidProjState(new List<string> { "G7MM1" }, "投标");
             plan.DeleteBidProj(new List<string>());
@@ -54,6 +55,13 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("a.pdf", ((DataRow)Assert.Single(notices.Rows))["BIDNOTICESNAME"]);
             plan.DeleteNotices(new List<string> { "G7F1" });
             Assert.Empty(plan.GetBidNotice("G7R1", "").Rows);
+
+            db.Exec(@"INSERT INTO EPMS_ParamBusinessPlate(ParamBusinessPlateID,BusinessPlate,BELONGPLATENAME) VALUES('G7PB','G7电力板块','G7PL');
+                UPDATE MDM_MIDMARKETPROJECT SET BELONGPLATEID='G7PL' WHERE MIDMARKETPROJECTID='G7MM1'");
+            DataRow board = plan.GetBidProjInfo().Select("NAME='G7电力'")[0];
+            Assert.Equal("1 1", board["BID"] + " " + board["NOTRESULT"]);
+            new BidPlanFixChange { ProjectInfoId = "G7B1s", MidMarketProjectId = "G7MM1", Flag = 1 }.Save();
+            Assert.Equal("G7MM1", Scalar("SELECT MIDMARKETPROJECTID FROM MBM_BIDPLANFIXORCHANGE WHERE PROJECTINFOID='G7B1s'"));
         }
 
         [Fact]
