@@ -110,7 +110,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 else if (word == "DECLARE" || word == "INSERT" || word == "DROP" || word == "TRUNCATE")
                     split = true;
                 else if (word == "UPDATE" || word == "DELETE")
-                    split = first != "CREATE";
+                {
+                    split = first != "CREATE" && !(first == "WITH" && !hasSelect);
+                    if (!split && first == "WITH") first = word;
+                }
                 else if (word == "CREATE")
                     split = true;
                 if (split)
@@ -264,7 +267,27 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             sql = Convert(sql);
             sql = Top(sql);
             sql = SelectInto(sql);
+            sql = UpdateFrom(sql);
             return sql;
+        }
+
+        /// <summary>UPDATE a SET ... FROM t a [INNER] JOIN u b ON c [WHERE w] as UPDATE t a SET ... FROM u b WHERE c [AND (w)].</summary>
+        private static string UpdateFrom(string sql)
+        {
+            string mask = CodeMask(sql);
+            Match m = Regex.Match(mask, @"\bUPDATE\s+(\w+)\s+SET\b.*?\s(FROM\s+([\w.]+)\s+(?:AS\s+)?(\w+)\s+)(?:INNER\s+)?JOIN\s+([\w.]+(?:\s+(?:AS\s+)?(?!ON\b)\w+)?)\s+ON\s+", I | RegexOptions.Singleline);
+            if (!m.Success || Depth(mask, m.Index) != 0 || Depth(mask, m.Groups[2].Index) != 0 || !m.Groups[1].Value.Equals(m.Groups[4].Value, StringComparison.OrdinalIgnoreCase))
+                return sql;
+            int end = m.Index + m.Length;
+            Match more = new Regex(@"\b(JOIN|WHERE)\b", I).Match(mask, end);
+            while (more.Success && Depth(mask, more.Index) != Depth(mask, end)) more = more.NextMatch();
+            if (more.Success && more.Value.Equals("JOIN", StringComparison.OrdinalIgnoreCase))
+                return sql;
+            string on = more.Success ? sql.Substring(end, more.Index - end) : sql.Substring(end);
+            string where = more.Success ? " AND (" + sql.Substring(more.Index + more.Length).Trim() + ")" : "";
+            Group a = m.Groups[1], from = m.Groups[2];
+            return sql.Substring(0, a.Index) + m.Groups[3].Value + " " + a.Value + sql.Substring(a.Index + a.Length, from.Index - a.Index - a.Length)
+                + "FROM " + m.Groups[5].Value + " WHERE " + on.Trim() + where;
         }
 
         /// <summary>CONVERT(type, value[, style]) as a CAST, through tsql_convert for a style.</summary>

@@ -34,7 +34,9 @@ namespace Belbeto.Configuration
             Store.ExecuteNonQuery(CommandType.Text, "DELETE FROM PortalConfig WHERE ConfigId = " + TSqlCommand.Literal(Id.ToString()));
         }
 
-        public abstract void Reset();
+        public virtual void Reset()
+        {
+        }
 
         /// <summary>The stored config of that Id, or null when none is stored.</summary>
         protected static T BuildInstance<T>(Guid id) where T : BaseConfig

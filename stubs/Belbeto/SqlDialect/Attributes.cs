@@ -1,26 +1,10 @@
-// Stand-in for the Belbeto platform's ORM markers (Belbeto.SqlDialect): a mapped object, its table, its key and the
-// properties that are not written.
+// Stand-in for the Belbeto platform's ORM markers (Belbeto.SqlDialect): a mapped object and the properties that are not
+// written (its table and key are Belbeto.Framework's TableAttribute and KeyAttribute).
 using System;
 
 namespace Belbeto.SqlDialect
 {
     public interface IObj
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class TableAttribute : Attribute
-    {
-        public TableAttribute(string tableName)
-        {
-            Name = tableName;
-        }
-
-        public string Name { get; private set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Property)]
-    public class KeyAttribute : Attribute
     {
     }
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using Belbeto.Framework;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace Belbeto.SqlDialect

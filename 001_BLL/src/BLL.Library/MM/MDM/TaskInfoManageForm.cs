@@ -5,13 +5,9 @@ using System.Text;
 using System.Data;
 using System.Security.Permissions;
 using Belbeto.Framework;
-using EDPortal.DAL;
-using EDPortal.BaseBLL;
 using System.Data.Common;
-using EDPortal.BLL.MM.MCM;
 using System.Text.RegularExpressions;
 using Belbeto.SqlDialect;
-using EDPortal.Config;
 
 namespace EDPortal.BLL.MM.MDM
 {
@@ -214,7 +210,7 @@ namespace EDPortal.BLL.MM.MDM
             string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(@"
                                SELECT * FROM MDM_TASKINFOFORM WHERE PROJECTINFOID={0}
                                SELECT PHASE.* FROM MDM_TASKISSUEDPHASE PHASE
-                               JOIN MDM_TASKINFOFORM F ON PHASE.TASKINFOFORMID=F.TASKINFOFORMID", "projectInfoID");
+                               JOIN MDM_TASKINFOFORM F ON PHASE.TASKINFOFORMID=F.TASKINFOFORMID WHERE F.PROJECTINFOID={0}", "projectInfoID");
             DbCommand dbCmd = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
             AppConfig.PortalDataBase.AddInParameter(dbCmd, "projectInfoID", DbType.String, projectInfoID);
             using (DataSet dsResult = new DataSet())
@@ -239,7 +235,7 @@ namespace EDPortal.BLL.MM.MDM
             //查询该市场项目的最大生产任务单编码或该年份的最大生产任务单编码（不区分市场项目）
             string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(@"
                                 SELECT TOP 1 TASKCODE FROM MDM_TASKINFOFORM WHERE MARKETPROJECTID={0} ORDER BY TASKCODE
-                                SELECT TOP 1 TASKCODE FROM MDM_TASKINFOFORM WHERE SUBSTRING(TASKCODE,1,4)={1}
+                                SELECT TOP 1 TASKCODE FROM MDM_TASKINFOFORM WHERE SUBSTRING(TASKCODE,1,4)={1} ORDER BY TASKCODE DESC
                                 SELECT TASKCODE FROM MDM_TASKINFOFORM WHERE TASKINFOFORMID={2}
                              ", "marketProjectID", "year", "oldTaskID");
             DbCommand dbCmd = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);

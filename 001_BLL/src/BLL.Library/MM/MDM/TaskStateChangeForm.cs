@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using Belbeto.Framework;
 using System.Data;
-using EDPortal.DAL;
-using EDPortal.BaseBLL;
 using System.Data.Common;
 using Belbeto.SqlDialect;
-using EDPortal.Config;
 
 namespace EDPortal.BLL.MM.MDM
 {

@@ -1,5 +1,4 @@
 using System;
-using Belbeto.Portal.BizProcess;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -185,7 +184,7 @@ namespace EDPortal.BLL.MM
         /// <summary>
         /// 创建项目实体
         /// </summary>
-        public DataRow InsertProjectEntity(DataRow drNew, DataRow drMarkteProject, DAL.EPMS.ParamProjectPhase phase, string projectPhaseCode, string projectName, string taskFormID, DAL.EPMS.ParamProjectType projectType, Belbeto.Organization.Standard.User user)
+        public DataRow InsertProjectEntity(DataRow drNew, DataRow drMarkteProject, MDM.ParamProjectPhase phase, string projectPhaseCode, string projectName, string taskFormID, MDM.ProjectType projectType, Belbeto.Organization.Standard.User user)
         { 
             string strOrgId = SqlDialectFactory.ConvertGuidToId(Guid.NewGuid());
               drNew["OrganizationID"] = strOrgId;
@@ -203,7 +202,7 @@ namespace EDPortal.BLL.MM
                 drNew["PlanProjectType"] = drMarkteProject["PlanProjectType"];
                 if (projectType != null)
                 {
-                    drNew["ProjectType"] = projectType.ProjectType;
+                    drNew["ProjectType"] = projectType.ProjectTypeName;
                     drNew["ProjectTypeCode"] = projectType.ProjectTypeCode;
                 }
                 drNew["ProjectState"] = 1;

@@ -5,7 +5,6 @@ using System.Text;
 using System.Data;
 using System.Data.Common;
 using Belbeto.SqlDialect;
-using Belbeto.XPDL.Client.BizData;
 using Belbeto.Framework;
 namespace EDPortal.BLL.MM.MDM
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Belbeto.Framework.Tree;
 using Belbeto.SqlDialect;
 using System;
 

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Belbeto.Portal;
-using Belbeto.Data;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
-using Belbeto.Xpdl.Common;
-using Belbeto.Xpdl.Standard;
 
 
 
@@ -115,7 +112,8 @@ IN (SELECT CONTRACTID FROM  MCM_CONTRACTRELMAKRT WHERE PROJECTID='{0}') {1} GROU
 
             string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(
                          @"  UPDATE    MSM_ProjectMoneySplitFormDetail  SET  Flag=1  WHERE  ProjectMoneySplitFormId={0} ; 
-                                  UPDATE    MSM_ProjectSplitEntity  SET  Flag=1  WHERE  ProjectSplitEntityId  in (SELECT  ProjectSplitEntityId  FROM MSM_ProjectMoneySplitFormDetail WHERE ProjectMoneySplitFormId={0}) ", "ProjectMoneySplitFormId");
+                                  UPDATE    MSM_ProjectSplitEntity  SET  Flag=1  WHERE  ProjectSplitEntityId  in (SELECT  ProjectSplitEntityId  FROM MSM_ProjectMoneySplitFormDetail WHERE ProjectMoneySplitFormId={0}) ;
+                                  SELECT * FROM MSM_ProjectMoneySplitFormDetail WHERE ProjectMoneySplitFormId={0} ", "ProjectMoneySplitFormId");
             var cmd = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
             AppConfig.PortalDataBase.AddInParameter(cmd, "ProjectMoneySplitFormId", DbType.String, projectMoneySplitFormId);
 

@@ -6,7 +6,6 @@ using System.Text;
 using Dapper;
 using Belbeto.Configuration;
 using Belbeto.SqlDialect;
-using Belbeto.Web;
 
 namespace EDPortal.BLL.MM.MDM
 {
@@ -142,7 +141,7 @@ namespace EDPortal.BLL.MM.MDM
         /// <returns>项目任务单</returns>
         public static ProjectInfoForm CreateProjectInfoByID(string projectInfoID)
         {
-            string sqlStr = SqlDialectFactory.DBDialectInstance.FormatSql(@"SELECT *
+            string sqlStr = SqlDialectFactory.DBDialectInstance.FormatSql(@"SELECT *,PROJECTINFOID AS ProjectInfoFormID
                                                                                FROM  MDM_PROJECTINFOFORM
                                                                                WHERE PROJECTINFOID={0}", "projectInfoID");
 
@@ -210,7 +209,7 @@ namespace EDPortal.BLL.MM.MDM
             builder.AppendFormat("SELECT * FROM MDM_PROCOMMONPARAM WHERE FLAG<>{0}", 2);
             if (!string.IsNullOrEmpty(condition))
             {
-                builder.AppendFormat(condition);
+                builder.Append(condition);
             }
 
             builder.Append(" ORDER BY SORT");

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Belbeto.SqlDialect;
 using System.Data.Common;
 using System.Data;
-using Belbeto.Web;
 namespace EDPortal.BLL.MM.MDM
 {
     /// <summary>

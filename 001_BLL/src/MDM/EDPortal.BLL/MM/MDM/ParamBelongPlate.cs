@@ -1,8 +1,6 @@
 using System.Data.Common;
 using Belbeto.Portal;
 using Belbeto.SqlDialect;
-using Belbeto.Web;
-using EDPortal.Config;
 
 namespace EDPortal.BLL.MM.MDM
 {

@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Belbeto.Configuration;
-using Belbeto.Data;
 using System.Data;
-using Belbeto.Security;
-using EDPortal.BLL.ORG;
-using EDPortal.Config;
 using Belbeto.SqlDialect;
 
 namespace EDPortal.BLL.MM.MDM

@@ -1,11 +1,7 @@
 using System.Data;
 using System.Data.Common;
-using Belbeto.Data;
 using Belbeto.Portal;
-using Belbeto.Security;
-using EDPortal.BLL.ORG;
 using Belbeto.SqlDialect;
-using EDPortal.Config;
 
 namespace EDPortal.BLL.MM.MDM
 {

@@ -1,5 +1,4 @@
 using Belbeto.SqlDialect;
-using Belbeto.Web;
 
 
 
@@ -18,5 +17,19 @@ namespace EDPortal.BLL.MM.MDM
         {
         }
 
+        /// <summary>
+        /// 阶段ID
+        /// </summary>
+        public string ParamPhaseId { get; set; }
+
+        /// <summary>
+        /// 阶段编码
+        /// </summary>
+        public string PhaseCode { get; set; }
+
+        /// <summary>
+        /// 阶段名称
+        /// </summary>
+        public string PhaseName { get; set; }
     }
 }

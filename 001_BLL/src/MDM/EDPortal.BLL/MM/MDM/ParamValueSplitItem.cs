@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Belbeto.Configuration;
-using Belbeto.Data;
 using System.Data;
 
 

@@ -1,4 +1,3 @@
-using EDPortal.DAL.QM;
 
 namespace EDPortal.BLL.MM.QM
 {

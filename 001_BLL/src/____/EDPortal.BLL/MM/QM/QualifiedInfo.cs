@@ -5,7 +5,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Belbeto.Framework;
 using Belbeto.Portal;
 using System.Data;
-using Belbeto.Util;
 using Belbeto.SqlDialect;
 
 namespace EDPortal.BLL.MM.QM
