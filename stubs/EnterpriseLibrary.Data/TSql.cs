@@ -83,7 +83,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return string.Concat(Lex(sql).Select(p => p.IsCode ? p.Text : (p.IsString ? "'" + new string(' ', Math.Max(0, p.Text.Length - 2)) + (p.Text.Length > 1 ? "'" : "") : new string(' ', p.Text.Length))));
         }
 
-        private static readonly Regex Keyword = new Regex(@"\b(DECLARE|SET|SELECT|INSERT|UPDATE|DELETE|DROP|CREATE|TRUNCATE|WITH|UNION|ALL|EXCEPT|INTERSECT|VALUES|GO)\b|[;()]", I);
+        private static readonly Regex Keyword = new Regex(@"\b(DECLARE|SET|SELECT|INSERT|UPDATE|DELETE|DROP|CREATE|TRUNCATE|WITH|UNION|ALL|EXCEPT|INTERSECT|VALUES|GO|IF)\b|[;()]", I);
 
         /// <summary>Splits a T-SQL batch into its statements (T-SQL needs no ';' between them).</summary>
         public static List<string> Split(string sql)
@@ -100,22 +100,30 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 if (word == ")") { depth--; previous = word; continue; }
                 if (depth > 0) continue;
                 bool split = false;
-                if (word == ";" || word == "GO") split = true;
+                if (word == ";" || word == "GO" || word == "IF") split = true;
                 else if (first == null) { }
+                else if (first == "IF")
+                {
+                    // IF <condition> <one statement>: the statement's first word goes on as the one that rules the split
+                    first = word;
+                    hasSelect = word == "SELECT";
+                    hasSet = word == "SET";
+                    previous = word;
+                    continue;
+                }
                 else if (word == "SELECT")
-                    split = !(previous == "UNION" || previous == "ALL" || previous == "EXCEPT" || previous == "INTERSECT" || previous == ")" && first == "WITH"
+                    split = !(previous == "UNION" || previous == "ALL" || previous == "EXCEPT" || previous == "INTERSECT" || previous == ")" && first == "WITH" && !hasSelect
                               || (first == "INSERT" && !hasSelect) || first == "WITH" && !hasSelect || first == "CREATE" && !hasSelect);
                 else if (word == "SET")
                     split = !(first == "UPDATE" && !hasSet);
                 else if (word == "DECLARE" || word == "INSERT" || word == "DROP" || word == "TRUNCATE")
                     split = true;
                 else if (word == "UPDATE" || word == "DELETE")
-                {
                     split = first != "CREATE" && !(first == "WITH" && !hasSelect);
-                    if (!split && first == "WITH") first = word;
-                }
                 else if (word == "CREATE")
                     split = true;
+                else if (word == "WITH")
+                    split = Regex.IsMatch(mask.Substring(m.Index), @"^WITH\s+\w+\s*(\([\w\s,]*\)\s*)?AS\s*\(", I);
                 if (split)
                 {
                     Add(statements, sql.Substring(start, m.Index - start));
@@ -126,7 +134,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 }
                 else
                 {
-                    if (first == null && word != ";" && word != "GO") first = word;
+                    if (first == null && word != ";" && word != "GO" || first == "WITH" && (word == "UPDATE" || word == "DELETE")) first = word;
                     if (word == "SELECT" || word == "VALUES") hasSelect = true;
                     if (word == "SET") hasSet = true;
                 }
@@ -153,13 +161,15 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             public List<string> Values = new List<string>();
             /// <summary>The FROM ... of a SELECT @v = ... FROM ...</summary>
             public string Rest = "";
+            /// <summary>The WITH ... before a SELECT @v = ...</summary>
+            public string With = "";
 
             /// <summary>The SELECT that gives the assigned values in order, each as its variable's declared type; null when nothing is assigned.</summary>
             public string Select(IDictionary<string, string> types)
             {
                 if (Values.Count == 0) return null;
-                return "SELECT " + string.Join(", ", Values.Select((v, i) => types.TryGetValue(Assigned[i], out string type)
-                    ? "CAST((" + v.Trim() + ") AS " + type + ")" : v.Trim())) + Rest;
+                return With + "SELECT " + string.Join(", ", Values.Select((v, i) => types.TryGetValue(Assigned[i], out string type)
+                    ? "CAST((" + v.Trim() + "\n) AS " + type + ")" : v.Trim() + "\n")) + Rest;
             }
         }
 
@@ -187,12 +197,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 result.Assigned.Add(m.Groups[1].Value);
                 result.Values.Add(statement.Substring(m.Length));
             }
-            else if ((m = Regex.Match(mask, @"^\s*SELECT\s+(?=@\w+\s*=)", I)).Success)
+            else if ((m = Regex.Match(mask, @"^\s*SELECT\s+(?=@\w+\s*=)", I)).Success
+                     || Regex.IsMatch(mask, @"^\s*WITH\b", I) && (m = Regex.Match(mask, @"\bSELECT\s+(?=@\w+\s*=)", I)).Success && Depth(mask, m.Index) == 0)
             {
-                int end = mask.Length;
-                foreach (Match f in Regex.Matches(mask.Substring(m.Length), @"\bFROM\b", I))
-                    if (Depth(mask, m.Length + f.Index) == 0) { end = m.Length + f.Index; break; }
-                foreach (var (a, b) in TopLevel(mask, m.Length, end, ','))
+                result.With = statement.Substring(0, m.Index);
+                int start = m.Index + m.Length, end = mask.Length;
+                foreach (Match f in Regex.Matches(mask.Substring(start), @"\bFROM\b", I))
+                    if (Depth(mask, start + f.Index) == 0) { end = start + f.Index; break; }
+                foreach (var (a, b) in TopLevel(mask, start, end, ','))
                 {
                     Match v = Regex.Match(mask.Substring(a, b - a), @"^\s*@(\w+)\s*=", I);
                     if (!v.Success) return null;
@@ -204,6 +216,18 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             else
                 return null;
             return result;
+        }
+
+        /// <summary>IF &lt;condition&gt; &lt;statement&gt;: the condition and the statement; null for another statement.</summary>
+        public static Tuple<string, string> If(string statement)
+        {
+            string mask = CodeMask(statement);
+            Match m = Regex.Match(mask, @"^\s*IF\b", I);
+            if (!m.Success) return null;
+            foreach (Match k in Keyword.Matches(mask, m.Length))
+                if (Regex.IsMatch(k.Value, @"^\w") && Depth(mask, k.Index) == 0)
+                    return Tuple.Create(statement.Substring(m.Length, k.Index - m.Length), statement.Substring(k.Index));
+            return null;
         }
 
         private static int Depth(string mask, int index)
@@ -244,6 +268,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             (new Regex(@"\b(DATEDIFF|DATEADD|DATENAME|DATEPART)\s*\(\s*(\w+)\s*,", I), "$1('$2',"),
             (new Regex(@"^(\s*)DELETE\s+(?!FROM\b)([\w.]+)(?=\s+WHERE\b|\s*$)", I), "$1DELETE FROM $2"),
             (new Regex(@"(?<![\w.])(\d+)(ORDER|AND|OR|GROUP|UNION)\b", I), "$1 $2"),
+            // ISNULL(x,0)=0 on a column of any type (a date compares with 0 as 1900-01-01, see sqlserver-compat.sql)
+            (new Regex(@"\bISNULL\s*\(\s*([\w.]+)\s*,\s*0\s*\)\s*=\s*0(?![\w.])", I), "($1 IS NULL OR $1 = 0)"),
         };
 
         private static readonly Dictionary<string, string> Types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -264,30 +290,36 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 return code;
             });
             sql = Regex.Replace(sql, @"\bAS\s+'([^']*)'", "AS \"$1\"", I);
+            // ISNULL(column, number) compared with a string: SQL Server gives the number the column's (string) type.
+            sql = Regex.Replace(sql, @"\bISNULL\s*\(\s*([\w.]+)\s*,\s*(-?\d+(?:\.\d+)?)\s*\)(?=\s*(?:=|<>|!=)\s*N?')", "ISNULL($1,'$2')", I);
             sql = Convert(sql);
+            sql = ForXmlPath(sql);
             sql = Top(sql);
             sql = SelectInto(sql);
             sql = UpdateFrom(sql);
             return sql;
         }
 
-        /// <summary>UPDATE a SET ... FROM t a [INNER] JOIN u b ON c [WHERE w] as UPDATE t a SET ... FROM u b WHERE c [AND (w)].</summary>
+        /// <summary>[WITH ...] UPDATE a SET a.x = ... FROM t a JOIN ... WHERE w as [WITH ...] UPDATE t AS tsql_target SET x = ... FROM t a JOIN ...
+        /// WHERE tsql_target.ctid = a.ctid AND (w): the FROM stays whole and names the updated row by its alias.</summary>
         private static string UpdateFrom(string sql)
         {
             string mask = CodeMask(sql);
-            Match m = Regex.Match(mask, @"\bUPDATE\s+(\w+)\s+SET\b.*?\s(FROM\s+([\w.]+)\s+(?:AS\s+)?(\w+)\s+)(?:INNER\s+)?JOIN\s+([\w.]+(?:\s+(?:AS\s+)?(?!ON\b)\w+)?)\s+ON\s+", I | RegexOptions.Singleline);
-            if (!m.Success || Depth(mask, m.Index) != 0 || Depth(mask, m.Groups[2].Index) != 0 || !m.Groups[1].Value.Equals(m.Groups[4].Value, StringComparison.OrdinalIgnoreCase))
-                return sql;
-            int end = m.Index + m.Length;
-            Match more = new Regex(@"\b(JOIN|WHERE)\b", I).Match(mask, end);
-            while (more.Success && Depth(mask, more.Index) != Depth(mask, end)) more = more.NextMatch();
-            if (more.Success && more.Value.Equals("JOIN", StringComparison.OrdinalIgnoreCase))
-                return sql;
-            string on = more.Success ? sql.Substring(end, more.Index - end) : sql.Substring(end);
-            string where = more.Success ? " AND (" + sql.Substring(more.Index + more.Length).Trim() + ")" : "";
-            Group a = m.Groups[1], from = m.Groups[2];
-            return sql.Substring(0, a.Index) + m.Groups[3].Value + " " + a.Value + sql.Substring(a.Index + a.Length, from.Index - a.Index - a.Length)
-                + "FROM " + m.Groups[5].Value + " WHERE " + on.Trim() + where;
+            Match m = Regex.Match(mask, @"\bUPDATE\s+([\w.]+)\s+SET\b", I);
+            if (!m.Success || Depth(mask, m.Index) != 0) return sql;
+            Match from = Regex.Matches(mask, @"\bFROM\b", I).Cast<Match>().FirstOrDefault(f => f.Index > m.Index + m.Length && Depth(mask, f.Index) == 0);
+            if (from == null) return sql;
+            string alias = m.Groups[1].Value;
+            Match where = Regex.Matches(mask, @"\bWHERE\b", I).Cast<Match>().FirstOrDefault(w => w.Index > from.Index && Depth(mask, w.Index) == 0);
+            int fromEnd = where?.Index ?? mask.Length;
+            string fromList = mask.Substring(from.Index + from.Length, fromEnd - from.Index - from.Length);
+            Match table = Regex.Match(fromList, @"(?:^|\bJOIN|,)\s*([\w.]+)\s+(?:AS\s+)?" + Regex.Escape(alias) + @"\b", I);
+            string tableName = table.Success ? table.Groups[1].Value : alias;
+            string sets = Regex.Replace(sql.Substring(m.Index + m.Length, from.Index - m.Index - m.Length),
+                @"(^|,)(\s*)" + Regex.Escape(alias) + @"\.(\w+\s*=)", "$1$2$3", I);
+            string condition = "tsql_target.ctid = " + alias + ".ctid" + (where == null ? "" : " AND (" + sql.Substring(where.Index + where.Length).Trim() + ")");
+            return sql.Substring(0, m.Index) + "UPDATE " + tableName + " AS tsql_target SET" + sets + "FROM" + sql.Substring(from.Index + from.Length, fromEnd - from.Index - from.Length)
+                + " WHERE " + condition;
         }
 
         /// <summary>CONVERT(type, value[, style]) as a CAST, through tsql_convert for a style.</summary>
@@ -324,6 +356,24 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 else if (mask[i] == ')' && --depth == 0) return i;
             }
             return mask.Length - 1;
+        }
+
+        /// <summary>STUFF((SELECT 'sep' + x FROM ... FOR XML PATH('')), 1, n, '') as (SELECT string_agg(x, 'sep') FROM ...).</summary>
+        private static string ForXmlPath(string sql)
+        {
+            while (true)
+            {
+                string mask = CodeMask(sql);
+                Match m = Regex.Match(mask, @"\bSTUFF\s*\(\s*\(\s*SELECT\s+('[^']*')\s*\+\s*", I);
+                if (!m.Success) return sql;
+                int open = mask.IndexOf('(', m.Index), inner = mask.IndexOf('(', open + 1), close = Close(mask, open);
+                Match x = Regex.Match(mask.Substring(0, Close(mask, inner)), @"\bFOR\s+XML\s+PATH\s*\(\s*'\s*'\s*\)\s*$", I);
+                int start = m.Index + m.Length, depth = Depth(mask, start);
+                Match from = Regex.Matches(mask.Substring(0, x.Index), @"\bFROM\b", I).Cast<Match>().FirstOrDefault(f => f.Index > start && Depth(mask, f.Index) == depth);
+                if (!x.Success || from == null) return sql;
+                sql = sql.Substring(0, m.Index) + "(SELECT string_agg(CAST(" + sql.Substring(start, from.Index - start).Trim() + " AS text), "
+                    + sql.Substring(m.Groups[1].Index, m.Groups[1].Length) + ") " + sql.Substring(from.Index, x.Index - from.Index).Trim() + ")" + sql.Substring(close + 1);
+            }
         }
 
         /// <summary>SELECT [DISTINCT] TOP n ... as ... LIMIT n at the end of that SELECT; TOP n PERCENT as no limit.</summary>

@@ -39,13 +39,13 @@ namespace EDPortal.BLL.Tests
         [Fact]
         public void J2_ProjectTaskFormListsNumbersAndCopiesDraftProjects()
         {
-            db.Exec(@"INSERT INTO EPMS_ParamProjectType(ParamProjectTypeID,ProjectType) VALUES('g5j2pt','水利');
+            db.Exec(@"INSERT INTO EPMS_ParamProjectType(ParamProjectTypeID,ProjectType) VALUES('g5j2pt','g5水利');
                       INSERT INTO MM_CITYENTITY(ID,NAME) VALUES('g5j2c','湖北');
                       INSERT INTO MDM_PROJECTINFOFORM(PROJECTINFOID,TASKNAME,FLAG,PROJECTTYPEID,PROVINCE,PROXYNUMBER,CREATEDATE)
                         VALUES('g5j2pi','T1',1,'g5j2pt','g5j2c','RWG5" + Y % 100 + "-005',now())");
             var form = new ProjectInfoForm { ProjectInfoFormID = "g5j2new" };
             DataRow row = form.GetAllTaskInfo(" AND PROJECTINFOID='g5j2pi'").Rows[0];
-            Assert.Equal("水利", row["PROJECTTYPENAME"]);
+            Assert.Equal("g5水利", row["PROJECTTYPENAME"]);
             Assert.Equal("湖北", row["PROVINCENAME"]);
             Assert.Equal("RWG5" + Y % 100 + "-006", form.GetProXYNum("RWG5" + Y % 100 + "-"));
             Assert.Equal("RWG6" + Y % 100 + "-001", form.GetProXYNum("RWG6" + Y % 100 + "-"));
@@ -68,13 +68,13 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec(@"INSERT INTO MDM_PROJECTINFOFORM(PROJECTINFOID) VALUES('g5j3pi');
                       INSERT INTO MDM_MIDMARKETPROJECT(MIDMARKETPROJECTID,PROJECTINFOID,MARKETPROJECTID) VALUES('g5j3m','g5j3pi','g5j3mp');
-                      INSERT INTO MDM_MIDMARKETPROJECTPHASE VALUES('g5j3x','g5j3m','g5j3ph');
-                      INSERT INTO EPMS_ParamProjectPhase(ParamPhaseID,PhaseName) VALUES('g5j3ph','可研');
+                      INSERT INTO MDM_MIDMARKETPROJECTPHASE(MIDMARKETPROJECTPHASEID,MIDMARKETPROJECTID,PHASEID) VALUES('g5j3x','g5j3m','g5j3ph');
+                      INSERT INTO EPMS_ParamProjectPhase(ParamPhaseID,PhaseName) VALUES('g5j3ph','g5可研');
                       INSERT INTO MDM_MIDPROATTRIBUTE(MIDPROATTRIBUTEID,MIDMARKETPROJECTID) VALUES('g5j3a','g5j3m');
                       INSERT INTO MDM_MIDPROESTIMATEVALUES(MIDPROESTIMATEVALUESID,MIDMARKETPROJECTID,PARAMSPLITITEMID) VALUES('g5j3e','g5j3m','g5j3s');
                       INSERT INTO MCM_PARAMSPLITITEM(PARAMSPLITITEMID,PHASEID) VALUES('g5j3s','g5j3ph')");
             var project = new MidMarketProject { MidMarketProjectID = "g5j3m", ProjectInfoID = "g5j3pi" };
-            Assert.Equal("可研", project.GetProjectPhase().Rows[0]["PHASENAME"]);
+            Assert.Equal("g5可研", project.GetProjectPhase().Rows[0]["PHASENAME"]);
             DataSet all = project.GetProjectAllInfoByFormID("g5j3pi");
             Assert.Equal(new[] { 1, 1, 1, 1, 1 }, new[] { "taskInfo", "marketProjectInfo", "proAttributeInfo", "estimateValue", "projectPhase" }
                 .Select(n => all.Tables[n].Rows.Count));
@@ -95,14 +95,14 @@ namespace EDPortal.BLL.Tests
         public void J4_MarketProjectChecksCodesPhasesAndContracts()
         {
             db.Exec(@"INSERT INTO MDM_MARKETPROJECTENTITY(MARKETPROJECTID,MARKETPROJECTCODE,MARKETPROJECTNAME,FLAG) VALUES('g5j4mp','G5-2020-001','Dam',1);
-                      INSERT INTO MDM_MARKETPROJECTPHASE VALUES('g5j4p1','g5j4mp','g5j4ph','已下达'),('g5j4p2','g5j4mp','g5j4ph2','未下达');
-                      INSERT INTO EPMS_ParamProjectPhase(ParamPhaseID,PhaseName,PhaseCode) VALUES('g5j4ph','可研','01'),('g5j4ph2','初设','02');
+                      INSERT INTO MDM_MARKETPROJECTPHASE(MARKETPROJECTPHASEID,MARKETPROJECTID,PHASEID,PHASESTATE) VALUES('g5j4p1','g5j4mp','g5j4ph','已下达'),('g5j4p2','g5j4mp','g5j4ph2','未下达');
+                      INSERT INTO EPMS_ParamProjectPhase(ParamPhaseID,PhaseName,PhaseCode) VALUES('g5j4ph','g5可研','01'),('g5j4ph2','g5初设','02');
                       INSERT INTO MCM_CONTRACTENTITY(CONTRACTID,FLAG,ISRETURN) VALUES('g5j4c',1,1);
                       INSERT INTO MCM_CONTRACTRELMAKRT(CONTRACTRELMAKRTID,CONTRACTID,PROJECTID) VALUES('g5j4r','g5j4c','g5j4mp')");
             var project = new MarketProjectEntity { MarketProjectID = "g5j4mp" };
             Assert.True(project.CheckCodeIsRepeat("G5-2020-001"));
             Assert.False(project.CheckCodeIsRepeat("G5-x"));
-            Assert.Equal("【Dam】可研，", project.CheckMarketCanChangeProjType("g5j4mp"));
+            Assert.Equal("【Dam】g5可研，", project.CheckMarketCanChangeProjType("g5j4mp"));
             Assert.True(project.CheckProjHadSignContract("g5j4mp"));
             Assert.False(project.CheckProjHadSignContract("g5none"));
             project.MarketProjectCode = "G5-2020-002";
@@ -116,13 +116,13 @@ namespace EDPortal.BLL.Tests
         public void J5_ProjectTypeParameterLookups()
         {
             db.Exec(@"INSERT INTO EPMS_ParamProjectType(ParamProjectTypeID,ProjectType) VALUES('g5j5pt','g5水利水电');
-                      INSERT INTO EPMS_ParamProjectPhase(ParamPhaseID,PhaseName,SORT) VALUES('g5j5ph','规划',1);
+                      INSERT INTO EPMS_ParamProjectPhase(ParamPhaseID,PhaseName,SORT) VALUES('g5j5ph','g5规划',1);
                       INSERT INTO MCM_PARAMSPLITITEM(PARAMSPLITITEMID,SPLITITEMNAME,PHASEID,ParamProjectTypeID,FLAG) VALUES('g5j5s','设计','g5j5ph','g5j5pt',1);
                       INSERT INTO MDM_PARAMPROATTRIBUTE(PARAMPROATTRIBUTEID,PROJECTTYPEID,FLAG,SORT) VALUES('g5j5a','g5j5pt',1,1),('g5j5b','g5j5pt',2,2)");
             Assert.Equal("g5j5pt", new ProjectType().GetProjectTypeIDByName("g5水利"));
             Assert.Equal("0", new ProjectType().GetProjectTypeIDByName("g5none"));
             DataRow split = new ParamValueSplitItem().GetSplitDetailByProjectTypeID("g5j5pt").Rows[0];
-            Assert.Equal("规划|g5j5pt", split["PHASENAME"] + "|" + split["PROJECTTYPEID"]);
+            Assert.Equal("g5规划|g5j5pt", split["PHASENAME"] + "|" + split["PROJECTTYPEID"]);
             DataSet attributes = new ParamProjectAttribute().GetProjectAttributeByTypeID("g5j5pt");
             Assert.Single(attributes.Tables["projectAttribute"].Rows);
             Assert.NotNull(attributes.Tables["attributeSource"]);
@@ -157,7 +157,7 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec(@"INSERT INTO EPMS_ProjectEntity(OrganizationID,ProductionTaskID,ProjectState) VALUES('g5j7o','g5j7t',1);
                       INSERT INTO MDM_TASKINFOFORM(TASKINFOFORMID,TASKCODE) VALUES('g5j7t','2024001-01');
-                      INSERT INTO MDM_TASKSTATECHANGEDETAIL VALUES('g5j7d','g5j7f','g5j7o')");
+                      INSERT INTO MDM_TASKSTATECHANGEDETAIL(TASKSTATECHANGEDETAILID,TASKSTATECHANGEFORMID,ORGANIZATIONID) VALUES('g5j7d','g5j7f','g5j7o')");
             var change = new TaskStateChangeForm { TaskStateChangeFormID = "g5j7f" };
             Assert.Equal("2024001-01", change.GetStateChangeDetail().Rows[0]["TASKCODE"]);
             change.UpdatePhaseProjStateByChangeID(3);
@@ -170,7 +170,7 @@ namespace EDPortal.BLL.Tests
         public void J8_NotSignedFormListsItsPhaseProjects()
         {
             db.Exec(@"INSERT INTO EPMS_ProjectEntity(OrganizationID,ProjectCode,ContractState) VALUES('g5j8o','P-01',2);
-                      INSERT INTO MDM_PROJNOTSIGNDETAIL VALUES('g5j8d','g5j8f','g5j8o')");
+                      INSERT INTO MDM_PROJNOTSIGNDETAIL(PROJNOTSIGNDETAILID,PROJNOTSIGNFORMID,ORGANIZATIONID) VALUES('g5j8d','g5j8f','g5j8o')");
             DataRow row = new ProjectNotSignForm { ProjNotSignFormID = "g5j8f" }.GetNotSignProjInfoByFormID().Rows[0];
             Assert.Equal("P-01|2", row["ProjectCode"] + "|" + row["SIGNSTATE"]);
         }
@@ -180,8 +180,8 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec(@"INSERT INTO EPMS_ProjectEntity(OrganizationID,ProductionTaskID,ProjectCode) VALUES('g5j9o','g5j9t','P-01');
                       INSERT INTO MDM_TASKINFOFORM(TASKINFOFORMID,MARKETPROJECTID,TASKCODE) VALUES('g5j9t','g5j9mp','2024001-01');
-                      INSERT INTO MCM_CONTRACTRELPROJECT VALUES('g5j9r','g5j9c','g5j9o');
-                      INSERT INTO ProjectEntity VALUES('g5j9p1','g5j9ph'),('g5j9p2','g5j9ph')");
+                      INSERT INTO MCM_CONTRACTRELPROJECT(CONTRACTRELPROJECTID,CONTRACTID,ORGANIZATIONID) VALUES('g5j9r','g5j9c','g5j9o');
+                      INSERT INTO ProjectEntity(ProjectPhaseId,TypeID) VALUES('g5j9p1','g5j9ph'),('g5j9p2','g5j9ph')");
             var phase = new ProjectPhaseEntity();
             Assert.Equal("2024001-01", phase.GetProjInfoByTaskAndMarketProjID("g5j9mp").Rows[0]["TASKCODE"]);
             phase.UpdateProjectEntitySignState("g5j9c");

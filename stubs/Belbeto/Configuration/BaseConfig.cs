@@ -34,6 +34,7 @@ namespace Belbeto.Configuration
             Store.ExecuteNonQuery(CommandType.Text, "DELETE FROM PortalConfig WHERE ConfigId = " + TSqlCommand.Literal(Id.ToString()));
         }
 
+        /// <summary>Drops what the platform caches of this config; the stored data stays.</summary>
         public virtual void Reset()
         {
         }

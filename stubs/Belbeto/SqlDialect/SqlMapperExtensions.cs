@@ -109,6 +109,7 @@ namespace Belbeto.SqlDialect
             List<PropertyInfo> written = map.Properties
                 .Where(p => propertyNames == null ? p.GetCustomAttribute<WriteAttribute>()?.Write != false : propertyNames.Contains(p.Name, StringComparer.OrdinalIgnoreCase))
                 .Where(p => p != map.Key && columns.Contains(p.Name.ToLowerInvariant()))
+                .GroupBy(p => p.Name.ToLowerInvariant()).Select(g => g.First()) // one column under two property names
                 .ToList();
             string sql;
             if (insert)

@@ -1,6 +1,7 @@
 using System.Data;
 using System.Data.Common;
 using Belbeto.Portal;
+using Belbeto.Framework;
 using Belbeto.SqlDialect;
 
 namespace EDPortal.BLL.MM.MDM
