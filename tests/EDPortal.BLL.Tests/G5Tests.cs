@@ -39,13 +39,13 @@ namespace EDPortal.BLL.Tests
         [Fact]
         public void J2_ProjectTaskFormListsNumbersAndCopiesDraftProjects()
         {
-            db.Exec(@"INSERT INTO EPMS_ParamProjectType(ParamProjectTypeID,ProjectType) VALUES('g5j2pt','g5水利');
+            db.Exec(@"INSERT INTO EPMS_ParamProjectType(ParamProjectTypeID,ProjectType) VALUES('g5j2pt','g5j2水利');
                       INSERT INTO MM_CITYENTITY(ID,NAME) VALUES('g5j2c','湖北');
                       INSERT INTO MDM_PROJECTINFOFORM(PROJECTINFOID,TASKNAME,FLAG,PROJECTTYPEID,PROVINCE,PROXYNUMBER,CREATEDATE)
                         VALUES('g5j2pi','T1',1,'g5j2pt','g5j2c','RWG5" + Y % 100 + "-005',now())");
             var form = new ProjectInfoForm { ProjectInfoFormID = "g5j2new" };
             DataRow row = form.GetAllTaskInfo(" AND PROJECTINFOID='g5j2pi'").Rows[0];
-            Assert.Equal("g5水利", row["PROJECTTYPENAME"]);
+            Assert.Equal("g5j2水利", row["PROJECTTYPENAME"]);
             Assert.Equal("湖北", row["PROVINCENAME"]);
             Assert.Equal("RWG5" + Y % 100 + "-006", form.GetProXYNum("RWG5" + Y % 100 + "-"));
             Assert.Equal("RWG6" + Y % 100 + "-001", form.GetProXYNum("RWG6" + Y % 100 + "-"));
