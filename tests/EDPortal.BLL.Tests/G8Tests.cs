@@ -206,7 +206,7 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec(@"INSERT INTO FM_HANDLEMARGIN (HANDLEMARGINID, FLAG, GUARANTEETYPEID, GUARANTEEFORMID, EXTENDEDATTRIBUTE, APPLYDATE)
                       VALUES ('G8H1', 1, 2, 1, 'PID=p1;FID=f1', '2024-01-01');");
-            HandleMarginEd ed = new HandleMarginEd();
+            HandleMarginEd ed = MMHelper.GetHandleMargionEd();
             DataRow row = One(ed.GetHandleMarginEdList(" "));
             Assert.Equal("投标保函", row["GUARANTEETYPEID"]);
             Assert.Equal("银行格式", row["GUARANTEEFORMID"]);
@@ -215,7 +215,7 @@ namespace EDPortal.BLL.Tests
 
             string bo = ed.InitBusinessObjectData("G8H1")["FM_HANDLEMARGIN"];
             One(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bo).Tables[0]);
-            bo = new HandleMargin().InitBusinessObjectData("G8H'1")["FM_HANDLEMARGIN"];
+            bo = MMHelper.GetHandleMargin().InitBusinessObjectData("G8H'1")["FM_HANDLEMARGIN"];
             Assert.Empty(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bo).Tables[0].Rows);
         }
 
@@ -228,6 +228,8 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("A", apply.ListType);
             Assert.Equal("D01", apply.DeptCode);
             One(apply.GetMoneyApplyDetail("G8M1"));
+            Assert.Equal(100m, MMHelper.GetMoaneyApplyByID("G8M1").ApplyMoney);
+            Assert.Null(MMHelper.GetMoaneyApplyByID("G8none").MoneyApplyID);
 
             apply.ListType = "B";
             using (DbConnection connection = AppConfig.PortalDataBase.CreateConnection())
@@ -244,9 +246,20 @@ namespace EDPortal.BLL.Tests
         public void J10_ReceiptLetters()
         {
             db.Exec(@"INSERT INTO FM_RECEIPTISSUED (RECEIPTISSUEDID, FLAG, RECEIVABLESTYPEID) VALUES ('G8R1', 0, 1), ('G8R2', 1, 2);");
-            ReceiptIssued receipt = new ReceiptIssued();
+            ReceiptIssued receipt = MMHelper.GetReceiptIssued();
             One(receipt.GetReceitIssuedDetail("G8R1"));
             Assert.Equal("电汇", One(receipt.GetReceiptIssuedList(""))["RECEIVABLESTYPEID"]);
+        }
+
+        [Fact]
+        public void J11_SerialCodes()
+        {
+            Assert.Equal("SF-2024-001", MMHelper.GetSerialCode("SF-2024", "RECEIPTCODE", "FM_RECEIPTISSUED", 3));
+            Assert.Equal("SF-001", MMHelper.GetSerialNum("SF", "RECEIPTCODE", "FM_RECEIPTISSUED", 3, " "));
+            db.Exec("INSERT INTO FM_RECEIPTISSUED (RECEIPTISSUEDID, RECEIPTCODE) VALUES ('G8R1', 'SF-2024-003'), ('G8R2', 'SF-2024-007'), ('G8R3', 'XX-2024-009');");
+            Assert.Equal("SF-2024-008", MMHelper.GetSerialCode("SF-2024-", "RECEIPTCODE", "FM_RECEIPTISSUED", 3));
+            Assert.Equal("SF-2024-004", MMHelper.GetSerialCode("SF-2024", "RECEIPTCODE", "FM_RECEIPTISSUED", 3, " AND RECEIPTISSUEDID = 'G8R1'"));
+            Assert.Equal("SF-003", MMHelper.GetSerialNum("SF", "RECEIPTCODE", "FM_RECEIPTISSUED", 3, " AND RECEIPTCODE LIKE 'SF%'"));
         }
 
         [Fact]

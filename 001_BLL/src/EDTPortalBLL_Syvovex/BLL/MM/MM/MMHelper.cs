@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belbeto.Portal;
-using Belbeto.Data;
 using Belbeto.SqlDialect;
 using System.Collections;
 using Belbeto.Framework;
