@@ -92,7 +92,9 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("NBXY20240002BG02", bg.GetAgreementDataByCode("NBXY20240002BG01").Rows[0]["CODE"]);
             Assert.Equal(123.46m, bg.GetProjectDataByCode("NBXY20240001", "X", null).Rows[0]["PROCONT"]);
 
+            Assert.Empty(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bg.GetBusinessObjectData()["MIM_INTERNALAGREEMENTMAGFORM"]).Tables[0].Rows);
             bg.InternalAgreementMagId = "G8F2";
+            One(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bg.GetBusinessObjectData()["MIM_INTERNALAGREEMENTMAGFORM"]).Tables[0]);
             bg.UpdateAgreement();
             DataTable entity = db.Query("SELECT * FROM MIM_INTERNALAGREEMENTENTITY WHERE INTERNALAGREEMENTID = 'G8E1'");
             Assert.Equal("NBXY20240001BG01", entity.Rows[0]["internalagreementcode"]);
