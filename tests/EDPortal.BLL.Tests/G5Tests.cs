@@ -100,6 +100,10 @@ namespace EDPortal.BLL.Tests
                       INSERT INTO MCM_CONTRACTENTITY(CONTRACTID,FLAG,ISRETURN) VALUES('g5j4c',1,1);
                       INSERT INTO MCM_CONTRACTRELMAKRT(CONTRACTRELMAKRTID,CONTRACTID,PROJECTID) VALUES('g5j4r','g5j4c','g5j4mp')");
             var project = new MarketProjectEntity { MarketProjectID = "g5j4mp" };
+            MMConfig.Instance.GeneralServiceType = "g5总包";
+            project.ServiceType = "g5总包";
+            project.IniProjectType();
+            Assert.True(project.IsGeneralProject);
             Assert.True(project.CheckCodeIsRepeat("G5-2020-001"));
             Assert.False(project.CheckCodeIsRepeat("G5-x"));
             Assert.Equal("【Dam】g5可研，", project.CheckMarketCanChangeProjType("g5j4mp"));
