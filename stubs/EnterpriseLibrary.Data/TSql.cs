@@ -136,7 +136,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         private static void Add(List<string> statements, string statement)
         {
             string code = CodeMask(statement).Trim();
-            if (code.Length == 0 || Regex.IsMatch(code, @"^SET\s+(NOCOUNT|ANSI_NULLS|QUOTED_IDENTIFIER)\b", I))
+            // a BEGIN ... END block around statements: the statements themselves
+            Match begin = Regex.Match(code, @"^BEGIN\s+(?!TRAN|TRY\b|CATCH\b)", I);
+            if (begin.Success)
+            {
+                statement = statement.TrimStart().Substring(begin.Length);
+                code = code.Substring(begin.Length);
+            }
+            if (code.Length == 0 || Regex.IsMatch(code, @"^(SET\s+(NOCOUNT|ANSI_NULLS|QUOTED_IDENTIFIER)\b|END$)", I))
                 return;
             statements.Add(statement.Trim());
         }
@@ -260,7 +267,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 code = Regex.Replace(code, @"\bAS\s+(\w+)\s*(\(\s*MAX\s*\))?", m => Types.TryGetValue(m.Groups[1].Value, out string t) ? "AS " + (m.Groups[2].Success ? "text" : t) : m.Value, I);
                 return code;
             });
-            sql = Regex.Replace(sql, @"\bAS\s+'([^']*)'", "AS \"$1\"", I);
+            sql = Regex.Replace(sql, @"\bAS\s+'([^']*)'", m => Regex.IsMatch(m.Groups[1].Value, @"^[A-Za-z_]\w*$") ? "AS " + m.Groups[1].Value : "AS \"" + m.Groups[1].Value + "\"", I);
+            // a string literal labelled by a word that PostgreSQL takes as a keyword there: '2024' Year -> '2024' AS Year
+            string labels = CodeMask(sql);
+            foreach (Match m in Regex.Matches(labels, @"'(?=\s+(YEAR|MONTH|DAY|HOUR|MINUTE|SECOND)\b\s*(,|FROM\b|$))", I).Cast<Match>().Reverse())
+                if (!Regex.IsMatch(labels.Substring(0, m.Index), @"\bINTERVAL\s+'[^']*$", I))
+                    sql = sql.Insert(m.Index + 1, " AS");
             sql = Convert(sql);
             sql = Top(sql);
             sql = SelectInto(sql);

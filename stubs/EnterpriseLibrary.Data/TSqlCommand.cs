@@ -220,7 +220,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 case DateTime d:
                     return "'" + d.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture).TrimEnd('.') + "'";
                 case Guid g:
-                    return "'" + g + "'";
+                    return "'" + g.ToString().ToUpperInvariant() + "'";
                 case Enum e:
                     return Convert.ToInt64(e).ToString(CultureInfo.InvariantCulture);
                 case byte[] bytes:

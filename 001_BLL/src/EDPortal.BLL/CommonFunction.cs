@@ -147,7 +147,7 @@ namespace Belbeto.Portal
             string serial = number.ToString();
             while (serial.Length < length)
             {
-                serial = serial + "0" + 1;
+                serial = "0" + serial;
             }
 
             return prefix + serial;
@@ -666,7 +666,7 @@ FROM {1} WHERE CHARINDEX ( @FileCodeFront , {0}) != 0", filedName, tableName);
             Users users = null;
             List<Guid> userIdList = new List<Guid>();
             string roleStr = string.Empty;
-            string[] arrRoles = roleNames.Split(';');
+            string[] arrRoles = (roleNames ?? string.Empty).Split(';');
             for (int i = 0; i < arrRoles.Length; i++)
             {
                 roleStr += "@Role" + i + ",";

@@ -1,9 +1,6 @@
 using EDPortal.BLL.GENERAL;
-using EDPortal.Config;
-using EDPortal.DAL.AppDAL;
 using Belbeto.Organization.Standard;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Belbeto.Services;
 using Belbeto.SqlDialect;
 using Belbeto.XPDL;
 using System;
@@ -106,7 +103,7 @@ namespace EDPortal.BLL
                 sort = " ORDER BY RECEIVEDATETIME DESC";
             }
 
-            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.DB2)
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.DB2 || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlServer)
             {
                 sqlText = string.Format(sqlText, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(D,STARTDATE,GETDATE())>=0 AND DATEDIFF(D,ENDDATE,GETDATE())<=0"
                     , " ROW_NUMBER() Over(" + sort + ") as 'ROWNUM'," //DB2使用ROW_NUMBER() OVER
@@ -183,7 +180,7 @@ namespace EDPortal.BLL
                 sort = " ORDER BY RECEIVEDATETIME DESC";
             }
 
-            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.DB2)
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.DB2 || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlServer)
             {
                 sqlText = string.Format(sqlText, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(D,STARTDATE,GETDATE())>=0 AND DATEDIFF(D,ENDDATE,GETDATE())<=0"
                     , "TOP " + (end - start) //DB2使用Top
