@@ -77,15 +77,15 @@ namespace EDPortal.BLL.Tests
         public void J3_OrganizationLookups()
         {
             string org = "59C68AF8-02A1-4FE9-A74D-6B9AB2655A16", dept = Guid.NewGuid().ToString().ToUpper(), user = Guid.NewGuid().ToString().ToUpper();
-            db.Exec("INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitCode, OrgUnitName, OrgUnitLevel, Sort, Flag) VALUES ('" + dept + "', 'G401', '设计一部', 2, 1, 1);" +
-                    "INSERT INTO OrganizationUnit VALUES ('" + dept + "', '设计一部', 'SJ1');" +
+            db.Exec("INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitCode, OrgUnitName, OrgUnitLevel, Sort, Flag) VALUES ('" + dept + "', 'G401', 'G4设计一部', 2, 1, 1);" +
+                    "INSERT INTO OrganizationUnit VALUES ('" + dept + "', 'G4设计一部', 'SJ1');" +
                     "INSERT INTO OrganizationUsers (UserId, UserName, OrganizationId) VALUES ('" + user + "', '张三', '" + dept + "');" +
                     "INSERT INTO OrganizationRoles VALUES ('G4R1', '院长', NULL);" +
-                    "INSERT INTO OrganizationUsersInRoles VALUES ('" + user + "', '" + org + "', 'G4R1', NULL)");
+                    "INSERT INTO OrganizationUsersInRoles (UserId, OrganizationId, RoleId) VALUES ('" + user + "', '" + org + "', 'G4R1')");
             DataTable byCode = CommonFunction.GetDeptByCode("G401");
-            Assert.Equal("设计一部", byCode.Rows[0]["OrgUnitName"]);
+            Assert.Equal("G4设计一部", byCode.Rows[0]["OrgUnitName"]);
             Assert.Null(CommonFunction.GetDeptByCode("9999"));
-            Assert.Equal(dept, CommonFunction.GetDeptIDByName("设计一部"));
+            Assert.Equal(dept, CommonFunction.GetDeptIDByName("G4设计一部"));
             Assert.Equal("", CommonFunction.GetDeptIDByName("无此部门"));
             Assert.Equal(Guid.Empty, CommonFunction.GetSecondDeptByUserID("nobody"));
 
@@ -281,8 +281,8 @@ namespace EDPortal.BLL.Tests
                     "INSERT INTO WorkflowProcessInstance (ProcessInstanceId, FormId, ProcessStatus, CreatorOrganizationId) VALUES ('G4P12', 112, 1, 'G4O12');" +
                     "INSERT INTO ProcessActivityInstance (ActivityInstanceId, ProcessInstanceId, ActivityStatus, PartId, ReceiveDateTime) VALUES ('G4A12', 'G4P12', 1, 'G4U12', now());" +
                     "INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitName) VALUES ('G4O12', '设计部');" +
-                    "INSERT INTO WorkflowFormDefinition (ObjectId, FormId, FormName) VALUES ('G4F12', 112, '请假单');" +
-                    "INSERT INTO ActivityInstanceForward VALUES ('G4W12', 'G4P12', 112, 'G4U12', NULL)");
+                    "INSERT INTO WorkflowFormDefinition (ObjectId, FormId, FormName) VALUES ('G4F12', '112', '请假单');" +
+                    "INSERT INTO ActivityInstanceForward VALUES ('G4W12', 'G4P12', '112', 'G4U12', NULL)");
             DataTable old = BMHelper.GetOldToDoList(-1, 10, "G4U12", "");
             Assert.Equal("OA", Assert.Single(old.Rows.Cast())["app_name"]);
             Assert.Equal(1, BMHelper.GetOldToDoItemsNum("G4U12", ""));

@@ -1,14 +1,14 @@
-// Stand-in for the Belbeto platform's Belbeto.Framework.LogHelper: the portal's error log, here the trace output.
+// Stand-in for the Belbeto platform's Belbeto.Framework.LogHelper: writes a handled exception to the error log
+// (standard error here).
 using System;
-using System.Diagnostics;
 
 namespace Belbeto.Framework
 {
     public static class LogHelper
     {
-        public static void HandleException(Exception exception)
+        public static void HandleException(Exception ex)
         {
-            Trace.TraceError(exception.ToString());
+            Console.Error.WriteLine(ex);
         }
     }
 }
