@@ -170,14 +170,12 @@ CREATE TABLE WorkflowProcessInstance (
     ProcessInstanceId varchar(50) PRIMARY KEY,
     BusinessId varchar(50),
     ProcessStatus int,
+    FormId varchar(50), CreatorName varchar(100), PriorityLevel int, -- g5
     ProcessId varchar(50),
     ProcessName varchar(200),
     ProcessInstanceName varchar(500),
     PackageName varchar(200),
-    FormId varchar(50),
-    PriorityLevel int,
     SecretLevel int,
-    CreatorName varchar(100),
     CreatorOrganizationId varchar(50),
     CreatorOrganizationName varchar(200)
 );
@@ -187,11 +185,9 @@ CREATE TABLE ProcessActivityInstance (
     ProcessInstanceId varchar(50),
     ActivityName varchar(200),
     ReadDateTime timestamp,
-    ActivityStatus int,
+    ActivityId varchar(50), PartId varchar(50), PartName varchar(100), ActivityStatus int, FinishDateTime timestamp, -- g5
     AlertTimes int,
-    ReceiveDateTime timestamp,
-    PartId varchar(50),
-    PartName varchar(100)
+    ReceiveDateTime timestamp
 );
 
 
@@ -1137,6 +1133,100 @@ CREATE TABLE MBM_BIDFILEDETAIL (
 
 
 -- ==== g5 ====
+-- MM: market projects (MDM), production tasks, publishing, qualifications, money split; tables that other sections
+-- create get the g5 columns in place (marked -- g5).
+CREATE TABLE MDM_PROCOMMONPARAM (
+  PROCOMMONPARAMID varchar(50) PRIMARY KEY, PARAMTYPE varchar(100), PARAMNAME varchar(200), PROJECTTYPEID varchar(50), FLAG int, SORT int);
+CREATE TABLE MDM_PARAMPROATTRIBUTE (
+  PARAMPROATTRIBUTEID varchar(50) PRIMARY KEY, PARAMPROATTRIBUTENAME varchar(200), PROJECTTYPEID varchar(50), PARENTID varchar(50), FLAG int, SORT int);
+CREATE TABLE MDM_PARAMPROJNATURE (PARAMPROJNATUREID varchar(50) PRIMARY KEY, PROJECTTYPEID varchar(50), NATURENAME varchar(200));
+CREATE TABLE MDM_MIDPROATTRIBUTE (
+  MIDPROATTRIBUTEID varchar(50) PRIMARY KEY, MIDMARKETPROJECTID varchar(50), PARAMPROATTRIBUTEID varchar(50),
+  PARAMPROATTRIBUTENAME varchar(200), ATTRIBUTEVALUE varchar(500), SORT int);
+CREATE TABLE MDM_PROATTRIBUTE (
+  PROATTRIBUTEID varchar(50) PRIMARY KEY, MARKETPROJECTID varchar(50), PARAMPROATTRIBUTEID varchar(50),
+  PARAMPROATTRIBUTENAME varchar(200), ATTRIBUTEVALUE varchar(500), SORT int);
+CREATE TABLE MDM_MIDPROESTIMATEVALUES (
+  MIDPROESTIMATEVALUESID varchar(50) PRIMARY KEY, MIDMARKETPROJECTID varchar(50), PARAMSPLITITEMID varchar(50),
+  PARAMSPLITITEMNAME varchar(200), ITEMVALUE numeric(18,2), PARENTID varchar(50), SORT int);
+CREATE TABLE MDM_MARKETPROJECTPHASE (MARKETPROJECTPHASEID varchar(50) PRIMARY KEY, MARKETPROJECTID varchar(50), PHASEID varchar(50), PHASESTATE varchar(50));
+CREATE TABLE EPMS_ParamProjectTypePhase (ParamProjectTypePhaseID varchar(50) PRIMARY KEY, ParamPhaseID varchar(50), ParamProjectTypeID varchar(50));
+CREATE TABLE MDM_TASKISSUEDPHASE (
+  TASKISSUEDPHASEID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50), PHASEID varchar(50), PROJECTCODE varchar(100), MARKETPROJECTID varchar(50));
+CREATE TABLE MDM_TASKREALTEPROJECT (
+  TASKREALTEPROJECTID varchar(50) PRIMARY KEY, ORGANIZATIONID varchar(50), MARKETPROJECTID varchar(50), TASKINFOFORMID varchar(50));
+CREATE TABLE MDM_TASKSTATECHANGEFORM (
+  TASKSTATECHANGEFORMID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50), CHANGEREASON text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MDM_TASKSTATECHANGEDETAIL (
+  TASKSTATECHANGEDETAILID varchar(50) PRIMARY KEY, TASKSTATECHANGEFORMID varchar(50), ORGANIZATIONID varchar(50));
+CREATE TABLE MDM_PROJNOTSIGNFORM (
+  PROJNOTSIGNFORMID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50), REASON text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MDM_PROJNOTSIGNDETAIL (PROJNOTSIGNDETAILID varchar(50) PRIMARY KEY, PROJNOTSIGNFORMID varchar(50), ORGANIZATIONID varchar(50));
+CREATE TABLE FM_RECEIVEPROJECTDETAIL (
+  RECEIVEPROJECTDETAILID varchar(50) PRIMARY KEY, PROJECTID varchar(50), CHARGECONTRACTDETAILID varchar(50),
+  CURRENTCHARGEAMOUNT numeric(18,2), HADCHARGENOINVOICE numeric(18,2), ISINVOICE int);
+CREATE TABLE MM_Publish_ApplyForm (
+  ApplyFormId varchar(50) PRIMARY KEY, SendCode varchar(100), CustomerName varchar(500), CustomerId varchar(50), ProjectId varchar(50),
+  ProjectCode varchar(100), ProjectName varchar(500), Phase varchar(100), PhaseId varchar(50), ContractCode varchar(100),
+  ContractName varchar(500), ContractId varchar(50), ApplyType varchar(50), applyDept varchar(200), applyDepttId varchar(50),
+  applyPeople varchar(100), applyPeopleId varchar(50), applyDate timestamp, Request text, A02 int, A01 int, A0 int, A1 int, A2 int,
+  A3 int, A4 int, OtherNum int, Memo text, ExtendedAttribute text, Sort int, Ext text, PublishType varchar(50),
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MM_Publish_ApplyFormDetail (
+  ApplyFormDetailId varchar(50) PRIMARY KEY, ApplyFormId varchar(50), FileCode varchar(100), FileName varchar(500),
+  SendNum int, SaveNum int, SumNum int, CreateDate timestamp);
+CREATE TABLE MM_Publish_ApplyAddCopyForm (ApplyAddCopyFormId varchar(50) PRIMARY KEY, Memo text, Flag int);
+CREATE TABLE MM_Publish_ApplyReportSendForm (ApplyReportSendFormId varchar(50) PRIMARY KEY, Memo text, Flag int);
+CREATE TABLE MM_Publish_ApplyAddCopyFormDetail (
+  ApplyAddCopyFormDetaiId varchar(50) PRIMARY KEY, ApplyFormDetailId varchar(50), ApplyAddCopyFormId varchar(50), FileCode varchar(100),
+  FileName varchar(500), SendNum int, SaveNum int, ArchiveNum int, SumNum int, A0 int, A1 int, A2 int, A3 int, A4 int, OtherNum int,
+  ZA4 int, ZheA1 numeric(18,2), Version varchar(50), Memo text, Sort int, Ext text, PublishType varchar(50),
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MM_Publish_ApplyReportSendFormDetail (
+  ApplyReportSendFormDetailId varchar(50) PRIMARY KEY, ApplyFormDetailId varchar(50), ApplyReportSendFormId varchar(50),
+  FileCode varchar(100), FileName varchar(500), PapeNum int, SumNum int, Version varchar(50), Memo text, Sort int, Ext text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MQM_CompanyQualifiedEntity (
+  CompanyQualifiedEntityId varchar(50) PRIMARY KEY, QualifiedName varchar(500), QualifiedCode varchar(100), QualifiedGrade varchar(50),
+  SignUnit varchar(500), ExpiryStartDate timestamp, ExpiryEndDate timestamp, FLAG int);
+CREATE TABLE MQM_PersonalQualifiedEntity (PersonalQualifiedEntityId varchar(50) PRIMARY KEY, QualifiedName varchar(500), FLAG int);
+CREATE TABLE MBM_QualifiedBorrowForm (QualifiedBorrowFormId varchar(50) PRIMARY KEY, Memo text, FLAG int);
+CREATE TABLE MQM_CompanyQualifiedSpecialty (
+  CompanyQualifiedSpecialtyId varchar(50) PRIMARY KEY, CompanyQualifiedEntityId varchar(50), SpecialtyName varchar(200),
+  SpecialtyId varchar(50), SpecialtyCode varchar(50), ScopeRemark text, Memo text, Sort int, Ext text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MSM_SysMoneySplitSet (
+  SysMoneySplitSetId varchar(50) PRIMARY KEY, ProjectClassID varchar(50), ProjectClassName varchar(200), YQRatio numeric(18,4),
+  ZLRatio numeric(18,4), Memo text, Sort int, Ext text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MSM_ProjectSplitEntity (
+  ProjectSplitEntityId varchar(50) PRIMARY KEY, SplitDept varchar(200), SplitDeptId varchar(50), ContractName varchar(500),
+  ContractCode varchar(100), ContractId varchar(50), ProjectId varchar(50), ProjectCode varchar(100), ProjectName varchar(500),
+  PhaseName varchar(200), PhaseId varchar(50), SplitMoney numeric(18,2), ApplyPeople varchar(100), ApplyPeopleId varchar(50),
+  ApplyDate timestamp, Memo text, Sort int, Ext text, ProjectClassID varchar(50),
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MSM_ProjectMoneySplitForm (
+  ProjectMoneySplitFormId varchar(50) PRIMARY KEY, InYear int, InMonth int, SplitDept varchar(200), SplitDeptId varchar(50),
+  Memo text, ExtendedAttribute text, Sort int, Ext text, ApplyType int,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MSM_ProjectMoneySplitFormDetail (
+  ApplyFormDetailId varchar(50) PRIMARY KEY, ProjectMoneySplitFormId varchar(50), ProjectSplitEntityId varchar(50), PhaseId varchar(50),
+  ContractId varchar(50), ContractName varchar(500), ProjectName varchar(500), ProjectId varchar(50), SendMoney numeric(18,2),
+  PlanMoney numeric(18,2), NowMoney numeric(18,2), SumPlanMoney numeric(18,2), ManagerCost numeric(18,2), YQRatio numeric(18,4),
+  ZLRatio numeric(18,4), Memo text, Sort int, Ext text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
 
 
 
@@ -1205,9 +1295,13 @@ CREATE TABLE MCM_INVOICEAPPLYFORM (INVOICEAPPLYFORMID varchar(50) PRIMARY KEY, C
 
 -- money (shared with g5/g7)
 CREATE TABLE FM_INVOICECHARGE (INVOICECHARGEID varchar(50) PRIMARY KEY, CONTRACTID varchar(50), INVOICEMN numeric(18,2), USESTATE varchar(50), ISBRING int);
-CREATE TABLE FM_CONTRACTCHARGEFORM (CONTRACTCHARGEFORMID varchar(50) PRIMARY KEY);
+CREATE TABLE FM_CONTRACTCHARGEFORM (CONTRACTCHARGEFORMID varchar(50) PRIMARY KEY,
+    PAYREQUISITIONNAME varchar(500), FLAG int -- g5
+);
 CREATE TABLE FM_RECEIVECORPDETAIL (RECEIVECORPDETAILID varchar(50) PRIMARY KEY, CONTRACTCHARGEFORMID varchar(50), RECEIVEDATE timestamp, CHARGEAMOUNT numeric(18,2), CUSTOMERID varchar(50), CUSTOMERNAME varchar(500), DPAYREQUISITIONNAME varchar(500));
-CREATE TABLE FM_CHARGECONTRACTDETAIL (CHARGECONTRACTDETAILID varchar(50) PRIMARY KEY, CONTRACTCHARGEFORMID varchar(50), CONTRACTID varchar(50), RECEIVECORPDETAILID varchar(50), CURRENTCHARGEAMOUNT numeric(18,2));
+CREATE TABLE FM_CHARGECONTRACTDETAIL (CHARGECONTRACTDETAILID varchar(50) PRIMARY KEY, CONTRACTCHARGEFORMID varchar(50), CONTRACTID varchar(50), RECEIVECORPDETAILID varchar(50), CURRENTCHARGEAMOUNT numeric(18,2),
+    ISHAVEINVOICE int -- g5
+);
 CREATE TABLE MBM_CONTRACTPAYMENTFORM (PAYID varchar(50) PRIMARY KEY, CONTRACTID varchar(50), THISPAYMENT numeric(18,2), FLAG int, CONTRACTCODE varchar(100), CONTRACTNAME varchar(500), CONTRACTTYPE varchar(200), APPLYDEPTNAME varchar(200), PAYDATE timestamp, CONTRACTVALUE numeric(18,2), TOTALPAYMENT varchar(50), TOTALPAYNUM varchar(50), ANNEXNUM int, PAYEE varchar(200), BANK varchar(200), ACCOUNT varchar(100), PAYCONTENT text, FILENUM varchar(20), BUSINESSSTATUS varchar(50), CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp, LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp);
 CREATE TABLE MBM_PROJECTPAYMENT (PAYID varchar(50), PROJID varchar(50), PROJCODE varchar(100), PROJNAME varchar(500), PAYVALUE numeric(18,2), PAYPROJID varchar(50), PRIMARY KEY (PAYID, PROJID));
 CREATE TABLE MBM_PURCHASECONTRACTSPFORM (CHECKID varchar(50) PRIMARY KEY, CONTRACTID varchar(50), ISOLD int, CREATEUSERNAME varchar(100), CREATEDATE timestamp, FLAG int, CONTRACTADDSTATE int, PURCHASECONTRACTTYPE varchar(200), PARAMCONTRACTTYPEID varchar(50), CONTRACTNAME varchar(500), CONTRACTCODE varchar(100), CONTRACTMONEY numeric(18,2), UNDERTAKEDEPTID varchar(50), UNDERTAKEDEPTNAME varchar(200), UNDERTAKEPERSONID varchar(50), UNDERTAKEPERSONNAME varchar(100), APPLYID varchar(50), APPLYNAME varchar(100), CONTRACTRELATIVESID varchar(50), CONTRACTRELATIVESNAME varchar(500), PURCHASETYPE varchar(50), CONTENT text, PARENTID varchar(50), PARENTCONTRACTNAME varchar(500));
@@ -1219,13 +1313,23 @@ CREATE TABLE CRM_CUSTOMERENTITY (CUSTOMERID varchar(50) PRIMARY KEY, CUSTOMERCOD
 CREATE TABLE CRM_SUPPLYENTITY (SUPPLYID varchar(50) PRIMARY KEY, SUPPLYNAME varchar(500), SUPPLYCODE varchar(100), ADDRESS varchar(500), BANKACCOUNT varchar(100), BANKNAME varchar(200), TELEPHONE varchar(50), CONTACTER varchar(100), FLAG int);
 CREATE TABLE CRM_PARAMCUSTOMERTYPE (PARAMCUSTOMERTYPEID varchar(50) PRIMARY KEY, CUSTOMERTYPENAME varchar(100), FLAG int, SORT int);
 CREATE TABLE TSM_TECHPROJECTENTITY (TECHPROJECTID varchar(50) PRIMARY KEY, TECHPROJECTCODE varchar(100), TECHPROJECTNAME varchar(500), TECHPROJECTMGRID varchar(50), TECHPROJECTMGRNAME varchar(100), IMPLEMENTDEPTID varchar(50), IMPLEMENTDEPTNAME varchar(200));
-CREATE TABLE EPMS_PROJECTENTITY (ORGANIZATIONID varchar(50) PRIMARY KEY, PARAMPHASEID varchar(50), PARAMPROJECTTYPEID varchar(50), MARKETPROJECTID varchar(50), PRODUCTIONTASKID varchar(50), PHASENAME varchar(100), PROJECTCODE varchar(100), PROJECTNAME varchar(500));
-CREATE TABLE EPMS_PARAMPROJECTPHASE (PARAMPHASEID varchar(50) PRIMARY KEY, PHASENAME varchar(100), SORT int);
-CREATE TABLE EPMS_PARAMPROJECTTYPE (PARAMPROJECTTYPEID varchar(50) PRIMARY KEY, PROJECTTYPE varchar(100));
+CREATE TABLE EPMS_PROJECTENTITY (ORGANIZATIONID varchar(50) PRIMARY KEY, PARAMPHASEID varchar(50), PARAMPROJECTTYPEID varchar(50), MARKETPROJECTID varchar(50), PRODUCTIONTASKID varchar(50), PHASENAME varchar(100), PROJECTCODE varchar(100), PROJECTNAME varchar(500),
+    PhaseCode varchar(50), CustomerID varchar(50), ParamBasinID varchar(50), ParamBasinName varchar(200), TaskSource varchar(100), PlanProjectType varchar(100), ProjectType varchar(200), ProjectTypeCode varchar(50), ProjectState int, IsAbroad varchar(10), ContractState int, TaskDate timestamp, ParamBusinessPlateID varchar(50), FormDate timestamp, ManagerUserName varchar(100), ManagerUserCode varchar(50), CompleteRate numeric(18,2), CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50), LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100) -- g5
+);
+CREATE TABLE EPMS_PARAMPROJECTPHASE (PARAMPHASEID varchar(50) PRIMARY KEY, PHASENAME varchar(100), SORT int,
+    PhaseNameForShort varchar(50), PhaseCode varchar(50) -- g5
+);
+CREATE TABLE EPMS_PARAMPROJECTTYPE (PARAMPROJECTTYPEID varchar(50) PRIMARY KEY, PROJECTTYPE varchar(100),
+    ProjectTypeCode varchar(50) -- g5
+);
 CREATE TABLE EPMS_PARAMSCHEDULEBASE (PARAMSCHEDULEBASEID varchar(50) PRIMARY KEY, SCHEDULEBASENAME varchar(100), SORT int);
 CREATE TABLE EPMS_PROJECTSPECIALTY (PARAMSPECIALTYID varchar(50), ORGANIZATIONID varchar(50), SPECIALTYNAME varchar(100), PRIMARY KEY (PARAMSPECIALTYID, ORGANIZATIONID));
-CREATE TABLE MDM_MARKETPROJECTENTITY (MARKETPROJECTID varchar(50) PRIMARY KEY, MARKETPROJECTCODE varchar(100), MARKETPROJECTNAME varchar(500), PROJECTTYPEID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100), TENDERRESULT varchar(10), WINDATE timestamp);
-CREATE TABLE MDM_TASKINFOFORM (TASKINFOFORMID varchar(50) PRIMARY KEY, TASKCODE varchar(100), TASKNAME varchar(500), MARKETPROJECTID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100), CUSTOMERID varchar(50), CUSTOMERNAME varchar(500));
+CREATE TABLE MDM_MARKETPROJECTENTITY (MARKETPROJECTID varchar(50) PRIMARY KEY, MARKETPROJECTCODE varchar(100), MARKETPROJECTNAME varchar(500), PROJECTTYPEID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100), TENDERRESULT varchar(10), WINDATE timestamp,
+    PROJECTEDITIONNUMBER varchar(50), CUSTOMERID varchar(50), CUSTOMERNAME varchar(500), CONTACTID varchar(50), CONTACTNAME varchar(100), CONTACTTELEPHONE varchar(100), PROJECTCLASSID varchar(50), PROJECTCLASSNAME varchar(200), BELONGPLATEID varchar(50), PROJECTSTATE varchar(50), CONTRACTVALUE numeric(18,2), BIDSECURITYAMOUNT numeric(18,2), TASKRESOURCE varchar(100), FLAG int, SERVICETYPE varchar(50), PARAMBASINID varchar(50), PARAMBASINNAME varchar(200), PLANPROJECTTYPE varchar(100), ISCHURCHYARD varchar(10) -- g5
+);
+CREATE TABLE MDM_TASKINFOFORM (TASKINFOFORMID varchar(50) PRIMARY KEY, TASKCODE varchar(100), TASKNAME varchar(500), MARKETPROJECTID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100), CUSTOMERID varchar(50), CUSTOMERNAME varchar(500),
+    RECEIVEPROXYDATE timestamp, TASKISSUEDDATE timestamp, TASKSTATE varchar(50), MARKETPROJECTNAME varchar(500), MARKETPROJECTCODE varchar(100), PROJECTTYPEID varchar(50), PROJECTINFOID varchar(50), SIGNSTATE varchar(50), PROXYNUMBER varchar(50), CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50), LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100) -- g5
+);
 CREATE TABLE MBM_TENDERENTITY (TENDERENTITYID varchar(50) PRIMARY KEY, PROJECTTYPEID varchar(50), BELONGPLATEID varchar(50), STARTBIDDATE timestamp, BIDORGDEPTID varchar(50), BIDORGDEPTNAME varchar(200), TENDERRESULT varchar(10), ISSIGNCONTRACT varchar(10), CONTRACTVALUE numeric(18,2), BIDSECURITYISRETURN varchar(10), BIDSECURITYAMOUNT numeric(18,2), MARKETPROJECTID varchar(50), MARKETPROJECTCODE varchar(100), MARKETPROJECTNAME varchar(500), PROJECTINFOID varchar(50), INVITEUNITID varchar(50), BIDCUSTOMERNAME varchar(500), CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp, LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp, FLAG int DEFAULT 0);
 CREATE TABLE MDM_MARKETINFO (MARKERINFOID varchar(50) PRIMARY KEY);
 CREATE TABLE MDM_PROJECTDEVELOPFORM (PROJECTDEVELOPFORMID varchar(50) PRIMARY KEY, CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp, LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp, FLAG int);
@@ -1277,16 +1381,23 @@ CREATE TABLE MBM_BIDPLANFIXORCHANGE (
 CREATE TABLE MBM_PACKAGEDETAIL (PACKAGEDETAILID varchar(50) PRIMARY KEY, BIDPLANFIXORCHANGEID varchar(50),
   PROJECTINFOID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100));
 CREATE TABLE MDM_PROJECTINFOFORM (PROJECTINFOID varchar(50) PRIMARY KEY, TASKNAME varchar(500), PROJECTTYPEID varchar(50),
-  BELONGPLATEID varchar(50), ISOLD int, PROVINCE varchar(50), AREA varchar(50));
+  BELONGPLATEID varchar(50), ISOLD int, PROVINCE varchar(50), AREA varchar(50),
+    PROXYNUMBER varchar(50), MANAGERNAME varchar(100), MANAGERID varchar(50), SERVICETYPE varchar(50), TASKRESOURCE varchar(100), ISCHURCHYARD varchar(10), FROXYDATE timestamp, FILLUSERID varchar(50), FILLUSERNAME varchar(100), IMPLEVEL varchar(50), BELONGDEPTID varchar(50), BELONGDEPTNAME varchar(200), CONDITIONDESCRIPTION text, CUSTOMERID varchar(50), CUSTOMERNAME varchar(500), CONTACTID varchar(50), CONTACTNAME varchar(100), CONTACTTELEPHONE varchar(100), ADDITIONINFO text, OTHERTASKSOURCE varchar(500), RESOURCEEXPLAIN text, TASKGIVESTATE varchar(50), FLAG int, CREATEDATE timestamp, OLDPROJECTINFOID varchar(50) -- g5
+);
 CREATE TABLE EPMS_ParamBusinessPlate (ParamBusinessPlateID varchar(50) PRIMARY KEY, BusinessPlate varchar(200), BELONGPLATENAME varchar(50));
 CREATE TABLE MDM_MIDMARKETPROJECT (MIDMARKETPROJECTID varchar(50) PRIMARY KEY, MARKETPROJECTID varchar(50),
   MARKETPROJECTCODE varchar(100), MARKETPROJECTNAME varchar(500), PROJECTINFOID varchar(50), ISBID varchar(50),
-  BELONGPLATEID varchar(50), MANAGERNAME varchar(100), PROJECTTYPEID varchar(50), BIDSECURITYAMOUNT numeric(18,2));
-CREATE TABLE MDM_MIDMARKETPROJECTPHASE (MIDMARKETPROJECTID varchar(50), PHASEID varchar(50));
+  BELONGPLATEID varchar(50), MANAGERNAME varchar(100), PROJECTTYPEID varchar(50), BIDSECURITYAMOUNT numeric(18,2),
+    PROJECTEDITIONNUMBER varchar(50), ISNEWPROJECT varchar(10), CONTRACTVALUE numeric(18,2), MANAGERID varchar(50) -- g5
+);
+CREATE TABLE MDM_MIDMARKETPROJECTPHASE (MIDMARKETPROJECTID varchar(50), PHASEID varchar(50),
+    MIDMARKETPROJECTPHASEID varchar(50) -- g5
+);
 CREATE TABLE ESD_PARAMPROJECTPHASE (PHASEID varchar(50) PRIMARY KEY, PHASENAME varchar(200), PARENTPHASEID varchar(50), PHASECODE varchar(50));
 CREATE TABLE ESD_PARAMPROJECTTYPE (PROJECTTYPEID varchar(50) PRIMARY KEY, PROJECTTYPENAME varchar(200));
 CREATE TABLE ESD_PROJECTPHASEENTITY (ORGANIZATIONID varchar(50) PRIMARY KEY, MARKETPROJECTID varchar(50), PROJECTNAME varchar(500),
-  PROJECTCODE varchar(100), PHASEID varchar(50), SIGNSTATE varchar(50), DESIGNID varchar(50), DESIGNNAME varchar(100));
+  PROJECTCODE varchar(100), PHASEID varchar(50), SIGNSTATE varchar(50), DESIGNID varchar(50), DESIGNNAME varchar(100)
+);
 CREATE TABLE MBM_BIDRESULTENTITY (BIDRESULTENTITYID varchar(50) PRIMARY KEY, OLDBIDPLANFIXCHANGEID varchar(50), PROJECTTYPEID varchar(50),
   CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp,
   LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp, FLAG int DEFAULT 0);
@@ -1310,7 +1421,9 @@ CREATE TABLE MBM_MIDMARKETPROJECTPHASE (MIDMARKETPROJECTID varchar(50), PHASEID 
 CREATE TABLE MBM_BIDPROJECTENTITY (BIDPROJECTENTITYID varchar(50), BIDPRODUCTENTITYID varchar(50), TENDERENTITYID varchar(50), MARKETPROJECTID varchar(50),
   BASICCALCUAMOUNT numeric(18,2), BIDPRICE numeric(18,2), OTHERBIDDINGNAME varchar(500), BIDPRICEDOWNFLOATPRO numeric(18,4),
   OSTATICINVESTAMOUNT numeric(18,2), OTHERBIDDINGUNITPRICE numeric(18,2), OBIDPRICEDOWNFLOATPRO numeric(18,4));
-CREATE TABLE MBM_OTHERBIDUNIT (OTHERBIDUNITID varchar(50) PRIMARY KEY, BIDPRODUCTENTITYID varchar(50), TENDERENTITYID varchar(50));
+CREATE TABLE MBM_OTHERBIDUNIT (OTHERBIDUNITID varchar(50) PRIMARY KEY, BIDPRODUCTENTITYID varchar(50), TENDERENTITYID varchar(50),
+    MIDMARKETPROJECTID varchar(50), BIDUNITNAME varchar(500) -- g5
+);
 -- purchasing
 CREATE TABLE MBM_PURCHASEAPPLYORBGFORM (APPLYID varchar(50) PRIMARY KEY, APPLYCODE varchar(50), APPLYBCODE varchar(50), APPLYBIGTYPE varchar(50),
   APPLYORBG int, FLAG int, RECEIVETIME timestamp, OPINION varchar(50), ISEFFECTIVE int, PARENTID varchar(50), EXTENDEDATTRIBUTE text,
@@ -1321,7 +1434,9 @@ CREATE TABLE MBM_RECOMMENDUNIT (UINTID varchar(50) PRIMARY KEY, APPLYID varchar(
 CREATE TABLE MBM_DELEGATEDETAIL (DELEGATEDETAILID varchar(50) PRIMARY KEY, APPLYID varchar(50), SpecialtyID varchar(50), RollID varchar(50));
 CREATE TABLE EPMS_ParamSpecialty (ParamSpecialtyID varchar(50) PRIMARY KEY, SpecialtyName varchar(200), SpecialtyCode varchar(50));
 CREATE TABLE EPMS_WBSEntity (WBSID varchar(50) PRIMARY KEY, WBSCode varchar(100), WBSName varchar(200));
-CREATE TABLE MDM_PROESTIMATEVALUES (PROESTIMATEVALUESID varchar(50), MARKETPROJECTID varchar(50), PARAMSPLITITEMID varchar(50), ItemValue numeric(18,2));
+CREATE TABLE MDM_PROESTIMATEVALUES (PROESTIMATEVALUESID varchar(50), MARKETPROJECTID varchar(50), PARAMSPLITITEMID varchar(50), ItemValue numeric(18,2),
+    PARAMSPLITITEMNAME varchar(200), PARENTID varchar(50), SORT int -- g5
+);
 CREATE TABLE MBM_LEADINGGROUPMEMBERS (GROUPID varchar(50) PRIMARY KEY, MEMBERID varchar(50), MEMBERCODE varchar(50), MEMBERNAME varchar(100),
   ISLEADER varchar(20), FLAG int);
 CREATE TABLE MBM_TENDERAPPROVALFORM (INVISIBLEASSETID varchar(50) PRIMARY KEY, PURCHASECODE varchar(50), FLAG int, INVISIBLEASSETNAME varchar(200),
@@ -1465,6 +1580,11 @@ CREATE TABLE TaskInfo (TaskInfoID varchar(36) PRIMARY KEY, TaskName varchar(500)
 CREATE TABLE Contract (ContractID varchar(36) PRIMARY KEY, ContractName varchar(500), ContractCode varchar(100), SignDate timestamp, TypeID varchar(36));
 CREATE TABLE ContractType (TYPEID varchar(36) PRIMARY KEY, ContentType varchar(50));
 
-
-
-
+-- g5 views over tables of several sections
+CREATE VIEW V_MM_MDM_MARKETPROJECTRELPHASE AS
+  SELECT A.MARKETPROJECTID, string_agg(P.PhaseName, ',' ORDER BY P.PhaseCode) AS PHASEINFO
+  FROM MDM_MARKETPROJECTPHASE A JOIN EPMS_ParamProjectPhase P ON A.PHASEID = P.ParamPhaseID
+  GROUP BY A.MARKETPROJECTID;
+CREATE VIEW V_MM_MCM_CONTRACTRECEIVECORPDETAIL AS
+  SELECT C.CONTRACTID, C.CONTRACTCODE, C.CONTRACTNAME, D.CURRENTCHARGEAMOUNT
+  FROM FM_CHARGECONTRACTDETAIL D JOIN MCM_CONTRACTENTITY C ON D.CONTRACTID = C.CONTRACTID;

@@ -1,11 +1,8 @@
 using System.Data;
 using System.Data.Common;
-using Belbeto.Data;
 using Belbeto.Portal;
-using Belbeto.Security;
-using EDPortal.BLL.ORG;
+using Belbeto.Framework;
 using Belbeto.SqlDialect;
-using EDPortal.Config;
 
 namespace EDPortal.BLL.MM.MDM
 {
