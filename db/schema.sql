@@ -155,14 +155,16 @@ CREATE VIEW sys.extended_properties AS SELECT 0 AS major_id, 0 AS minor_id, ''::
 CREATE TABLE OrganizationRoles (
     RoleId varchar(50) PRIMARY KEY,
     RoleName varchar(200),
-    OrganizationType int
+    OrganizationType int,
+    RoleScope int -- g3: 2 = project role
 );
 
 CREATE TABLE OrganizationUsersInRoles (
     UserId varchar(50),
     RoleId varchar(50),
     OrganizationId varchar(50),
-    LeaveDate timestamp
+    LeaveDate timestamp,
+    ConfigState int, SpecialtyId varchar(50), SpecialtyOfProjectEntityId varchar(50) -- g3: project roles
 );
 
 -- The workflow engine's process and activity instances, by the business record they carry.
@@ -854,6 +856,19 @@ CREATE TABLE EHR_INSTTRAINPLANADJUSTDT (
 
 
 
+
+-- EPMS project-level units: the project's leaders and design masters, and its specialties
+CREATE TABLE PROJECTPHASEENTITY (
+    ORGANIZATIONID varchar(50) PRIMARY KEY,
+    PRIORID varchar(50), SUBMASTERDESIGNID varchar(50), SUBMASTERDESIGNBID varchar(50),
+    SPECIALTYID varchar(50), SPECIALTYOFPROJECTENTITYID varchar(50));
+CREATE TABLE PROJECTPHASEDESIGNMASTER (
+    ORGANIZATIONID varchar(50), DESIGNID varchar(50),
+    SPECIALTYID varchar(50), SPECIALTYOFPROJECTENTITYID varchar(50),
+    PRIMARY KEY (ORGANIZATIONID, DESIGNID));
+CREATE TABLE SPECIALTYOFPROJECTENTITY (
+    SPECIALTYOFPROJECTENTITYID varchar(50) PRIMARY KEY,
+    SPECIALTYID varchar(50), ORGANIZATIONID varchar(50), FLAG int);
 
 -- EPMS notify form (workflow smoke-test form)
 CREATE TABLE EPMS_PROJECTNOTIFYFORM (PROJECTNOTIFYFORMID varchar(50) PRIMARY KEY);

@@ -4,6 +4,9 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using EDPortal.BLL.EHR.TrainManagement;
+using Belbeto.Organization.Standard;
+using Belbeto.XPDL.Common;
+using EDPortal.BLL.EPMS;
 using EDPortal.BLL.EPMS.Test;
 using Xunit;
 
@@ -205,6 +208,33 @@ namespace EDPortal.BLL.Tests
             InTransaction(t => adjust.UpdateYearInstTrainPlanEntity(entities, adjust.GetAdjustRecordByAdjustFormId(""), cancels, "G3A1", t));
             Assert.Equal(0, adjust.GetDetailListOfAdjustmentForm(" AND YEAR='2034'").Rows.Count);
             Assert.Equal(0, adjust.HasCanceledInEntity("G3E1"));
+        }
+
+        [Fact]
+        public void J12_EpmsProject_ParticipantsAndRoleUsers()
+        {
+            Participant p = Assert.IsType<Participant>(Assert.Single(new EPMSProject().ResolveParticipant(null)));
+            Assert.Equal(("9CA643E9-9E1E-4E29-9A70-89CBA0EF8147", "王小明", "技术部"), (p.Id, p.Name, p.OwnerOrgName));
+
+            const string manager = "93000000-0000-0000-0000-000000000001", engineer = "93000000-0000-0000-0000-000000000002";
+            const string project = "93000000-0000-0000-0000-0000000000AA";
+            db.Exec($@"INSERT INTO OrganizationUsers (UserId, LoginId) VALUES ('{manager}', 'g3wang'), ('{engineer}', 'g3li');
+                INSERT INTO PROJECTPHASEENTITY (ORGANIZATIONID, PRIORID) VALUES ('G3PP1', NULL);
+                INSERT INTO PROJECTPHASEDESIGNMASTER (ORGANIZATIONID, DESIGNID) VALUES ('G3PP1', '{manager.ToLower()}');
+                INSERT INTO OrganizationRoles (RoleId, RoleName, RoleScope) VALUES ('G3R1', '专业负责人', 2);
+                INSERT INTO OrganizationUsersInRoles (UserId, RoleId, OrganizationId, ConfigState, SpecialtyId) VALUES
+                    ('{engineer}', 'G3R1', 'G3PP1', 1, 'S1'), ('{engineer}', 'G3R1', '{project}', 1, 'S1'), ('{manager}', 'G3R1', '{project}', 1, 'S2');
+                INSERT INTO SPECIALTYOFPROJECTENTITY VALUES ('G3SP1', 'S1', '{project}', 1);");
+            Assert.NotNull(EPMSProject.GetProjectInfo("G3PP1"));
+            Assert.Null(EPMSProject.GetProjectInfo(""));
+
+            Assert.Equal("g3wang", Assert.Single(EPMSProject.GetProjectUsersByRole("g3pp1", "项目经理", null)).LoginId);
+            Assert.True(EPMSProject.IsUserInProjectRole(new User { LoginId = "g3li" }, "G3PP1", "专业负责人", "S1"));
+            Assert.False(EPMSProject.IsUserInProjectRole(new User { LoginId = "g3li" }, "G3PP1", "专业负责人", "S2"));
+            Assert.False(EPMSProject.IsUserInProjectRole(new User { LoginId = "g3li" }, "", "专业负责人", null));
+
+            Assert.Equal(2, EPMSProject.GetProjectAllUsers(project.ToLower(), false).Count);
+            Assert.Equal("g3li", Assert.Single(EPMSProject.GetProjectAllUsers(project, true)).LoginId);
         }
 
         [Fact]

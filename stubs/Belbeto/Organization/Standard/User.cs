@@ -10,5 +10,7 @@ namespace Belbeto.Organization.Standard
         public string Id { get { return UserId; } set { UserId = value; } }
 
         public string UserName { get; set; }
+
+        public string LoginId { get; set; }
     }
 }

@@ -16,9 +16,9 @@ namespace Belbeto.Organization.Standard
                 return users;
             string ids = string.Join(",", userIds.Select(id => "'" + id.ToString().ToUpper().Replace("'", "''") + "'"));
             DataTable table = DatabaseFactory.CreateDatabase("PortalDataBase").ExecuteDataSet(CommandType.Text,
-                "SELECT UserId, UserName FROM OrganizationUsers WHERE UPPER(UserId) IN (" + ids + ")").Tables[0];
+                "SELECT UserId, UserName, LoginId FROM OrganizationUsers WHERE UPPER(UserId) IN (" + ids + ")").Tables[0];
             foreach (DataRow row in table.Rows)
-                users.Add(new User { UserId = row["UserId"].ToString(), UserName = row["UserName"] as string });
+                users.Add(new User { UserId = row["UserId"].ToString(), UserName = row["UserName"] as string, LoginId = row["LoginId"] as string });
             return users;
         }
     }
