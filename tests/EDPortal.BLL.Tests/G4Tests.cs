@@ -95,6 +95,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("张三", Assert.Single(users).UserName);
             Assert.Single(CommonFunction.GetProjectAllUsers(org));
             Assert.Null(CommonFunction.GetOrganizationUsersByRoles(org, null));
+            Assert.Null(CommonFunction.GetProjectAllUsers(Guid.NewGuid().ToString()));
 
             var ddl = new DropDownList();
             CommonFunction.FillDeptDDLByID(ddl, 2);
@@ -186,6 +187,7 @@ namespace EDPortal.BLL.Tests
             DataTable flags = db.Query("SELECT FormId, Flag FROM WorkflowFormDefinition WHERE FormCode='G4F' ORDER BY FormId");
             Assert.Equal(new object[] { 1, 0 }, new[] { flags.Rows[0]["Flag"], flags.Rows[1]["Flag"] });
             Assert.True(FormHelper.DeleteForm(second.ToString()));
+            Assert.False(FormHelper.DeleteForm(null));
         }
 
         [Fact]
@@ -290,6 +292,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(2, BMHelper.GetOldToDoItemsNum("G4U12", ""));
             Assert.Equal("G4X12", BMHelper.GetDICPUserIdByLoginId("zhangsan"));
             Assert.Equal("", BMHelper.GetDICPUserIdByLoginId("nobody"));
+            Assert.Empty(BMHelper.GetOldToDoList(-1, 10, "G4U12", " AND a.NoSuchColumn=1").Rows.Cast());
             Assert.Equal("G4K12", BMHelper.GetKPMSUserIdByLoginId("zhangsan", AppConfig.PortalDataBase));
 
             Assert.Equal("G4A12", Assert.Single(BMHelper.GetYSToDoList(0, 10, "G4U12", "", "", AppConfig.WorkflowDataBase).Rows.Cast())["ACTIVITYINSTANCEID"]);
@@ -307,6 +310,7 @@ namespace EDPortal.BLL.Tests
             Assert.Single(form.GetRelFileByFileSourceId("S1").Rows.Cast());
             Assert.Equal("SELECT * FROM MBM_BIDPLANFIXORCHANGE WHERE BIDPLANFIXORCHANGEID='G4X1'", form.InitBusinessObjectData()["MBM_BIDPLANFIXORCHANGE"]);
             form.Update(null);
+            Assert.EndsWith("BIDPLANFIXORCHANGEID=''", new BidPlanFixOrChange().InitBusinessObjectData()["MBM_BIDPLANFIXORCHANGE"]);
             Assert.Equal("B-01", Scalar("SELECT BidNumber FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
             form.DeleteFileByFileId("G4F2");
             Assert.Single(form.GetRelFileByBid("").Rows.Cast());
