@@ -23,6 +23,13 @@ CREATE TABLE OrganizationOfficial (
     Flag int DEFAULT 1
 );
 
+-- The organizations (departments and projects); OrganizationOfficial holds the official departments.
+CREATE TABLE OrganizationUnit (
+    OrganizationId varchar(50) PRIMARY KEY,
+    OrganizationName varchar(200),
+    OrganizationCode varchar(50)
+);
+
 CREATE TABLE OrganizationUsers (
     UserId varchar(50) PRIMARY KEY,
     UserCode varchar(50),
@@ -100,7 +107,22 @@ CREATE TABLE WorkflowFormDefinition (
     FormID varchar(50) PRIMARY KEY,
     FormName varchar(200),
     XPDLID varchar(50),
-    PackageName varchar(200)
+    PackageName varchar(200),
+    ObjectId varchar(50) UNIQUE,
+    FormCode varchar(100),
+    FormType varchar(100),
+    TypeIndex int,
+    FormUri varchar(500),
+    Sort int,
+    IsPublic int,
+    PrimaryVersion varchar(20),
+    MinorVersion varchar(20),
+    ModuleId varchar(50),
+    IsXForm int,
+    AppAcl int,
+    StartMode int,
+    FormIcon varchar(200),
+    Flag int
 );
 
 -- The portal's serial numbers: USP_Portal_GetSerialNumber(name, flag) hands out the next number of that name and flag.
@@ -133,28 +155,41 @@ CREATE VIEW sys.extended_properties AS SELECT 0 AS major_id, 0 AS minor_id, ''::
 CREATE TABLE OrganizationRoles (
     RoleId varchar(50) PRIMARY KEY,
     RoleName varchar(200),
-    OrganizationType int
+    OrganizationType int,
+    RoleScope int -- g3: 2 = project role
 );
 
 CREATE TABLE OrganizationUsersInRoles (
     UserId varchar(50),
     RoleId varchar(50),
     OrganizationId varchar(50),
-    LeaveDate timestamp
+    LeaveDate timestamp,
+    ConfigState int, SpecialtyId varchar(50), SpecialtyOfProjectEntityId varchar(50) -- g3: project roles
 );
 
 -- The workflow engine's process and activity instances, by the business record they carry.
 CREATE TABLE WorkflowProcessInstance (
     ProcessInstanceId varchar(50) PRIMARY KEY,
     BusinessId varchar(50),
-    ProcessStatus int
+    ProcessStatus int,
+    FormId varchar(50), CreatorName varchar(100), PriorityLevel int, -- g5
+    ProcessId varchar(50),
+    ProcessName varchar(200),
+    ProcessInstanceName varchar(500),
+    PackageName varchar(200),
+    SecretLevel int,
+    CreatorOrganizationId varchar(50),
+    CreatorOrganizationName varchar(200)
 );
 
 CREATE TABLE ProcessActivityInstance (
     ActivityInstanceId varchar(50) PRIMARY KEY,
     ProcessInstanceId varchar(50),
     ActivityName varchar(200),
-    ReadDateTime timestamp
+    ReadDateTime timestamp,
+    ActivityId varchar(50), PartId varchar(50), PartName varchar(100), ActivityStatus int, FinishDateTime timestamp, -- g5
+    AlertTimes int,
+    ReceiveDateTime timestamp
 );
 
 
@@ -822,15 +857,391 @@ CREATE TABLE EHR_INSTTRAINPLANADJUSTDT (
 
 
 
+-- EPMS project-level units: the project's leaders and design masters, and its specialties
+CREATE TABLE PROJECTPHASEENTITY (
+    ORGANIZATIONID varchar(50) PRIMARY KEY,
+    PRIORID varchar(50), SUBMASTERDESIGNID varchar(50), SUBMASTERDESIGNBID varchar(50),
+    SPECIALTYID varchar(50), SPECIALTYOFPROJECTENTITYID varchar(50));
+CREATE TABLE PROJECTPHASEDESIGNMASTER (
+    ORGANIZATIONID varchar(50), DESIGNID varchar(50),
+    SPECIALTYID varchar(50), SPECIALTYOFPROJECTENTITYID varchar(50),
+    PRIMARY KEY (ORGANIZATIONID, DESIGNID));
+CREATE TABLE SPECIALTYOFPROJECTENTITY (
+    SPECIALTYOFPROJECTENTITYID varchar(50) PRIMARY KEY,
+    SPECIALTYID varchar(50), ORGANIZATIONID varchar(50), FLAG int);
+
 -- EPMS notify form (workflow smoke-test form)
 CREATE TABLE EPMS_PROJECTNOTIFYFORM (PROJECTNOTIFYFORMID varchar(50) PRIMARY KEY);
 
 -- ==== g4 ====
 
+-- Workflow helpers (FormHelper): users' reusable opinions, activity opinions, followed and linked processes.
+CREATE TABLE WorkflowUserOpinion (
+    OpinionId varchar(50) PRIMARY KEY,
+    OpinionContent text,
+    CreateUserId varchar(50),
+    CreateUserName varchar(100),
+    CreateDate timestamp
+);
+
+CREATE TABLE ActivityInstanceExtend (
+    ActivityInstanceId varchar(50) PRIMARY KEY,
+    ProcessInstanceId varchar(50),
+    OpinionContent text
+);
+
+CREATE TABLE WorkflowAttentionMapping (
+    ProcessInstanceId varchar(50),
+    UserId varchar(50),
+    CreateDate timestamp,
+    PRIMARY KEY (ProcessInstanceId, UserId)
+);
+
+CREATE TABLE WorkflowLinkedMapping (
+    MainProcessId varchar(50),
+    LinkedProcessId varchar(50),
+    LinkedProcessStartDate timestamp,
+    CreaterId varchar(50),
+    CreaterName varchar(100),
+    PRIMARY KEY (MainProcessId, LinkedProcessId)
+);
+
+-- Links a process to a main process once, dated by the linked process's first activity; gives the rows added.
+CREATE FUNCTION P_WF_ADDWORKFLOWMAPPING(p_mainid varchar, p_linkid varchar, p_createrid varchar, p_createname varchar)
+RETURNS int LANGUAGE sql AS $$
+    WITH added AS (
+        INSERT INTO WorkflowLinkedMapping (MainProcessId, LinkedProcessId, LinkedProcessStartDate, CreaterId, CreaterName)
+        SELECT p_mainid, p_linkid, (SELECT MIN(ReceiveDateTime) FROM ProcessActivityInstance WHERE ProcessInstanceId = p_linkid),
+               p_createrid, p_createname
+        WHERE NOT EXISTS (SELECT 1 FROM WorkflowLinkedMapping WHERE MainProcessId = p_mainid AND LinkedProcessId = p_linkid)
+        RETURNING 1)
+    SELECT COUNT(*)::int FROM added;
+$$;
+
+-- The pending activities of the process instances.
+CREATE VIEW V_WF_EXEINGFLOW AS
+SELECT P.ActivityInstanceId, W.ProcessInstanceId, W.FormId, W.BusinessId, P.PartId, P.ActivityName
+FROM ProcessActivityInstance P
+JOIN WorkflowProcessInstance W ON W.ProcessInstanceId = P.ProcessInstanceId
+WHERE P.ActivityStatus = 1;
+
+-- Delegations of a user's work on a form (to-do lists) and forwarded (CC) activities.
+CREATE TABLE ActivityWorkConsign (
+    UserId varchar(50),
+    ConsignUserId varchar(50),
+    FormId varchar(50),
+    StartDate timestamp,
+    EndDate timestamp,
+    PRIMARY KEY (UserId, ConsignUserId, FormId)
+);
+
+CREATE TABLE ActivityInstanceForward (
+    ActivityInstanceForwardId varchar(50) PRIMARY KEY,
+    ProcessInstanceId varchar(50),
+    FormId varchar(50),
+    ReceiveUserId varchar(50),
+    ReadDateTime timestamp
+);
+
+-- Daily serial numbers per business (CommonFunction.CreateSerialNumber): the next number of the day.
+CREATE TABLE SerialNumber (
+    BusinessName varchar(100),
+    SerialDate varchar(8),
+    SerialNum int,
+    PRIMARY KEY (BusinessName, SerialDate)
+);
+
+CREATE FUNCTION USP_GetSerialNumber(p_businessname varchar, p_serialdate varchar) RETURNS int LANGUAGE sql AS $$
+    INSERT INTO SerialNumber VALUES (p_businessname, p_serialdate, 1)
+    ON CONFLICT (BusinessName, SerialDate) DO UPDATE SET SerialNum = SerialNumber.SerialNum + 1
+    RETURNING SerialNum;
+$$;
+
+CREATE TABLE MutualFilePlan (
+    MutualFilePlanId varchar(50) PRIMARY KEY,
+    RollId varchar(50),
+    MutualFileCode varchar(100)
+);
+
+-- Budget screens: warning lamps by rate band (WarnType 0 income, 1 expense) and the yearly budgeting flows.
+CREATE TABLE WarnData (
+    WarnDataId varchar(50) PRIMARY KEY,
+    WarnMinNum numeric(18,4),
+    WarnMaxNum numeric(18,4),
+    WarnType varchar(10),
+    WarnUrl varchar(500)
+);
+
+CREATE TABLE YearBudgetingFlow (
+    YearBudgetingFlowId varchar(50) PRIMARY KEY,
+    FillInYear int,
+    CentralizedDeptName varchar(200)
+);
+
+-- Budget management (BMKPMS catalog): cost items, flow-to-project rules, budget execution rows and the execution sheet.
+CREATE TABLE ParamCostItems (
+    ParamCostItemsId varchar(50) PRIMARY KEY,
+    ParamCostItemsName varchar(200),
+    ParentCostItemsId varchar(50),
+    InUse int
+);
+
+CREATE TABLE ParamPlatFlow (
+    ParamPlatFlowId varchar(50) PRIMARY KEY,
+    App_Code varchar(20)
+);
+
+CREATE TABLE ParamFlowProjects (
+    ParamFlowProjectsId varchar(50) PRIMARY KEY,
+    ParamPlatFlowId varchar(50),
+    FirstLevelProjectId varchar(50)
+);
+
+CREATE TABLE ParamProjectDetail (
+    ParamProjectDetailId varchar(50) PRIMARY KEY,
+    ProjectId varchar(50),
+    ParamFlowProjectsId varchar(50),
+    Para1 varchar(500),
+    Para2 varchar(500),
+    Para3 varchar(500)
+);
+
+CREATE TABLE BMISBudgetProjectExecuteEntity (
+    BudgetProjectExecuteEntityId varchar(50) PRIMARY KEY,
+    ParentExeId varchar(50),
+    CurrentRecordType int,
+    IsAddLower int,
+    ParamBizTable varchar(100),
+    BudgetProjectId varchar(50),
+    BudgetProjectCode varchar(100),
+    BudgetProjectName varchar(200),
+    BudgetProjectInfoId varchar(50),
+    FirstLevelBudgetProjectId varchar(50),
+    ParamCostItemsId varchar(50),
+    ProjectLevel int,
+    FillInYear int,
+    BusinessDeptId varchar(50), BusinessDeptCode varchar(50), BusinessDeptName varchar(200),
+    PrepareDeptId varchar(50), PrepareDeptCode varchar(50), PrepareDeptName varchar(200),
+    Y numeric(18,2), YE numeric(18,2), YF numeric(18,2),
+    M1 numeric(18,2), M2 numeric(18,2), M3 numeric(18,2), M4 numeric(18,2), M5 numeric(18,2), M6 numeric(18,2),
+    M7 numeric(18,2), M8 numeric(18,2), M9 numeric(18,2), M10 numeric(18,2), M11 numeric(18,2), M12 numeric(18,2),
+    ME1 numeric(18,2), ME2 numeric(18,2), ME3 numeric(18,2), ME4 numeric(18,2), ME5 numeric(18,2), ME6 numeric(18,2),
+    ME7 numeric(18,2), ME8 numeric(18,2), ME9 numeric(18,2), ME10 numeric(18,2), ME11 numeric(18,2), ME12 numeric(18,2),
+    MF1 numeric(18,2), MF2 numeric(18,2), MF3 numeric(18,2), MF4 numeric(18,2), MF5 numeric(18,2), MF6 numeric(18,2),
+    MF7 numeric(18,2), MF8 numeric(18,2), MF9 numeric(18,2), MF10 numeric(18,2), MF11 numeric(18,2), MF12 numeric(18,2)
+);
+
+CREATE VIEW USV_BudgetProjectExe AS SELECT * FROM BMISBudgetProjectExecuteEntity;
+
+CREATE TABLE BizTables (
+    BizId varchar(50) PRIMARY KEY,
+    BizCode varchar(100),
+    BizName varchar(200)
+);
+
+CREATE VIEW USV_BizTablesView AS SELECT BizId, BizCode, BizName FROM BizTables;
+
+-- The ancestors (ExeId, level) of a budget project's execution row of a year, for its prepare or its business dept.
+CREATE FUNCTION USF_BMIS_GetParentProjectInfo(p_budgetprojectid varchar, p_year varchar, p_preparedeptid varchar)
+RETURNS TABLE (ExeId varchar, plevel int) LANGUAGE sql AS $$
+    WITH RECURSIVE up AS (
+        SELECT e.ParentExeId AS ExeId, 1 AS plevel FROM BMISBudgetProjectExecuteEntity e
+        WHERE upper(e.BudgetProjectId) = upper(p_budgetprojectid) AND e.FillInYear::varchar = p_year
+          AND e.PrepareDeptId = p_preparedeptid AND e.ParentExeId IS NOT NULL
+        UNION ALL
+        SELECT e.ParentExeId, up.plevel + 1 FROM BMISBudgetProjectExecuteEntity e
+        JOIN up ON e.BudgetProjectExecuteEntityId = up.ExeId WHERE e.ParentExeId IS NOT NULL)
+    SELECT ExeId, plevel FROM up;
+$$;
+
+CREATE FUNCTION USF_BMIS_GetParentProjectInfo2(p_budgetprojectid varchar, p_year varchar, p_businessdeptid varchar)
+RETURNS TABLE (ExeId varchar, plevel int) LANGUAGE sql AS $$
+    WITH RECURSIVE up AS (
+        SELECT e.ParentExeId AS ExeId, 1 AS plevel FROM BMISBudgetProjectExecuteEntity e
+        WHERE upper(e.BudgetProjectId) = upper(p_budgetprojectid) AND e.FillInYear::varchar = p_year
+          AND e.BusinessDeptId = p_businessdeptid AND e.ParentExeId IS NOT NULL
+        UNION ALL
+        SELECT e.ParentExeId, up.plevel + 1 FROM BMISBudgetProjectExecuteEntity e
+        JOIN up ON e.BudgetProjectExecuteEntityId = up.ExeId WHERE e.ParentExeId IS NOT NULL)
+    SELECT ExeId, plevel FROM up;
+$$;
+
+CREATE TABLE BM_BUDPROEXESHEET (
+    BudProExeSheetId varchar(50) PRIMARY KEY,
+    RelBussinessId varchar(50),
+    IsConfirm int,
+    ConfirmDate timestamp,
+    HandleUserId varchar(50),
+    HandleUserName varchar(100),
+    BudgetProjectId varchar(50),
+    BudProExeEntityId varchar(50),
+    ParentExeId varchar(50),
+    Year varchar(4),
+    Month varchar(2),
+    BusinessDeptId varchar(50),
+    PrepareDeptId varchar(50),
+    ThisYE numeric(18,2)
+);
+
+-- The legacy OA workflow (DICP catalog): applications, process instances, work items, delegations, users.
+CREATE TABLE App_Dict (
+    App_Code int PRIMARY KEY,
+    App_Name varchar(200),
+    App_Type varchar(20),
+    App_IsEnabled int,
+    SortIndex int
+);
+
+CREATE TABLE WF_Proc_Inst (
+    Proc_Id int PRIMARY KEY,
+    Proc_Name varchar(500),
+    Impo_Level int,
+    Creator_Name varchar(100),
+    Creator_DeptName varchar(200),
+    Secret int,
+    Start_Time timestamp,
+    End_Time timestamp,
+    Data_Locator varchar(100),
+    Flow_Tag int
+);
+
+CREATE TABLE WF_Work_Items (
+    Proc_Id int,
+    Task_Id int,
+    App_Code int,
+    Read_Time timestamp,
+    Rece_Time timestamp,
+    Part_Id varchar(50),
+    Part_Name varchar(100),
+    Part_DeptName varchar(200),
+    Part_DeptId varchar(50),
+    Current_Acti varchar(100),
+    Finish_Time timestamp,
+    Assignee_Id varchar(50),
+    Assignee_Name varchar(100),
+    Task_Stat int,
+    PRIMARY KEY (Proc_Id, Task_Id)
+);
+
+CREATE TABLE Org_Delegates (
+    Agent_Id varchar(50),
+    UserId varchar(50),
+    App_Code int,
+    Start_Time timestamp,
+    End_Time timestamp,
+    PRIMARY KEY (Agent_Id, UserId, App_Code)
+);
+
+CREATE TABLE Org_Users (
+    UserId varchar(50) PRIMARY KEY,
+    Login_Id varchar(100)
+);
+
+-- Attachments of the bid plan fix/change form (MBM_BIDPLANFIXORCHANGE, g7 section).
+CREATE TABLE MBM_BIDFILEDETAIL (
+    FileDetailId varchar(50) PRIMARY KEY,
+    BidPlanFixOrChangeId varchar(50),
+    FileSourceId varchar(50)
+);
+
 
 
 
 -- ==== g5 ====
+-- MM: market projects (MDM), production tasks, publishing, qualifications, money split; tables that other sections
+-- create get the g5 columns in place (marked -- g5).
+CREATE TABLE MDM_PROCOMMONPARAM (
+  PROCOMMONPARAMID varchar(50) PRIMARY KEY, PARAMTYPE varchar(100), PARAMNAME varchar(200), PROJECTTYPEID varchar(50), FLAG int, SORT int);
+CREATE TABLE MDM_PARAMPROATTRIBUTE (
+  PARAMPROATTRIBUTEID varchar(50) PRIMARY KEY, PARAMPROATTRIBUTENAME varchar(200), PROJECTTYPEID varchar(50), PARENTID varchar(50), FLAG int, SORT int);
+CREATE TABLE MDM_PARAMPROJNATURE (PARAMPROJNATUREID varchar(50) PRIMARY KEY, PROJECTTYPEID varchar(50), NATURENAME varchar(200));
+CREATE TABLE MDM_MIDPROATTRIBUTE (
+  MIDPROATTRIBUTEID varchar(50) PRIMARY KEY, MIDMARKETPROJECTID varchar(50), PARAMPROATTRIBUTEID varchar(50),
+  PARAMPROATTRIBUTENAME varchar(200), ATTRIBUTEVALUE varchar(500), SORT int);
+CREATE TABLE MDM_PROATTRIBUTE (
+  PROATTRIBUTEID varchar(50) PRIMARY KEY, MARKETPROJECTID varchar(50), PARAMPROATTRIBUTEID varchar(50),
+  PARAMPROATTRIBUTENAME varchar(200), ATTRIBUTEVALUE varchar(500), SORT int);
+CREATE TABLE MDM_MIDPROESTIMATEVALUES (
+  MIDPROESTIMATEVALUESID varchar(50) PRIMARY KEY, MIDMARKETPROJECTID varchar(50), PARAMSPLITITEMID varchar(50),
+  PARAMSPLITITEMNAME varchar(200), ITEMVALUE numeric(18,2), PARENTID varchar(50), SORT int);
+CREATE TABLE MDM_MARKETPROJECTPHASE (MARKETPROJECTPHASEID varchar(50) PRIMARY KEY, MARKETPROJECTID varchar(50), PHASEID varchar(50), PHASESTATE varchar(50));
+CREATE TABLE EPMS_ParamProjectTypePhase (ParamProjectTypePhaseID varchar(50) PRIMARY KEY, ParamPhaseID varchar(50), ParamProjectTypeID varchar(50));
+CREATE TABLE MDM_TASKISSUEDPHASE (
+  TASKISSUEDPHASEID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50), PHASEID varchar(50), PROJECTCODE varchar(100), MARKETPROJECTID varchar(50));
+CREATE TABLE MDM_TASKREALTEPROJECT (
+  TASKREALTEPROJECTID varchar(50) PRIMARY KEY, ORGANIZATIONID varchar(50), MARKETPROJECTID varchar(50), TASKINFOFORMID varchar(50));
+CREATE TABLE MDM_TASKSTATECHANGEFORM (
+  TASKSTATECHANGEFORMID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50), CHANGEREASON text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MDM_TASKSTATECHANGEDETAIL (
+  TASKSTATECHANGEDETAILID varchar(50) PRIMARY KEY, TASKSTATECHANGEFORMID varchar(50), ORGANIZATIONID varchar(50));
+CREATE TABLE MDM_PROJNOTSIGNFORM (
+  PROJNOTSIGNFORMID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50), REASON text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MDM_PROJNOTSIGNDETAIL (PROJNOTSIGNDETAILID varchar(50) PRIMARY KEY, PROJNOTSIGNFORMID varchar(50), ORGANIZATIONID varchar(50));
+CREATE TABLE FM_RECEIVEPROJECTDETAIL (
+  RECEIVEPROJECTDETAILID varchar(50) PRIMARY KEY, PROJECTID varchar(50), CHARGECONTRACTDETAILID varchar(50),
+  CURRENTCHARGEAMOUNT numeric(18,2), HADCHARGENOINVOICE numeric(18,2), ISINVOICE int);
+CREATE TABLE MM_Publish_ApplyForm (
+  ApplyFormId varchar(50) PRIMARY KEY, SendCode varchar(100), CustomerName varchar(500), CustomerId varchar(50), ProjectId varchar(50),
+  ProjectCode varchar(100), ProjectName varchar(500), Phase varchar(100), PhaseId varchar(50), ContractCode varchar(100),
+  ContractName varchar(500), ContractId varchar(50), ApplyType varchar(50), applyDept varchar(200), applyDepttId varchar(50),
+  applyPeople varchar(100), applyPeopleId varchar(50), applyDate timestamp, Request text, A02 int, A01 int, A0 int, A1 int, A2 int,
+  A3 int, A4 int, OtherNum int, Memo text, ExtendedAttribute text, Sort int, Ext text, PublishType varchar(50),
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MM_Publish_ApplyFormDetail (
+  ApplyFormDetailId varchar(50) PRIMARY KEY, ApplyFormId varchar(50), FileCode varchar(100), FileName varchar(500),
+  SendNum int, SaveNum int, SumNum int, CreateDate timestamp);
+CREATE TABLE MM_Publish_ApplyAddCopyForm (ApplyAddCopyFormId varchar(50) PRIMARY KEY, Memo text, Flag int);
+CREATE TABLE MM_Publish_ApplyReportSendForm (ApplyReportSendFormId varchar(50) PRIMARY KEY, Memo text, Flag int);
+CREATE TABLE MM_Publish_ApplyAddCopyFormDetail (
+  ApplyAddCopyFormDetaiId varchar(50) PRIMARY KEY, ApplyFormDetailId varchar(50), ApplyAddCopyFormId varchar(50), FileCode varchar(100),
+  FileName varchar(500), SendNum int, SaveNum int, ArchiveNum int, SumNum int, A0 int, A1 int, A2 int, A3 int, A4 int, OtherNum int,
+  ZA4 int, ZheA1 numeric(18,2), Version varchar(50), Memo text, Sort int, Ext text, PublishType varchar(50),
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MM_Publish_ApplyReportSendFormDetail (
+  ApplyReportSendFormDetailId varchar(50) PRIMARY KEY, ApplyFormDetailId varchar(50), ApplyReportSendFormId varchar(50),
+  FileCode varchar(100), FileName varchar(500), PapeNum int, SumNum int, Version varchar(50), Memo text, Sort int, Ext text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MQM_CompanyQualifiedEntity (
+  CompanyQualifiedEntityId varchar(50) PRIMARY KEY, QualifiedName varchar(500), QualifiedCode varchar(100), QualifiedGrade varchar(50),
+  SignUnit varchar(500), ExpiryStartDate timestamp, ExpiryEndDate timestamp, FLAG int);
+CREATE TABLE MQM_PersonalQualifiedEntity (PersonalQualifiedEntityId varchar(50) PRIMARY KEY, QualifiedName varchar(500), FLAG int);
+CREATE TABLE MBM_QualifiedBorrowForm (QualifiedBorrowFormId varchar(50) PRIMARY KEY, Memo text, FLAG int);
+CREATE TABLE MQM_CompanyQualifiedSpecialty (
+  CompanyQualifiedSpecialtyId varchar(50) PRIMARY KEY, CompanyQualifiedEntityId varchar(50), SpecialtyName varchar(200),
+  SpecialtyId varchar(50), SpecialtyCode varchar(50), ScopeRemark text, Memo text, Sort int, Ext text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MSM_SysMoneySplitSet (
+  SysMoneySplitSetId varchar(50) PRIMARY KEY, ProjectClassID varchar(50), ProjectClassName varchar(200), YQRatio numeric(18,4),
+  ZLRatio numeric(18,4), Memo text, Sort int, Ext text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MSM_ProjectSplitEntity (
+  ProjectSplitEntityId varchar(50) PRIMARY KEY, SplitDept varchar(200), SplitDeptId varchar(50), ContractName varchar(500),
+  ContractCode varchar(100), ContractId varchar(50), ProjectId varchar(50), ProjectCode varchar(100), ProjectName varchar(500),
+  PhaseName varchar(200), PhaseId varchar(50), SplitMoney numeric(18,2), ApplyPeople varchar(100), ApplyPeopleId varchar(50),
+  ApplyDate timestamp, Memo text, Sort int, Ext text, ProjectClassID varchar(50),
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MSM_ProjectMoneySplitForm (
+  ProjectMoneySplitFormId varchar(50) PRIMARY KEY, InYear int, InMonth int, SplitDept varchar(200), SplitDeptId varchar(50),
+  Memo text, ExtendedAttribute text, Sort int, Ext text, ApplyType int,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
+CREATE TABLE MSM_ProjectMoneySplitFormDetail (
+  ApplyFormDetailId varchar(50) PRIMARY KEY, ProjectMoneySplitFormId varchar(50), ProjectSplitEntityId varchar(50), PhaseId varchar(50),
+  ContractId varchar(50), ContractName varchar(500), ProjectName varchar(500), ProjectId varchar(50), SendMoney numeric(18,2),
+  PlanMoney numeric(18,2), NowMoney numeric(18,2), SumPlanMoney numeric(18,2), ManagerCost numeric(18,2), YQRatio numeric(18,4),
+  ZLRatio numeric(18,4), Memo text, Sort int, Ext text,
+  CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
+  LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
 
 
 
@@ -899,9 +1310,13 @@ CREATE TABLE MCM_INVOICEAPPLYFORM (INVOICEAPPLYFORMID varchar(50) PRIMARY KEY, C
 
 -- money (shared with g5/g7)
 CREATE TABLE FM_INVOICECHARGE (INVOICECHARGEID varchar(50) PRIMARY KEY, CONTRACTID varchar(50), INVOICEMN numeric(18,2), USESTATE varchar(50), ISBRING int);
-CREATE TABLE FM_CONTRACTCHARGEFORM (CONTRACTCHARGEFORMID varchar(50) PRIMARY KEY);
+CREATE TABLE FM_CONTRACTCHARGEFORM (CONTRACTCHARGEFORMID varchar(50) PRIMARY KEY,
+    PAYREQUISITIONNAME varchar(500), FLAG int -- g5
+);
 CREATE TABLE FM_RECEIVECORPDETAIL (RECEIVECORPDETAILID varchar(50) PRIMARY KEY, CONTRACTCHARGEFORMID varchar(50), RECEIVEDATE timestamp, CHARGEAMOUNT numeric(18,2), CUSTOMERID varchar(50), CUSTOMERNAME varchar(500), DPAYREQUISITIONNAME varchar(500));
-CREATE TABLE FM_CHARGECONTRACTDETAIL (CHARGECONTRACTDETAILID varchar(50) PRIMARY KEY, CONTRACTCHARGEFORMID varchar(50), CONTRACTID varchar(50), RECEIVECORPDETAILID varchar(50), CURRENTCHARGEAMOUNT numeric(18,2));
+CREATE TABLE FM_CHARGECONTRACTDETAIL (CHARGECONTRACTDETAILID varchar(50) PRIMARY KEY, CONTRACTCHARGEFORMID varchar(50), CONTRACTID varchar(50), RECEIVECORPDETAILID varchar(50), CURRENTCHARGEAMOUNT numeric(18,2),
+    ISHAVEINVOICE int -- g5
+);
 CREATE TABLE MBM_CONTRACTPAYMENTFORM (PAYID varchar(50) PRIMARY KEY, CONTRACTID varchar(50), THISPAYMENT numeric(18,2), FLAG int, CONTRACTCODE varchar(100), CONTRACTNAME varchar(500), CONTRACTTYPE varchar(200), APPLYDEPTNAME varchar(200), PAYDATE timestamp, CONTRACTVALUE numeric(18,2), TOTALPAYMENT varchar(50), TOTALPAYNUM varchar(50), ANNEXNUM int, PAYEE varchar(200), BANK varchar(200), ACCOUNT varchar(100), PAYCONTENT text, FILENUM varchar(20), BUSINESSSTATUS varchar(50), CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp, LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp);
 CREATE TABLE MBM_PROJECTPAYMENT (PAYID varchar(50), PROJID varchar(50), PROJCODE varchar(100), PROJNAME varchar(500), PAYVALUE numeric(18,2), PAYPROJID varchar(50), PRIMARY KEY (PAYID, PROJID));
 CREATE TABLE MBM_PURCHASECONTRACTSPFORM (CHECKID varchar(50) PRIMARY KEY, CONTRACTID varchar(50), ISOLD int, CREATEUSERNAME varchar(100), CREATEDATE timestamp, FLAG int, CONTRACTADDSTATE int, PURCHASECONTRACTTYPE varchar(200), PARAMCONTRACTTYPEID varchar(50), CONTRACTNAME varchar(500), CONTRACTCODE varchar(100), CONTRACTMONEY numeric(18,2), UNDERTAKEDEPTID varchar(50), UNDERTAKEDEPTNAME varchar(200), UNDERTAKEPERSONID varchar(50), UNDERTAKEPERSONNAME varchar(100), APPLYID varchar(50), APPLYNAME varchar(100), CONTRACTRELATIVESID varchar(50), CONTRACTRELATIVESNAME varchar(500), PURCHASETYPE varchar(50), CONTENT text, PARENTID varchar(50), PARENTCONTRACTNAME varchar(500));
@@ -913,13 +1328,23 @@ CREATE TABLE CRM_CUSTOMERENTITY (CUSTOMERID varchar(50) PRIMARY KEY, CUSTOMERCOD
 CREATE TABLE CRM_SUPPLYENTITY (SUPPLYID varchar(50) PRIMARY KEY, SUPPLYNAME varchar(500), SUPPLYCODE varchar(100), ADDRESS varchar(500), BANKACCOUNT varchar(100), BANKNAME varchar(200), TELEPHONE varchar(50), CONTACTER varchar(100), FLAG int);
 CREATE TABLE CRM_PARAMCUSTOMERTYPE (PARAMCUSTOMERTYPEID varchar(50) PRIMARY KEY, CUSTOMERTYPENAME varchar(100), FLAG int, SORT int);
 CREATE TABLE TSM_TECHPROJECTENTITY (TECHPROJECTID varchar(50) PRIMARY KEY, TECHPROJECTCODE varchar(100), TECHPROJECTNAME varchar(500), TECHPROJECTMGRID varchar(50), TECHPROJECTMGRNAME varchar(100), IMPLEMENTDEPTID varchar(50), IMPLEMENTDEPTNAME varchar(200));
-CREATE TABLE EPMS_PROJECTENTITY (ORGANIZATIONID varchar(50) PRIMARY KEY, PARAMPHASEID varchar(50), PARAMPROJECTTYPEID varchar(50), MARKETPROJECTID varchar(50), PRODUCTIONTASKID varchar(50), PHASENAME varchar(100), PROJECTCODE varchar(100), PROJECTNAME varchar(500));
-CREATE TABLE EPMS_PARAMPROJECTPHASE (PARAMPHASEID varchar(50) PRIMARY KEY, PHASENAME varchar(100), SORT int);
-CREATE TABLE EPMS_PARAMPROJECTTYPE (PARAMPROJECTTYPEID varchar(50) PRIMARY KEY, PROJECTTYPE varchar(100));
+CREATE TABLE EPMS_PROJECTENTITY (ORGANIZATIONID varchar(50) PRIMARY KEY, PARAMPHASEID varchar(50), PARAMPROJECTTYPEID varchar(50), MARKETPROJECTID varchar(50), PRODUCTIONTASKID varchar(50), PHASENAME varchar(100), PROJECTCODE varchar(100), PROJECTNAME varchar(500),
+    PhaseCode varchar(50), CustomerID varchar(50), ParamBasinID varchar(50), ParamBasinName varchar(200), TaskSource varchar(100), PlanProjectType varchar(100), ProjectType varchar(200), ProjectTypeCode varchar(50), ProjectState int, IsAbroad varchar(10), ContractState int, TaskDate timestamp, ParamBusinessPlateID varchar(50), FormDate timestamp, ManagerUserName varchar(100), ManagerUserCode varchar(50), CompleteRate numeric(18,2), CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50), LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100) -- g5
+);
+CREATE TABLE EPMS_PARAMPROJECTPHASE (PARAMPHASEID varchar(50) PRIMARY KEY, PHASENAME varchar(100), SORT int,
+    PhaseNameForShort varchar(50), PhaseCode varchar(50) -- g5
+);
+CREATE TABLE EPMS_PARAMPROJECTTYPE (PARAMPROJECTTYPEID varchar(50) PRIMARY KEY, PROJECTTYPE varchar(100),
+    ProjectTypeCode varchar(50) -- g5
+);
 CREATE TABLE EPMS_PARAMSCHEDULEBASE (PARAMSCHEDULEBASEID varchar(50) PRIMARY KEY, SCHEDULEBASENAME varchar(100), SORT int);
 CREATE TABLE EPMS_PROJECTSPECIALTY (PARAMSPECIALTYID varchar(50), ORGANIZATIONID varchar(50), SPECIALTYNAME varchar(100), PRIMARY KEY (PARAMSPECIALTYID, ORGANIZATIONID));
-CREATE TABLE MDM_MARKETPROJECTENTITY (MARKETPROJECTID varchar(50) PRIMARY KEY, MARKETPROJECTCODE varchar(100), MARKETPROJECTNAME varchar(500), PROJECTTYPEID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100), TENDERRESULT varchar(10), WINDATE timestamp);
-CREATE TABLE MDM_TASKINFOFORM (TASKINFOFORMID varchar(50) PRIMARY KEY, TASKCODE varchar(100), TASKNAME varchar(500), MARKETPROJECTID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100), CUSTOMERID varchar(50), CUSTOMERNAME varchar(500));
+CREATE TABLE MDM_MARKETPROJECTENTITY (MARKETPROJECTID varchar(50) PRIMARY KEY, MARKETPROJECTCODE varchar(100), MARKETPROJECTNAME varchar(500), PROJECTTYPEID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100), TENDERRESULT varchar(10), WINDATE timestamp,
+    PROJECTEDITIONNUMBER varchar(50), CUSTOMERID varchar(50), CUSTOMERNAME varchar(500), CONTACTID varchar(50), CONTACTNAME varchar(100), CONTACTTELEPHONE varchar(100), PROJECTCLASSID varchar(50), PROJECTCLASSNAME varchar(200), BELONGPLATEID varchar(50), PROJECTSTATE varchar(50), CONTRACTVALUE numeric(18,2), BIDSECURITYAMOUNT numeric(18,2), TASKRESOURCE varchar(100), FLAG int, SERVICETYPE varchar(50), PARAMBASINID varchar(50), PARAMBASINNAME varchar(200), PLANPROJECTTYPE varchar(100), ISCHURCHYARD varchar(10) -- g5
+);
+CREATE TABLE MDM_TASKINFOFORM (TASKINFOFORMID varchar(50) PRIMARY KEY, TASKCODE varchar(100), TASKNAME varchar(500), MARKETPROJECTID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100), CUSTOMERID varchar(50), CUSTOMERNAME varchar(500),
+    RECEIVEPROXYDATE timestamp, TASKISSUEDDATE timestamp, TASKSTATE varchar(50), MARKETPROJECTNAME varchar(500), MARKETPROJECTCODE varchar(100), PROJECTTYPEID varchar(50), PROJECTINFOID varchar(50), SIGNSTATE varchar(50), PROXYNUMBER varchar(50), CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50), LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100) -- g5
+);
 CREATE TABLE MBM_TENDERENTITY (TENDERENTITYID varchar(50) PRIMARY KEY, PROJECTTYPEID varchar(50), BELONGPLATEID varchar(50), STARTBIDDATE timestamp, BIDORGDEPTID varchar(50), BIDORGDEPTNAME varchar(200), TENDERRESULT varchar(10), ISSIGNCONTRACT varchar(10), CONTRACTVALUE numeric(18,2), BIDSECURITYISRETURN varchar(10), BIDSECURITYAMOUNT numeric(18,2), MARKETPROJECTID varchar(50), MARKETPROJECTCODE varchar(100), MARKETPROJECTNAME varchar(500), PROJECTINFOID varchar(50), INVITEUNITID varchar(50), BIDCUSTOMERNAME varchar(500), CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp, LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp, FLAG int DEFAULT 0);
 CREATE TABLE MDM_MARKETINFO (MARKERINFOID varchar(50) PRIMARY KEY);
 CREATE TABLE MDM_PROJECTDEVELOPFORM (PROJECTDEVELOPFORMID varchar(50) PRIMARY KEY, CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp, LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp, FLAG int);
@@ -960,23 +1385,34 @@ CREATE TABLE MBM_BIDPLANFIXORCHANGE (
   BIDPLANFIXORCHANGEID varchar(50) PRIMARY KEY, PROJECTINFOID varchar(50), MIDMARKETPROJECTID varchar(50),
   ISGRIDPLAN varchar(50), PROJECTTYPENAME varchar(200), PROJECTTYPEID varchar(50), PLANSTATUS int,
   INVITEPHASE varchar(200), TASKNAME varchar(500), BIDNUMBER varchar(100), CUSTOMERNAME varchar(500),
-  TENDERCHARACTER varchar(100), RELEVANTDEPTID varchar(50), RELEVANTDEPTNAME varchar(200), BIDNUM int,
-  PACKAGENUMBER int, STARTBIDDAY timestamp,
+  TENDERCHARACTER varchar(100), RELEVANTDEPTID varchar(50), RELEVANTDEPTNAME varchar(200), BIDNUM varchar(50),
+  PACKAGENUMBER int, STARTBIDDAY varchar(50),
   CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp,
-  LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp, FLAG int DEFAULT 0);
+  LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp, FLAG int DEFAULT 0,
+  CUSTOMERADDRESS varchar(500), CONTACTMANID varchar(50), CONTACTMANNAME varchar(100), CONTACTMANPHONE varchar(50),
+  SCALERANK varchar(50), PROJECTITEMCOUNT varchar(50), BUSINESSDOCSUBMIT varchar(100), TECHNOLOGYDOCSUBMIT varchar(100),
+  BIDDINGDOCSUBMIT varchar(100), TBBIDSUBMITPLACE varchar(200), ISCOMPETITION varchar(10), SPLICINGDATETIME varchar(50),
+  BAILSUM varchar(50), BIDSECURITYSUMIT varchar(100));
 CREATE TABLE MBM_PACKAGEDETAIL (PACKAGEDETAILID varchar(50) PRIMARY KEY, BIDPLANFIXORCHANGEID varchar(50),
   PROJECTINFOID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100));
 CREATE TABLE MDM_PROJECTINFOFORM (PROJECTINFOID varchar(50) PRIMARY KEY, TASKNAME varchar(500), PROJECTTYPEID varchar(50),
-  BELONGPLATEID varchar(50), ISOLD int, PROVINCE varchar(50), AREA varchar(50));
+  BELONGPLATEID varchar(50), ISOLD int, PROVINCE varchar(50), AREA varchar(50),
+    PROXYNUMBER varchar(50), MANAGERNAME varchar(100), MANAGERID varchar(50), SERVICETYPE varchar(50), TASKRESOURCE varchar(100), ISCHURCHYARD varchar(10), FROXYDATE timestamp, FILLUSERID varchar(50), FILLUSERNAME varchar(100), IMPLEVEL varchar(50), BELONGDEPTID varchar(50), BELONGDEPTNAME varchar(200), CONDITIONDESCRIPTION text, CUSTOMERID varchar(50), CUSTOMERNAME varchar(500), CONTACTID varchar(50), CONTACTNAME varchar(100), CONTACTTELEPHONE varchar(100), ADDITIONINFO text, OTHERTASKSOURCE varchar(500), RESOURCEEXPLAIN text, TASKGIVESTATE varchar(50), FLAG int, CREATEDATE timestamp, OLDPROJECTINFOID varchar(50) -- g5
+);
 CREATE TABLE EPMS_ParamBusinessPlate (ParamBusinessPlateID varchar(50) PRIMARY KEY, BusinessPlate varchar(200), BELONGPLATENAME varchar(50));
 CREATE TABLE MDM_MIDMARKETPROJECT (MIDMARKETPROJECTID varchar(50) PRIMARY KEY, MARKETPROJECTID varchar(50),
   MARKETPROJECTCODE varchar(100), MARKETPROJECTNAME varchar(500), PROJECTINFOID varchar(50), ISBID varchar(50),
-  BELONGPLATEID varchar(50), MANAGERNAME varchar(100), PROJECTTYPEID varchar(50), BIDSECURITYAMOUNT numeric(18,2));
-CREATE TABLE MDM_MIDMARKETPROJECTPHASE (MIDMARKETPROJECTID varchar(50), PHASEID varchar(50));
+  BELONGPLATEID varchar(50), MANAGERNAME varchar(100), PROJECTTYPEID varchar(50), BIDSECURITYAMOUNT numeric(18,2),
+    PROJECTEDITIONNUMBER varchar(50), ISNEWPROJECT varchar(10), CONTRACTVALUE numeric(18,2), MANAGERID varchar(50) -- g5
+);
+CREATE TABLE MDM_MIDMARKETPROJECTPHASE (MIDMARKETPROJECTID varchar(50), PHASEID varchar(50),
+    MIDMARKETPROJECTPHASEID varchar(50) -- g5
+);
 CREATE TABLE ESD_PARAMPROJECTPHASE (PHASEID varchar(50) PRIMARY KEY, PHASENAME varchar(200), PARENTPHASEID varchar(50), PHASECODE varchar(50));
 CREATE TABLE ESD_PARAMPROJECTTYPE (PROJECTTYPEID varchar(50) PRIMARY KEY, PROJECTTYPENAME varchar(200));
 CREATE TABLE ESD_PROJECTPHASEENTITY (ORGANIZATIONID varchar(50) PRIMARY KEY, MARKETPROJECTID varchar(50), PROJECTNAME varchar(500),
-  PROJECTCODE varchar(100), PHASEID varchar(50), SIGNSTATE varchar(50), DESIGNID varchar(50), DESIGNNAME varchar(100));
+  PROJECTCODE varchar(100), PHASEID varchar(50), SIGNSTATE varchar(50), DESIGNID varchar(50), DESIGNNAME varchar(100)
+);
 CREATE TABLE MBM_BIDRESULTENTITY (BIDRESULTENTITYID varchar(50) PRIMARY KEY, OLDBIDPLANFIXCHANGEID varchar(50), PROJECTTYPEID varchar(50),
   CREATEUSERID varchar(50), CREATEUSERNAME varchar(100), CREATEDATE timestamp,
   LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(100), LASTMODIFYDATE timestamp, FLAG int DEFAULT 0);
@@ -1000,7 +1436,9 @@ CREATE TABLE MBM_MIDMARKETPROJECTPHASE (MIDMARKETPROJECTID varchar(50), PHASEID 
 CREATE TABLE MBM_BIDPROJECTENTITY (BIDPROJECTENTITYID varchar(50), BIDPRODUCTENTITYID varchar(50), TENDERENTITYID varchar(50), MARKETPROJECTID varchar(50),
   BASICCALCUAMOUNT numeric(18,2), BIDPRICE numeric(18,2), OTHERBIDDINGNAME varchar(500), BIDPRICEDOWNFLOATPRO numeric(18,4),
   OSTATICINVESTAMOUNT numeric(18,2), OTHERBIDDINGUNITPRICE numeric(18,2), OBIDPRICEDOWNFLOATPRO numeric(18,4));
-CREATE TABLE MBM_OTHERBIDUNIT (OTHERBIDUNITID varchar(50) PRIMARY KEY, BIDPRODUCTENTITYID varchar(50), TENDERENTITYID varchar(50));
+CREATE TABLE MBM_OTHERBIDUNIT (OTHERBIDUNITID varchar(50) PRIMARY KEY, BIDPRODUCTENTITYID varchar(50), TENDERENTITYID varchar(50),
+    MIDMARKETPROJECTID varchar(50), BIDUNITNAME varchar(500) -- g5
+);
 -- purchasing
 CREATE TABLE MBM_PURCHASEAPPLYORBGFORM (APPLYID varchar(50) PRIMARY KEY, APPLYCODE varchar(50), APPLYBCODE varchar(50), APPLYBIGTYPE varchar(50),
   APPLYORBG int, FLAG int, RECEIVETIME timestamp, OPINION varchar(50), ISEFFECTIVE int, PARENTID varchar(50), EXTENDEDATTRIBUTE text,
@@ -1011,7 +1449,9 @@ CREATE TABLE MBM_RECOMMENDUNIT (UINTID varchar(50) PRIMARY KEY, APPLYID varchar(
 CREATE TABLE MBM_DELEGATEDETAIL (DELEGATEDETAILID varchar(50) PRIMARY KEY, APPLYID varchar(50), SpecialtyID varchar(50), RollID varchar(50));
 CREATE TABLE EPMS_ParamSpecialty (ParamSpecialtyID varchar(50) PRIMARY KEY, SpecialtyName varchar(200), SpecialtyCode varchar(50));
 CREATE TABLE EPMS_WBSEntity (WBSID varchar(50) PRIMARY KEY, WBSCode varchar(100), WBSName varchar(200));
-CREATE TABLE MDM_PROESTIMATEVALUES (PROESTIMATEVALUESID varchar(50), MARKETPROJECTID varchar(50), PARAMSPLITITEMID varchar(50), ItemValue numeric(18,2));
+CREATE TABLE MDM_PROESTIMATEVALUES (PROESTIMATEVALUESID varchar(50), MARKETPROJECTID varchar(50), PARAMSPLITITEMID varchar(50), ItemValue numeric(18,2),
+    PARAMSPLITITEMNAME varchar(200), PARENTID varchar(50), SORT int -- g5
+);
 CREATE TABLE MBM_LEADINGGROUPMEMBERS (GROUPID varchar(50) PRIMARY KEY, MEMBERID varchar(50), MEMBERCODE varchar(50), MEMBERNAME varchar(100),
   ISLEADER varchar(20), FLAG int);
 CREATE TABLE MBM_TENDERAPPROVALFORM (INVISIBLEASSETID varchar(50) PRIMARY KEY, PURCHASECODE varchar(50), FLAG int, INVISIBLEASSETNAME varchar(200),
@@ -1155,6 +1595,11 @@ CREATE TABLE TaskInfo (TaskInfoID varchar(36) PRIMARY KEY, TaskName varchar(500)
 CREATE TABLE Contract (ContractID varchar(36) PRIMARY KEY, ContractName varchar(500), ContractCode varchar(100), SignDate timestamp, TypeID varchar(36));
 CREATE TABLE ContractType (TYPEID varchar(36) PRIMARY KEY, ContentType varchar(50));
 
-
-
-
+-- g5 views over tables of several sections
+CREATE VIEW V_MM_MDM_MARKETPROJECTRELPHASE AS
+  SELECT A.MARKETPROJECTID, string_agg(P.PhaseName, ',' ORDER BY P.PhaseCode) AS PHASEINFO
+  FROM MDM_MARKETPROJECTPHASE A JOIN EPMS_ParamProjectPhase P ON A.PHASEID = P.ParamPhaseID
+  GROUP BY A.MARKETPROJECTID;
+CREATE VIEW V_MM_MCM_CONTRACTRECEIVECORPDETAIL AS
+  SELECT C.CONTRACTID, C.CONTRACTCODE, C.CONTRACTNAME, D.CURRENTCHARGEAMOUNT
+  FROM FM_CHARGECONTRACTDETAIL D JOIN MCM_CONTRACTENTITY C ON D.CONTRACTID = C.CONTRACTID;
