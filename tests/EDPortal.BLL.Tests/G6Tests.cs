@@ -31,8 +31,17 @@ namespace EDPortal.BLL.Tests
                       INSERT INTO MCM_CONTRACTENTITY (CONTRACTID, CONTRACTNAME, CONTRACTCODE, PARAMCONTRACTTYPEID, CONTRACTVALUE, FLAG, BASETYPE, SIGNDATE)
                       VALUES ('g6C1', '合同A', 'XY007', 'g6T1', 100000, 1, '合同', now()), ('g6C2', '合同B', 'XY012', 'g6T1', 5, 1, '合同', now());
                       UPDATE MCM_CONTRACTENTITY SET ISRETURN = 1, UNDERTAKEDEPTID = 'g6U' WHERE CONTRACTID = 'g6C2';
+                      UPDATE MCM_CONTRACTENTITY SET CENTRALISEDDEPTID = 'g6D', NOTBUILD = 1 WHERE CONTRACTID = 'g6C1';
                       INSERT INTO FM_INVOICECHARGE VALUES ('g6I1', 'g6C1', 300, '正常', 1), ('g6I2', 'g6C1', 50, '作废', 1)");
-            var contract = new ContractEntity { ContractID = "g6C1" };
+            ContractEntity contract = MCMHelper.CreateContractByID("g6C1");
+            Assert.Equal("合同A", contract.ContractName);
+            Assert.Equal("施工承包", contract.ContractTypeName);
+            Assert.Equal(100000m, contract.ContractValue);
+            Assert.Equal("g6D", contract.CentalisedDeptID);
+            Assert.Equal(1, contract.IsNotBuild);
+            contract.InitContractType();
+            Assert.True(contract.IsGeneralContract);
+            Assert.Null(MCMHelper.CreateContractByID("none").ContractID);
             DataRow listed = contract.GetContractByCon(" AND C.CONTRACTID='g6C1'").Rows[0];
             Assert.Equal("施工承包", listed["TYPENAME"]);
             Assert.Equal(300m, listed["HADINVOICE"]);
@@ -95,6 +104,87 @@ namespace EDPortal.BLL.Tests
             contract.InitExecingPayInfo("g6PAY3");
             Assert.Equal(1, contract.ExecingPayNum);
             Assert.Equal(40m, Convert.ToDecimal(contract.ExecingPaySum));
+
+            db.Exec("INSERT INTO FM_GUARANTEEMONEY VALUES ('g6G1', 10, 5, 3), ('g6G2', 20, 1, 3)");
+            DataRow guarantee = MCMHelper.GetGuaranteeMoneyInfo();
+            Assert.Equal(1, guarantee["NUM"]);
+            Assert.Equal(10m, guarantee["SUMVALUE"]);
+        }
+
+        [Fact]
+        public void IntermediateCopyOfAContract()
+        {
+            db.Exec(@"INSERT INTO MCM_MIDMAINBODY (MIDMAINBODYID, FOREIGNKEYID) VALUES ('g6B1', 'g6K1');
+                      INSERT INTO MCM_MIDCURRENCYDETAIL VALUES ('g6MC1', 'g6K1', 'USD');
+                      INSERT INTO MCM_MIDCONTRACTRELMAKRT (CONTRACTRELMAKRTID, FOREIGNKEYID, PROJECTID, CONTRACTSIGNTEMPID) VALUES ('g6RM4', 'g6K1', 'g6MP4', 'g6ST4');
+                      INSERT INTO MCM_MIDSPLITPHASEVALUE (SPLITPHASEVALUEID, FOREIGNKEYID, CONTRACTSIGNTEMPID, ITEMTYPE, ITEMVALUE, PARENTID, PARAMSPLITITEMID)
+                      VALUES ('g6MS1', 'g6K1', 'g6ST4', '合同额', 100, NULL, '15'), ('g6MS2', 'g6K1', 'g6ST4', '合同额', 200, NULL, '16'), ('g6MS3', 'g6K1', 'g6ST4', '合同额', 50, 'g6MS1', '17')");
+            ContractMidChild mid = MCMHelper.CreateEmptyContractMidInfo();
+            mid.ForeignKeyID = "g6K1";
+            Assert.Equal("g6B1", One(mid.GetContractMainBody())["PRIMARYID"]);
+            Assert.Equal(Belbeto.Portal.CommonHelper.ChangeToViewNumber("300"), mid.GetSplitSum("合同额"));
+            Assert.Equal(300m, One(mid.GetContractRelMarket())["ITEMVALUE"]);
+
+            mid.InitAccountDetailByPreEntity(mid.GetAllContractSplitDetail(), "g6K2", "合同结算");
+            Assert.Equal(3, Value("SELECT COUNT(*)::int FROM MCM_MIDSPLITPHASEVALUE WHERE FOREIGNKEYID='g6K2' AND ITEMTYPE='结算额'"));
+            mid.InitAccountDetailByPreEntity(mid.GetContractSplitDetailByCon(" AND ITEMTYPE='结算额' "), "g6K3", "合同结算");
+            Assert.Equal(0, Value("SELECT COUNT(*)::int FROM MCM_MIDSPLITPHASEVALUE WHERE FOREIGNKEYID='g6K3'"));
+
+            mid.DeleteData();
+            Assert.Empty(mid.GetContractMainBody().Rows);
+            Assert.Empty(mid.GetContractCurrency().Rows);
+
+            db.Exec(@"INSERT INTO MCM_CONTRACTRELMAKRT VALUES ('g6RM5', 'g6C4', 'g6MP5', 'g6ST5');
+                      INSERT INTO MCM_CONTRACTRELPROJECT VALUES ('g6RP5', 'g6C4', 'g6MP5', 'g6O5', 'P5', '项目5', 'g6ST5', 7);
+                      INSERT INTO EPMS_PROJECTENTITY (ORGANIZATIONID, MARKETPROJECTID, PHASENAME) VALUES ('g6O5', 'g6MP5', '可研');
+                      INSERT INTO MCM_SPLITPHASEVALUE (SPLITPHASEVALUEID, CONTRACTID, CONTRACTSIGNTEMPID, PROJECTID, PHASENAME, ITEMTYPE, ITEMVALUE)
+                      VALUES ('g6SP5', 'g6C4', 'g6ST5', 'g6MP5', '可研', '合同额', 100)");
+            var contract = new ContractEntity { ContractID = "g6C4" };
+            var copy = new ContractMidChild { ForeignKeyID = "g6K5" };
+            copy.InitMidProjectInfo(contract.GetAllContractRelMarket(), contract.GetAllContractRelProject(), contract.GetAllContractSplitDetail(), "合同变更");
+            DataRow market = One(copy.GetContractRelMarket());
+            Assert.Equal("g6RM5", market["RELCONTRACTMARKETID"]);
+            Assert.Equal("g6RP5", One(copy.GetRelProjectByMarketID(market["CONTRACTSIGNTEMPID"].ToString()))["RELCONTRACTPROJECTID"]);
+            DataRow split = One(copy.GetContractSplitDetail(market["CONTRACTSIGNTEMPID"].ToString()));
+            Assert.Equal("g6SP5", split["RESPLITPHASEVALUEID"]);
+            Assert.Equal(100m, split["ITEMVALUE"]);
+        }
+
+        [Fact]
+        public void ContractReviewPicksReviewersAndVoids()
+        {
+            db.Exec(@"INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitCode, ParentID) VALUES ('g6D1', 'g6HQ', NULL), ('g6D2', 'g6X', 'g6D1');
+                      INSERT INTO OrganizationUsers (UserId, UserName, OrganizationId) VALUES ('g6U1', '张三', 'g6D2');
+                      INSERT INTO OrganizationRoles (RoleId, RoleName) VALUES ('g6R1', '部门负责人g6');
+                      INSERT INTO OrganizationUsersInRoles (UserId, RoleId, OrganizationId) VALUES ('g6U1', 'g6R1', 'g6D1');
+                      INSERT INTO MCM_CONTRACTENTITY (CONTRACTID, FLAG, PARAMCONTRACTTYPEID, CONTRACTTYPENAME) VALUES ('g6C7', 1, 'g6T7', '施工承包');
+                      INSERT INTO MCM_CONTRACTCHECKFORM (CONTRACTCHECKFORMID, CONTRACTID, FLAG) VALUES ('g6CK1', 'g6C7', 1);
+                      INSERT INTO WorkflowProcessInstance (ProcessInstanceId, BusinessId, ProcessStatus) VALUES ('g6PI1', 'g6CK1', 1)");
+            var check = new ContractCheckForm { ContractID = "g6C7" };
+            Assert.Equal("g6U1", One(check.GetCheckUsers("g6D1"))["UserId"]);
+            DataSet signers = check.GetSignUsers("'g6HQ'", "部门负责人g6", "'部门负责人g6'");
+            Assert.Single(signers.Tables["DeptUsers"].Rows);
+            Assert.Single(signers.Tables["RoleUsers"].Rows);
+
+            check.UpdateContractType();
+            Assert.Equal("g6T7", Value("SELECT PARAMCONTRACTTYPEID FROM MCM_CONTRACTCHECKFORM WHERE CONTRACTCHECKFORMID='g6CK1'"));
+            check.DeleteContractCheck(new List<string> { "g6CK1" });
+            Assert.Equal("废弃", Value("SELECT CHECKSTATE FROM MCM_CONTRACTCHECKFORM WHERE CONTRACTCHECKFORMID='g6CK1'"));
+            Assert.Equal(2, Value("SELECT FLAG FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C7'"));
+            Assert.Equal(5, Value("SELECT ProcessStatus FROM WorkflowProcessInstance WHERE ProcessInstanceId='g6PI1'"));
+        }
+
+        [Fact]
+        public void ProjectSpecialtiesAreListed()
+        {
+            db.Exec(@"INSERT INTO EPMS_PROJECTSPECIALTY VALUES ('g6S14', 'g6O14', '水工');
+                      INSERT INTO EPMS_PROJECTENTITY (ORGANIZATIONID, PHASENAME) VALUES ('g6O14', '可研');
+                      INSERT INTO SPECIALTY VALUES ('g6SP', '建筑')");
+            DataRow specialty = One(ESDHelper.GetSpecialtyByOrganizationID("g6O14"));
+            Assert.Equal("水工[可研]", specialty["Name"]);
+            Assert.Equal("g6O14", specialty["ProjectPhaseID"]);
+            Assert.Equal(36, specialty["DelegateDetailID"].ToString().Length);
+            Assert.Single(ESDHelper.GetSpecialty().Select("TypeID='g6SP'"));
         }
 
         [Fact]
@@ -103,6 +193,8 @@ namespace EDPortal.BLL.Tests
             db.Exec("INSERT INTO MCM_CONTRACTSPLITFORM (CONTRACTSPLITFORMID, CONTRACTID) VALUES ('g6SF1', 'g6C5'), ('g6SF2', 'g6C5')");
             Assert.Equal(2, new ContractSplitForm { ContractID = "g6C5" }.GetSplitFlowNumByContractID());
             Assert.Equal(0, new ContractSplitForm { ContractID = "none" }.GetSplitFlowNumByContractID());
+            Assert.Equal("g6C5", MCMHelper.CreateContractSplitById("g6SF1").ContractID);
+            Assert.Null(MCMHelper.CreateContractSplitById("none").ContractID);
         }
 
         [Fact]
@@ -113,6 +205,10 @@ namespace EDPortal.BLL.Tests
             string change = new ContractChange { ContractChangeFormID = "g6CC1" }.GetBusinessObjectData()["MCM_CONTRACTCHANGEFORM"];
             Assert.EndsWith("WHERE CONTRACTCHANGEFORMID='g6CC1'", change);
             Assert.Equal("HT-6", One(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, change).Tables[0])["CONTRACTCODE"]);
+            db.Exec("INSERT INTO MCM_GRIDCONACCONTFORM (GRIDCONTRACTACCONTID, CONTRACTID) VALUES ('g6GA1', 'g6C6')");
+            GridContractAccount account = MCMHelper.CreateContractAccountById("g6GA1");
+            Assert.Equal("g6GA1", account.GridContractAccountID);
+            Assert.Equal("g6C6", account.ContractID);
             Assert.Contains("'g6''X'", new ContractInvoice { InvoiceApplyFormId = "g6'X" }.GetBusinessObjectData()["MCM_InvoiceApplyForm"]);
 
             // every business-object SQL of the group runs on the schema
@@ -157,6 +253,9 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("可研g6", detail["PHASENAME"]);
             Assert.Equal("g6B12", One(new ParamSplitBase().GetSplitDetailByParentID("g6B10", true))["PARAMSPLITBASEID"]);
             Assert.Equal("初设g6", One(new ParamCarryforward().GetCarryForward("g6B10"))["ScheduleBaseName"]);
+            db.Exec("INSERT INTO MCM_PARAMSPLITITEM (PARAMSPLITITEMID, FLAG) VALUES ('g6I1', 0), ('g6I2', 0), ('g6I3', 0)");
+            MCMHelper.UpdateParamSplitItemFlag(new List<string> { "g6I1", "g6I2" }, 2);
+            Assert.Equal(2, Value("SELECT COUNT(*)::int FROM MCM_PARAMSPLITITEM WHERE PARAMSPLITITEMID LIKE 'g6I%' AND FLAG = 2"));
         }
 
         [Fact]
