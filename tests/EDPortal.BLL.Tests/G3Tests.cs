@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
 using EDPortal.BLL.EHR.TrainManagement;
 using Belbeto.Organization.Standard;
 using Belbeto.XPDL.Common;
@@ -111,6 +114,7 @@ namespace EDPortal.BLL.Tests
             project.AddTrainee(xml);
             project.AddTrainee(xml);
             project.AddTrainee("");
+            project.DeleteEducationTrainProjectByIds(new List<string>());
             DataRow trainee = Assert.Single(project.GetTraineeList().Rows.Cast<DataRow>());
             Assert.Equal("工程师", trainee["DUTY"]);
             Assert.Equal(0m, trainee["SCORE"]);
@@ -144,6 +148,8 @@ namespace EDPortal.BLL.Tests
             DataRow line = Assert.Single(contract.GetTrainProjectDetailList().Rows.Cast<DataRow>());
             Assert.Equal("TP001", line["TRAINPROJECTCODE"]);
             Assert.Single(contract.GetTrainContractList(" AND D.EDUCATIONTRAINPROJECTID='G3P8'").Rows.Cast<DataRow>());
+            contract.AddTrainProject("");
+            contract.DeleteTrainContractByIds(new List<string>());
             contract.DeleteTrainContractByIds(new List<string> { "G3C1" });
             Assert.Equal(0, contract.GetTrainContractList(" AND E.TRAINCONTRACTID='G3C1'").Rows.Count);
         }
@@ -211,6 +217,43 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
+        public void J11_AdjustRecord_ReplacesTheEarlierOneAndIsApplied()
+        {
+            db.Exec("INSERT INTO EHR_YEARINSTTRAINPLANENTITY (YEARINSTTRAINPLANENTITYID, YEAR, TRAINPROJECTNAME, FLAG) VALUES ('G3E2', '2035', '安全', 0);");
+            var adjust = new YearInstituteTrainPlan("G3A2");
+            InTransaction(t => adjust.InsertAdjustRecord(AdjustPage("旧"), "G3E2", "G3A2", t));
+            InTransaction(t => adjust.InsertAdjustRecord(AdjustPage("新"), "G3E2", "G3A2", t));
+            DataTable adjusts = adjust.GetAdjustRecordByAdjustFormId("");
+            Assert.Equal("新", Assert.Single(adjusts.Rows.Cast<DataRow>())["TRAINPROJECTNAME"]);
+
+            DataTable entities = adjust.GetDetailListOfAdjustmentForm(" AND YEAR='2035'");
+            InTransaction(t => adjust.UpdateYearInstTrainPlanEntity(entities, adjusts, adjust.GetCancelRecordByAdjustFormId(""), "G3A2", t));
+            DataRow entity = Assert.Single(adjust.GetDetailListOfAdjustmentForm(" AND YEAR='2035'").Rows.Cast<DataRow>());
+            Assert.Equal(("新", "调整", 20), (entity["TRAINPROJECTNAME"], entity["MARK"], entity["NUMBEROFTRAINING"]));
+        }
+
+        /// <summary>The adjustment page's fields, as InsertAdjustRecord finds them by id.</summary>
+        private static Control AdjustPage(string projectName)
+        {
+            var page = new UserControl();
+            var values = new Dictionary<string, string> { { "tbYear", "2035" }, { "tbTrainProName", projectName }, { "tbTrainClassHour", "8" },
+                { "tbNumberOfTrain", "20" }, { "tbCostEstimating", "1000" } };
+            foreach (string id in new[] { "tbYear", "tbTrainProName", "tbTrainObject", "tbPeriod", "tbTrainContent", "tbTrainClassHour", "tbNumberOfTrain",
+                "tbSourceOfTeachers", "tbAssessment", "tbCostEstimating", "tbMemo", "tbAdjustContent", "tbAdjustReason" })
+                page.Controls.Add(new TextBox { ID = id, Text = values.TryGetValue(id, out string v) ? v : id });
+            page.Controls.Add(new HtmlInputText { ID = "txtPlanStDate", Value = "2035-03-01" });
+            page.Controls.Add(new HtmlInputText { ID = "txtPlanEndDate", Value = "2035-03-02" });
+            foreach (string id in new[] { "ddlTrainClass", "ddlTrainingLevel", "ddlUnderDept" })
+                page.Controls.Add(new DropDownList { ID = id, Items = { id } });
+            foreach (string id in new[] { "hiUnderTakerId", "hiUnderTakerCode", "hiUnderDeptCode", "hiUnderDeptName", "hiType", "hiFlag" })
+                page.Controls.Add(new HtmlInputHidden { ID = id, Value = id == "hiFlag" ? "0" : id });
+            var underTaker = new Panel { ID = "selUnderTaker" };
+            underTaker.Controls.Add(new HtmlInputHidden { Value = "张三" });
+            page.Controls.Add(underTaker);
+            return page;
+        }
+
+        [Fact]
         public void J12_EpmsProject_ParticipantsAndRoleUsers()
         {
             Participant p = Assert.IsType<Participant>(Assert.Single(new EPMSProject().ResolveParticipant(null)));
@@ -240,11 +283,13 @@ namespace EDPortal.BLL.Tests
         [Fact]
         public void J13_NotifyForm_WorkflowDataAndProjectsThroughTheLoadedDal()
         {
-            db.Exec("INSERT INTO EPMS_ProjectEntity (OrganizationID, ProjectCode, ProjectName) VALUES ('G3O13', 'G3-13', '规划项目');");
+            db.Exec(@"INSERT INTO EPMS_ProjectEntity (OrganizationID, ProjectCode, ProjectName) VALUES ('G3O13', 'G3-13', '规划项目');
+                INSERT INTO WorkflowProcessInstance (ProcessInstanceId, BusinessId) VALUES ('G3PI13', 'N1');");
             ProjectNotifyForm form = EPMSHelper.CreateProjectNotifyForm();
             form.ProjectNotifyFormId = "N1";
             Assert.Equal("SELECT * FROM EPMS_PROJECTNOTIFYFORM WHERE PROJECTNOTIFYFORMID='N1'", form.GetBussinessObjectData()["EPMS_PROJECTNOTIFYFORM"]);
             Assert.Contains(form.GetProject().Rows.Cast<DataRow>(), r => (string)r["ProjectCode"] == "G3-13");
+            Assert.Contains(form.GetProcess().Rows.Cast<DataRow>(), r => (string)r["ProcessInstanceId"] == "G3PI13");
         }
     }
 }
