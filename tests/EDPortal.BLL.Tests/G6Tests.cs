@@ -148,6 +148,19 @@ namespace EDPortal.BLL.Tests
             DataRow split = One(copy.GetContractSplitDetail(market["CONTRACTSIGNTEMPID"].ToString()));
             Assert.Equal("g6SP5", split["RESPLITPHASEVALUEID"]);
             Assert.Equal(100m, split["ITEMVALUE"]);
+
+            db.Exec(@"INSERT INTO MDM_MARKETPROJECTENTITY (MARKETPROJECTID, SERVICETYPE) VALUES ('g6MP6', '设计');
+                      INSERT INTO MDM_PROESTIMATEVALUES (PROESTIMATEVALUESID, MARKETPROJECTID, PARAMSPLITITEMID, ItemValue) VALUES ('g6E6', 'g6MP6', 'g6I6', 88)");
+            MMConfig.Instance.GeneralServiceType = "总包";
+            var estimate = new DataTable();
+            estimate.Columns.Add("ITEMTYPE");
+            estimate.Columns.Add("PARAMSPLITITEMID");
+            estimate.Columns.Add("ITEMVALUE", typeof(decimal));
+            estimate.Rows.Add("合同额", "g6I6", 0m);
+            copy.AutoGetEstimateValue("g6MP6", estimate);
+            Assert.Equal(88m, estimate.Rows[0]["ITEMVALUE"]);
+            MMConfig.Instance.Reset();
+            Assert.Null(MMConfig.Instance.GeneralServiceType);
         }
 
         [Fact]
