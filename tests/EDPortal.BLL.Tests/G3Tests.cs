@@ -278,6 +278,7 @@ namespace EDPortal.BLL.Tests
 
             Assert.Equal(2, EPMSProject.GetProjectAllUsers(project.ToLower(), false).Count);
             Assert.Equal("g3li", Assert.Single(EPMSProject.GetProjectAllUsers(project, true)).LoginId);
+            Assert.Null(EPMSProject.GetProjectAllUsers(Guid.NewGuid().ToString(), false));
         }
 
         [Fact]
