@@ -283,6 +283,21 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(0, Value("SELECT FLAG FROM MM_PARAMNAME WHERE PARAMNAMEID='g6P2'"));
             One(MMParam.GetInfoByTableName("MM_PARAMNAME", " AND PARAMNAMEID LIKE 'g6%'"));
             Assert.Equal("北京市", One(new CityEntity().GetCityByParentID("g6110000"))["NAME"]);
+
+            var root = new System.Web.UI.WebControls.TreeNode();
+            MMParam.CreateTreeByNode(root);
+            Assert.Contains(root.ChildNodes.Cast<System.Web.UI.WebControls.TreeNode>(), n => n.Value == "g6P1" && n.Text == "项目类型g6");
+            var boxes = new System.Web.UI.WebControls.CheckBoxList();
+            boxes.Items.Add(new System.Web.UI.WebControls.ListItem("甲", "a"));
+            boxes.Items.Add(new System.Web.UI.WebControls.ListItem("乙", "b"));
+            var ids = new System.Web.UI.HtmlControls.HtmlInputHidden { Value = "b;z" };
+            MMParam.LoadCheckBoxList(ids, boxes);
+            Assert.False(boxes.Items[0].Selected);
+            Assert.True(boxes.Items[1].Selected);
+            var names = new System.Web.UI.HtmlControls.HtmlInputHidden();
+            MMParam.SaveCheckBoxList(ids, names, boxes);
+            Assert.Equal("b;", ids.Value);
+            Assert.Equal("乙;", names.Value);
         }
 
         [Fact]
@@ -332,6 +347,14 @@ namespace EDPortal.BLL.Tests
             db.Exec("INSERT INTO MCM_CONTRACTENTITY (CONTRACTID, CONTRACTCODE) VALUES ('g6C13', 'XN-007'), ('g6C14', 'XN-0AB')");
             Assert.Equal("XN-008", MMNewHelper.GetSerialCode("XN", "ContractCode", "MCM_CONTRACTENTITY", 3));
             Assert.Equal("QZ-001", MMNewHelper.GetSerialCode("QZ", "ContractCode", "MCM_CONTRACTENTITY", 3));
+
+            db.Exec(@"INSERT INTO PortalParamItem VALUES ('g6币种', 'USD', '美元', 2), ('g6币种', 'RMB', '人民币', 1);
+                      INSERT INTO PortalFileStorage (FileId, FileSourceId, FileSourceFlag) VALUES ('g6FL1', 'g6SRC', '合同'), ('g6FL2', 'g6SRC', '其他')");
+            var list = new System.Web.UI.WebControls.DropDownList();
+            MMNewHelper.InitPortalParam(list, "g6币种");
+            Assert.Equal(new[] { "", "RMB", "USD" }, list.Items.Cast<System.Web.UI.WebControls.ListItem>().Select(i => i.Value));
+            Assert.Equal("g6FL1", One(MMNewHelper.GetFileInfoBySourceId("g6SRC", "合同"))["FileId"]);
+            Assert.Equal(2, MMNewHelper.GetFileInfoBySourceId("g6SRC", "").Rows.Count);
         }
 
         [Fact]
