@@ -192,6 +192,9 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                         if (!(r[i] is DBNull)) r[i] = (int)(long)r[i];
                 }
                 string name = reader.GetName(i);
+                // a name PostgreSQL folded to lower case is answered in upper case, as the product's tables declare their
+                // columns and as the code compares DataColumn.ColumnName (ContractEntity.cs:1065, ContractMidChild.cs:440)
+                if (name == name.ToLowerInvariant()) name = name.ToUpperInvariant();
                 if (name == "?column?") name = "Column" + (i + 1);
                 string unique = name;
                 for (int n = 1; table.Columns.Contains(unique); n++)

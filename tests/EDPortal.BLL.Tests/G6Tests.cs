@@ -79,6 +79,27 @@ namespace EDPortal.BLL.Tests
             DataRow split = One(contract.GetAllContractSplitDetail());
             Assert.Equal("初设", split["FIRSTCARRYFORWARDNAME"]);
             Assert.Equal("施工图", split["SECCARRYFORWARDNAME"]);
+
+            // the page's split grid: the stored row changed, one row added, one stored row left out
+            db.Exec(@"INSERT INTO MCM_SPLITPHASEVALUE (SPLITPHASEVALUEID, CONTRACTID, PROJECTID, PHASENAME, ITEMTYPE, ITEMVALUE) VALUES ('g6SP22', 'g6C21', 'g6MP21', '可研', '合同额', 20)");
+            DataTable page = contract.GetAllContractSplitDetail();
+            page.Columns.Add("RESPLITPHASEVALUEID");
+            DataRow kept = page.Select("SPLITPHASEVALUEID='g6SP21'")[0];
+            kept["RESPLITPHASEVALUEID"] = "g6SP21";
+            kept["ITEMVALUE"] = 30;
+            DataRow added = page.NewRow();
+            added.ItemArray = kept.ItemArray;
+            added["RESPLITPHASEVALUEID"] = DBNull.Value;
+            added["ITEMVALUE"] = 5;
+            page.Rows.Add(added);
+            page.Rows.Remove(page.Select("SPLITPHASEVALUEID='g6SP22'")[0]);
+            contract.InitContractSplitDetail(page, true);
+            DataTable stored = db.Query("SELECT SPLITPHASEVALUEID, ITEMVALUE FROM MCM_SPLITPHASEVALUE WHERE CONTRACTID='g6C21' ORDER BY ITEMVALUE");
+            Assert.Equal(2, stored.Rows.Count);
+            Assert.Equal(36, stored.Rows[0]["splitphasevalueid"].ToString().Length);
+            Assert.Equal(5m, stored.Rows[0]["itemvalue"]);
+            Assert.Equal("g6SP21", stored.Rows[1]["splitphasevalueid"]);
+            Assert.Equal(30m, stored.Rows[1]["itemvalue"]);
             One(new ContractEntity { ContractID = "other" }.GetRelFileByContractID("g6C21"));
         }
 

@@ -33,14 +33,10 @@ namespace Belbeto.Portal
             return view.TrimEnd('0').TrimEnd('.');
         }
 
-        /// <summary>An empty table with the columns of the database table, held in a DataSet. The columns are named in
-        /// upper case, as the product's tables declare them (PostgreSQL answers them folded to lower case).</summary>
+        /// <summary>An empty table with the columns of the database table, held in a DataSet.</summary>
         public static DataTable GetTableStruct(string tableName)
         {
-            DataTable table = DatabaseFactory.CreateDatabase("PortalDataBase").ExecuteDataSet(CommandType.Text, "SELECT * FROM " + tableName + " WHERE 1=0").Tables[0];
-            foreach (DataColumn column in table.Columns)
-                column.ColumnName = column.ColumnName.ToUpperInvariant();
-            return table;
+            return DatabaseFactory.CreateDatabase("PortalDataBase").ExecuteDataSet(CommandType.Text, "SELECT * FROM " + tableName + " WHERE 1=0").Tables[0];
         }
 
         /// <summary>An amount in yuan as ten-thousands of yuan with the given number of decimals ("" stays "").</summary>
