@@ -357,6 +357,8 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("国企", One(form.GetTenderCorpInfoByFormID())["CUSTOMERTYPE"]);
             form.DeleteTenderCorpByDetailID("g6TD12");
             Assert.Empty(form.GetTenderCorpInfoByFormID().Rows);
+            db.Exec("INSERT INTO MDM_PROJECTDEVELOPJOINCOMPANY VALUES ('g6JC1', 'g6PD12', now())");
+            Assert.Single(MMNewHelper.GetJoinCompanyBySourceId("g6PD12").Rows);
         }
 
         [Fact]

@@ -7,8 +7,6 @@ namespace Belbeto.Configuration
 {
     public class PortalParam
     {
-        public string Key { get; set; }
-
         public List<PortalParamItem> Items { get; set; } = new List<PortalParamItem>();
     }
 

@@ -9,7 +9,7 @@ namespace Belbeto.Configuration
     {
         public static PortalParam GetPortalParam(string key)
         {
-            var param = new PortalParam { Key = key };
+            var param = new PortalParam();
             string sql = "SELECT ItemValue, ItemText, Sort FROM PortalParamItem WHERE ParamKey = " + TSqlCommand.Literal(key);
             foreach (DataRow row in DatabaseFactory.CreateDatabase("PortalDataBase").ExecuteDataSet(CommandType.Text, sql).Tables[0].Rows)
                 param.Items.Add(new PortalParamItem { Value = row["ItemValue"].ToString(), Text = row["ItemText"].ToString(), Sort = row["Sort"] is int sort ? sort : 0 });
