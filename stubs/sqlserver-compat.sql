@@ -85,7 +85,7 @@ CREATE OR REPLACE FUNCTION tsql_convert(numeric, int) RETURNS text LANGUAGE sql 
 CREATE OR REPLACE FUNCTION tsql_add_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 + make_interval(secs => $2 * 86400)';
 CREATE OR REPLACE FUNCTION tsql_sub_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 - make_interval(secs => $2 * 86400)';
 -- A string mixed with a number, as SQL Server converts it: ISNULL keeps the type of its first argument, `number + string`
--- and `string = number` read the string as the number.
+-- and `string = number` read the string as the number (PARAMSPLITBASEID IN (15,20) on a varchar key).
 CREATE OR REPLACE FUNCTION isnull(text, text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
 CREATE OR REPLACE FUNCTION isnull(text, integer) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2::text)';
 CREATE OR REPLACE FUNCTION tsql_int_plus_text(integer, text) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT $1 + $2::integer';
@@ -134,10 +134,5 @@ DO $$ BEGIN
     CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = tsql_add_time);
 EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 
--- SQL Server compares a string with a number by converting it (PARAMSPLITBASEID IN (15,20) on a varchar key).
-CREATE OR REPLACE FUNCTION tsql_eq_text_int(text, int) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 = $2::text';
-DO $$ BEGIN
-    CREATE OPERATOR = (LEFTARG = text, RIGHTARG = int, FUNCTION = tsql_eq_text_int);
-EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 CREATE OR REPLACE FUNCTION isnumeric(text) RETURNS int LANGUAGE sql IMMUTABLE
     AS $$ SELECT CASE WHEN $1 ~ '^\s*[-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?\s*$' THEN 1 ELSE 0 END $$;
