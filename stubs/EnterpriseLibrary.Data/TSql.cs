@@ -304,8 +304,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             foreach (Match m in Regex.Matches(labels, @"'(?=\s+(YEAR|MONTH|DAY|HOUR|MINUTE|SECOND)\b\s*(,|FROM\b|$))", I).Cast<Match>().Reverse())
                 if (!Regex.IsMatch(labels.Substring(0, m.Index), @"\bINTERVAL\s+'[^']*$", I))
                     sql = sql.Insert(m.Index + 1, " AS");
-            // ISNULL(column, number) compared with a string: SQL Server gives the number the column's (string) type.
-            sql = Regex.Replace(sql, @"\bISNULL\s*\(\s*([\w.]+)\s*,\s*(-?\d+(?:\.\d+)?)\s*\)(?=\s*(?:=|<>|!=)\s*N?')", "ISNULL($1,'$2')", I);
             sql = Convert(sql);
             sql = ForXmlPath(sql);
             sql = Top(sql);
