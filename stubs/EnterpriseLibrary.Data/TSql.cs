@@ -275,8 +275,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             (new Regex(@"\b(DATEDIFF|DATEADD|DATENAME|DATEPART)\s*\(\s*(\w+)\s*,", I), "$1('$2',"),
             (new Regex(@"^(\s*)DELETE\s+(?!FROM\b)([\w.]+)(?=\s+WHERE\b|\s*$)", I), "$1DELETE FROM $2"),
             (new Regex(@"(?<![\w.])(\d+)(ORDER|AND|OR|GROUP|UNION)\b", I), "$1 $2"),
-            // a bare column alias that PostgreSQL reads as a keyword: MONTH(SIGNDATE) MONTH
-            (new Regex(@"\)\s+(YEAR|MONTH|DAY|HOUR|MINUTE|SECOND)\b(?=\s*,|\s+FROM\b|\s*$)", I), ") AS $1"),
             // ISNULL(x,0)=0 on a column of any type (a date compares with 0 as 1900-01-01, see sqlserver-compat.sql)
             (new Regex(@"\bISNULL\s*\(\s*([\w.]+)\s*,\s*0\s*\)\s*=\s*0(?![\w.])", I), "($1 IS NULL OR $1 = 0)"),
         };
@@ -299,11 +297,9 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 return code;
             });
             sql = Regex.Replace(sql, @"\bAS\s+'([^']*)'", m => Regex.IsMatch(m.Groups[1].Value, @"^[A-Za-z_]\w*$") ? "AS " + m.Groups[1].Value : "AS \"" + m.Groups[1].Value + "\"", I);
-            // a string literal labelled by a word that PostgreSQL takes as a keyword there: '2024' Year -> '2024' AS Year
-            string labels = CodeMask(sql);
-            foreach (Match m in Regex.Matches(labels, @"'(?=\s+(YEAR|MONTH|DAY|HOUR|MINUTE|SECOND)\b\s*(,|FROM\b|$))", I).Cast<Match>().Reverse())
-                if (!Regex.IsMatch(labels.Substring(0, m.Index), @"\bINTERVAL\s+'[^']*$", I))
-                    sql = sql.Insert(m.Index + 1, " AS");
+            // a bare column alias that PostgreSQL reads as a keyword: MONTH(SIGNDATE) MONTH, '2024' Year -> ... AS MONTH
+            foreach (Match m in Regex.Matches(CodeMask(sql), @"[)'](?=\s+(YEAR|MONTH|DAY|HOUR|MINUTE|SECOND)\b\s*(,|FROM\b|$))", I).Cast<Match>().Reverse())
+                sql = sql.Insert(m.Index + 1, " AS");
             sql = Convert(sql);
             sql = ForXmlPath(sql);
             sql = Top(sql);
