@@ -293,7 +293,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             {
                 foreach (var (regex, replacement) in Rules)
                     code = regex.Replace(code, replacement);
-                code = Regex.Replace(code, @"\bAS\s+(\w+)\s*(\(\s*MAX\s*\))?", m => Types.TryGetValue(m.Groups[1].Value, out string t) ? "AS " + (m.Groups[2].Success ? "text" : t) : m.Value, I);
                 return code;
             });
             sql = Regex.Replace(sql, @"\bAS\s+'([^']*)'", m => Regex.IsMatch(m.Groups[1].Value, @"^[A-Za-z_]\w*$") ? "AS " + m.Groups[1].Value : "AS \"" + m.Groups[1].Value + "\"", I);
