@@ -50,16 +50,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             command.Parameters.Add(parameter);
         }
 
-        public void AddInParameter(DbCommand command, string name, DbType dbType)
-        {
-            AddInParameter(command, name, dbType, null);
-        }
-
-        public object GetParameterValue(DbCommand command, string name)
-        {
-            return command.Parameters[name].Value;
-        }
-
         // ---- DataSet ----
         public DataSet ExecuteDataSet(DbCommand command)
         {
@@ -76,11 +66,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         public DataSet ExecuteDataSet(CommandType commandType, string commandText)
         {
             return ExecuteDataSet(Command(commandType, commandText), null);
-        }
-
-        public DataSet ExecuteDataSet(DbTransaction transaction, CommandType commandType, string commandText)
-        {
-            return ExecuteDataSet(Command(commandType, commandText), transaction);
         }
 
         public DataSet ExecuteDataSet(string storedProcedureName, params object[] parameterValues)
@@ -149,41 +134,21 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return ExecuteNonQuery(Command(commandType, commandText), transaction);
         }
 
-        public int ExecuteNonQuery(string storedProcedureName, params object[] parameterValues)
-        {
-            return ExecuteNonQuery(GetStoredProcCommand(storedProcedureName, parameterValues), null);
-        }
-
         // ---- Scalar ----
         public object ExecuteScalar(DbCommand command)
         {
-            return ExecuteScalar(command, null);
-        }
-
-        public object ExecuteScalar(DbCommand command, DbTransaction transaction)
-        {
-            DataTable first = Run(command, transaction, out int _).FirstOrDefault(t => t.Columns.Count > 0);
+            DataTable first = Run(command, null, out int _).FirstOrDefault(t => t.Columns.Count > 0);
             return first == null || first.Rows.Count == 0 ? null : first.Rows[0][0];
         }
 
         public object ExecuteScalar(CommandType commandType, string commandText)
         {
-            return ExecuteScalar(Command(commandType, commandText), null);
-        }
-
-        public object ExecuteScalar(DbTransaction transaction, CommandType commandType, string commandText)
-        {
-            return ExecuteScalar(Command(commandType, commandText), transaction);
+            return ExecuteScalar(Command(commandType, commandText));
         }
 
         public object ExecuteScalar(string storedProcedureName, params object[] parameterValues)
         {
-            return ExecuteScalar(GetStoredProcCommand(storedProcedureName, parameterValues), null);
-        }
-
-        public IDataReader ExecuteReader(DbCommand command)
-        {
-            return command is TSqlCommand own ? own.ExecuteReader() : ExecuteDataSet(command).CreateDataReader();
+            return ExecuteScalar(GetStoredProcCommand(storedProcedureName, parameterValues));
         }
 
         // ---- UpdateDataSet: writes the table's Added, Modified and Deleted rows to the database table ----
@@ -198,7 +163,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             var own = command as TSqlCommand;
             if (own == null)
             {
-                // a command of another provider (a SqlCommand built by the caller): its text and parameters
+                // a command of another provider (a SqlCommand built by the caller, MMParam.GetParam): its text and parameters
                 own = new TSqlCommand { CommandText = command.CommandText, CommandType = command.CommandType };
                 foreach (DbParameter p in command.Parameters)
                     AddInParameter(own, p.ParameterName, p.DbType, p.Value);
