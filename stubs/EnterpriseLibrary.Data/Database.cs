@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Linq;
 using Npgsql;
 
 namespace Microsoft.Practices.EnterpriseLibrary.Data
@@ -137,8 +136,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         // ---- Scalar ----
         public object ExecuteScalar(DbCommand command)
         {
-            DataTable first = Run(command, null, out int _).FirstOrDefault(t => t.Columns.Count > 0);
-            return first == null || first.Rows.Count == 0 ? null : first.Rows[0][0];
+            return TSqlCommand.FirstValue(Run(command, null, out int _));
         }
 
         public object ExecuteScalar(CommandType commandType, string commandText)

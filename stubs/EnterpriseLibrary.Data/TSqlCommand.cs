@@ -85,14 +85,19 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 
         public override object ExecuteScalar()
         {
-            DataTable first = RunOnConnection(out int _).FirstOrDefault(t => t.Columns.Count > 0);
+            return FirstValue(RunOnConnection(out int _));
+        }
+
+        /// <summary>The first value of the first result set, as ExecuteScalar answers; null when there is none.</summary>
+        internal static object FirstValue(List<DataTable> results)
+        {
+            DataTable first = results.FirstOrDefault();
             return first == null || first.Rows.Count == 0 ? null : first.Rows[0][0];
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
-            List<DataTable> tables = RunOnConnection(out int _);
-            return new DataTableReader(tables.Where(t => t.Columns.Count > 0).DefaultIfEmpty(new DataTable()).ToArray());
+            return new DataTableReader(RunOnConnection(out int _).DefaultIfEmpty(new DataTable()).ToArray());
         }
 
         private List<DataTable> RunOnConnection(out int affected)
