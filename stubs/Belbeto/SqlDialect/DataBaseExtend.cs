@@ -15,7 +15,6 @@ namespace Belbeto.SqlDialect
         public static int ExecuteScopeNonQuery(this Database db, DbCommand command) => db.ExecuteNonQuery(command);
         public static int ExecuteScopeNonQuery(this Database db, CommandType commandType, string commandText) => db.ExecuteNonQuery(commandType, commandText);
         public static object ExecuteScopeScalar(this Database db, DbCommand command) => db.ExecuteScalar(command);
-        public static object ExecuteScopeScalar(this Database db, CommandType commandType, string commandText) => db.ExecuteScalar(commandType, commandText);
         public static void LoadScopeDataSet(this Database db, DbCommand command, DataSet dataSet, string[] tableNames) => db.LoadDataSet(command, dataSet, tableNames);
         public static void LoadScopeDataSet(this Database db, CommandType commandType, string commandText, DataSet dataSet, string[] tableNames) => db.LoadDataSet(commandType, commandText, dataSet, tableNames);
         public static int UpdateScopeDataSet(this Database db, DataSet dataSet, string dbTableName, string dataTableName) => db.UpdateDataSet(dataSet, dbTableName, dataTableName);
