@@ -103,7 +103,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         private List<DataTable> RunOnConnection(out int affected)
         {
             var transaction = DbTransaction as NpgsqlTransaction;
-            NpgsqlConnection connection = transaction?.Connection ?? (DbConnection as TSqlConnection)?.Inner ?? DbConnection as NpgsqlConnection;
+            NpgsqlConnection connection = transaction?.Connection ?? (DbConnection as TSqlConnection)?.Inner;
             if (connection == null)
                 throw new InvalidOperationException("The command has no connection.");
             bool opened = connection.State != ConnectionState.Open;
