@@ -365,21 +365,23 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return mask.Length - 1;
         }
 
-        /// <summary>STUFF((SELECT 'sep' + x FROM ... FOR XML PATH('')), 1, n, '') as (SELECT string_agg(x, 'sep') FROM ...).</summary>
+        /// <summary>(SELECT x FROM ... FOR XML PATH('')) as (SELECT string_agg(CAST(x AS text), '') FROM ...): the rows' values run
+        /// together into one string (the STUFF(..., 1, n, '') around it, which cuts off the first separator, is in sqlserver-compat.sql).</summary>
         private static string ForXmlPath(string sql)
         {
             while (true)
             {
                 string mask = CodeMask(sql);
-                Match m = Regex.Match(mask, @"\bSTUFF\s*\(\s*\(\s*SELECT\s+('[^']*')\s*\+\s*", I);
-                if (!m.Success) return sql;
-                int open = mask.IndexOf('(', m.Index), inner = mask.IndexOf('(', open + 1), close = Close(mask, open);
-                Match x = Regex.Match(mask.Substring(0, Close(mask, inner)), @"\bFOR\s+XML\s+PATH\s*\(\s*'\s*'\s*\)\s*$", I);
+                Match x = Regex.Match(mask, @"\s*\bFOR\s+XML\s+PATH\s*\(\s*'\s*'\s*\)", I);
+                if (!x.Success) return sql;
+                // the subquery that ends with it: the innermost (SELECT before it whose parenthesis closes after it
+                Match m = Regex.Matches(mask.Substring(0, x.Index), @"\(\s*SELECT\s+", I).Cast<Match>().LastOrDefault(s => Close(mask, s.Index) > x.Index);
+                if (m == null) return sql;
                 int start = m.Index + m.Length, depth = Depth(mask, start);
                 Match from = Regex.Matches(mask.Substring(0, x.Index), @"\bFROM\b", I).Cast<Match>().FirstOrDefault(f => f.Index > start && Depth(mask, f.Index) == depth);
-                if (!x.Success || from == null) return sql;
-                sql = sql.Substring(0, m.Index) + "(SELECT string_agg(CAST(" + sql.Substring(start, from.Index - start).Trim() + " AS text), "
-                    + sql.Substring(m.Groups[1].Index, m.Groups[1].Length) + ") " + sql.Substring(from.Index, x.Index - from.Index).Trim() + ")" + sql.Substring(close + 1);
+                if (from == null) return sql;
+                sql = sql.Substring(0, start) + "string_agg(CAST(" + sql.Substring(start, from.Index - start).Trim() + " AS text), '') "
+                    + sql.Substring(from.Index, x.Index - from.Index) + sql.Substring(x.Index + x.Length);
             }
         }
 
