@@ -77,9 +77,6 @@ CREATE OR REPLACE FUNCTION tsql_convert(timestamp, int) RETURNS text LANGUAGE sq
 -- CONVERT(date, text) takes a year alone ('2024') as its first day, as SQL Server does.
 CREATE OR REPLACE FUNCTION tsql_todate(text) RETURNS timestamp LANGUAGE sql IMMUTABLE
     AS $$ SELECT CASE WHEN $1 ~ '^\d{4}$' THEN ($1 || '-01-01')::timestamp ELSE $1::timestamp END $$;
-CREATE OR REPLACE FUNCTION tsql_todate(timestamp) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1';
-CREATE OR REPLACE FUNCTION tsql_convert(text, int) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1';
-CREATE OR REPLACE FUNCTION tsql_convert(numeric, int) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1::text';
 
 -- `+` on strings, and a number of days added to or taken from a date.
 CREATE OR REPLACE FUNCTION tsql_add_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT $1 + make_interval(secs => $2 * 86400)';
