@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Data;
+using System.Data.Common;
 using System.IO;
 using Npgsql;
 using Xunit;
@@ -59,6 +60,31 @@ namespace EDPortal.BLL.Tests
                 using (var reader = command.ExecuteReader())
                     table.Load(reader);
                 return table;
+            }
+        }
+
+        /// <summary>The first value of a PostgreSQL query.</summary>
+        public object Scalar(string sql)
+        {
+            return Query(sql).Rows[0][0];
+        }
+
+        /// <summary>The rows of the project's own SQL run on the portal database, as the workflow engine runs a form's
+        /// business-object SQL.</summary>
+        public DataTable PortalRows(string sql)
+        {
+            return AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0];
+        }
+
+        /// <summary>Runs the work in a transaction of the portal database and commits it, as the portal pages do.</summary>
+        public void InTransaction(Action<DbTransaction> work)
+        {
+            using (DbConnection connection = AppConfig.PortalDataBase.CreateConnection())
+            {
+                connection.Open();
+                DbTransaction transaction = connection.BeginTransaction();
+                work(transaction);
+                transaction.Commit();
             }
         }
 

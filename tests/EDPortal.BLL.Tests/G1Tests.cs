@@ -165,7 +165,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(1, user.GetUserChangeCount(" AND UserCode = 'g1u6'").Tables["UserIn"].Rows[0]["INCOUNT"]);
             Assert.Equal(1, user.GetUsersList(" AND UserId = 'g1u6'").Rows.Count);
             foreach (string sql in new EDPortal.BLL.EHR.User.User("g1u6").GetBusinessObjectData().Values)
-                Assert.Single(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0].Rows);
+                Assert.Single(db.PortalRows(sql).Rows);
 
             db.Exec("INSERT INTO EHR_AcademicDegree VALUES ('g1ad1', 'g1u6', '硕士', 1, 1), ('g1ad2', 'g1u6', '学士', 0, 1), ('g1ad3', 'g1u6', '博士', 1, 2)");
             Assert.Equal("硕士", ((DataRow)Assert.Single(EDPortal.BLL.EHR.User.User.GetEducation("g1u6").Rows))["CertificateName"]);
@@ -215,7 +215,7 @@ namespace EDPortal.BLL.Tests
             Assert.Single(PersonalMovement.GetPersonalMovementList(" AND PERSONALMOVEMENTFORMID LIKE 'g1%'").Rows);
             Assert.EndsWith("='a''b'", new EmployeeRetirement("a'b").GetBusinessObjectData()["EHR_EYPLOERETIREMENTFORM"]);
             string sql = new PersonalMovement("g1m1").GetBusinessObjectData()["EHR_PERSONALMOVEMENTFORM"];
-            Assert.Single(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0].Rows);
+            Assert.Single(db.PortalRows(sql).Rows);
         }
 
         [Fact]
@@ -236,7 +236,7 @@ namespace EDPortal.BLL.Tests
             DataTable dt = OvertimeApply.GetListData(" AND OvertimeApplyFormID LIKE 'g1%'");
             Assert.Equal("f8", ((DataRow)Assert.Single(dt.Rows))["FID"]);
             string sql = OvertimeApply.GetBusinessObjectData("g1t2")["EHR_UA_OvertimeApplyForm"];
-            Assert.Single(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0].Rows);
+            Assert.Single(db.PortalRows(sql).Rows);
         }
 
         [Fact]
@@ -249,7 +249,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("SELECT * FROM EHR_BONUS WHERE BONUSID='g1b''1'", forms[0]["EHR_BONUS"]);
             foreach (var form in forms)
                 foreach (string sql in form.Values)
-                    Assert.Single(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0].Rows);
+                    Assert.Single(db.PortalRows(sql).Rows);
             Assert.Equal("SELECT * FROM EHR_BONUS WHERE BONUSID=''", Bonus.GetBusinessObjectData(null)["EHR_BONUS"]);
         }
 

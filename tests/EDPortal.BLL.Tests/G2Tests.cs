@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using EDPortal.BLL.EHR.ExternalAffairs;
 using EDPortal.BLL.EHR.LaborContractManagement;
 using EDPortal.BLL.EHR.QualifManagement;
@@ -150,13 +149,7 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec("INSERT INTO EHR_EXTERNALATTENDANCEFORM VALUES ('g2F1', 'PID=g2P;FID=g2F')");
             var sheet = new ExternalAttendance("g2F1") { FillDeptIds = "g2D1," };
-            using (DbConnection connection = AppConfig.PortalDataBase.CreateConnection())
-            {
-                connection.Open();
-                DbTransaction transaction = connection.BeginTransaction();
-                sheet.SaveInitAttendance(transaction);
-                transaction.Commit();
-            }
+            db.InTransaction(sheet.SaveInitAttendance);
 
             DataTable rows = sheet.GetAttendanceDetailById(null, "");
             Assert.Single(rows.Rows);

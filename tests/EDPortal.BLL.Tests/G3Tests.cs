@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using System.Linq;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -21,18 +20,6 @@ namespace EDPortal.BLL.Tests
     {
         private readonly DbFixture db;
         public G3Tests(DbFixture db) { this.db = db; }
-
-        /// <summary>Runs the work in a transaction of the portal database and commits it, as the portal pages do.</summary>
-        private static void InTransaction(Action<DbTransaction> work)
-        {
-            using (DbConnection connection = AppConfig.PortalDataBase.CreateConnection())
-            {
-                connection.Open();
-                DbTransaction transaction = connection.BeginTransaction();
-                work(transaction);
-                transaction.Commit();
-            }
-        }
 
         [Fact]
         public void J1_CourseFeeList_HidesDeletedAndReadsWorkflowIds()
@@ -127,7 +114,7 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec("INSERT INTO EHR_TRAININSTRUCTORENTITY VALUES ('G3I1', '李', 'AI', 'G3', 0), ('G3I2', '王', 'AI', 'G3', 2);");
             var instructor = new TrainInstructor();
-            InTransaction(t =>
+            db.InTransaction(t =>
             {
                 instructor.SaveJoinTrainer("G3P7", "G3I1,G3I2", "李,王", t);
                 instructor.SaveJoinTrainer("G3P7", "", "", t);
@@ -181,12 +168,12 @@ namespace EDPortal.BLL.Tests
             db.Exec(@"INSERT INTO EHR_DEPTTRAINREQDECLAREFORM (DEPTTRAINREQDECLAREFORMID, FILLDEPTID, FILLDEPTNAME, FILLDEPTCODE, FLAG) VALUES ('G3F10', 'G3D10', '技术部', '01', 1);
                 INSERT INTO EHR_DEPTTRAINREQDECLAREDT (DEPTTRAINREQDECLAREDTID, DEPTTRAINREQDECLAREFORMID, YEAR, TRAINPROJECTNAME, FLAG) VALUES ('G3T10', 'G3F10', '2032', '安全', 0), ('G3T11', 'G3F10', '2032', '质量', 0);");
             var plan = new YearInstituteTrainPlan("G3Y1");
-            InTransaction(t => plan.InsertYearInstTrainPlanDt("2032", t));
+            db.InTransaction(t => plan.InsertYearInstTrainPlanDt("2032", t));
             DataTable lines = plan.GetYearInstTrainPlanDetailByFormId("");
             Assert.Equal(2, lines.Rows.Count);
             Assert.All(lines.Rows.Cast<DataRow>(), r => Assert.Equal(("计划内", "技术部"), (r["TYPE"], r["ReqDeptName"])));
 
-            InTransaction(t => plan.InsertYearInstTrainPlanEntity(lines, t));
+            db.InTransaction(t => plan.InsertYearInstTrainPlanEntity(lines, t));
             List<string> ids = plan.GetYearInstTrainPlanEntityList(" AND YEAR='2032'").Rows.Cast<DataRow>().Select(r => (string)r["YEARINSTTRAINPLANENTITYID"]).ToList();
             Assert.Equal(2, ids.Count);
             plan.SubmitExamineById(ids[0]);
@@ -211,7 +198,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(1, adjust.HasCanceledInEntity("G3E1"));
 
             DataTable entities = adjust.GetDetailListOfAdjustmentForm(" AND YEAR='2034'");
-            InTransaction(t => adjust.UpdateYearInstTrainPlanEntity(entities, adjust.GetAdjustRecordByAdjustFormId(""), cancels, "G3A1", t));
+            db.InTransaction(t => adjust.UpdateYearInstTrainPlanEntity(entities, adjust.GetAdjustRecordByAdjustFormId(""), cancels, "G3A1", t));
             Assert.Equal(0, adjust.GetDetailListOfAdjustmentForm(" AND YEAR='2034'").Rows.Count);
             Assert.Equal(0, adjust.HasCanceledInEntity("G3E1"));
         }
@@ -221,13 +208,13 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec("INSERT INTO EHR_YEARINSTTRAINPLANENTITY (YEARINSTTRAINPLANENTITYID, YEAR, TRAINPROJECTNAME, FLAG) VALUES ('G3E2', '2035', '安全', 0);");
             var adjust = new YearInstituteTrainPlan("G3A2");
-            InTransaction(t => adjust.InsertAdjustRecord(AdjustPage("旧"), "G3E2", "G3A2", t));
-            InTransaction(t => adjust.InsertAdjustRecord(AdjustPage("新"), "G3E2", "G3A2", t));
+            db.InTransaction(t => adjust.InsertAdjustRecord(AdjustPage("旧"), "G3E2", "G3A2", t));
+            db.InTransaction(t => adjust.InsertAdjustRecord(AdjustPage("新"), "G3E2", "G3A2", t));
             DataTable adjusts = adjust.GetAdjustRecordByAdjustFormId("");
             Assert.Equal("新", Assert.Single(adjusts.Rows.Cast<DataRow>())["TRAINPROJECTNAME"]);
 
             DataTable entities = adjust.GetDetailListOfAdjustmentForm(" AND YEAR='2035'");
-            InTransaction(t => adjust.UpdateYearInstTrainPlanEntity(entities, adjusts, adjust.GetCancelRecordByAdjustFormId(""), "G3A2", t));
+            db.InTransaction(t => adjust.UpdateYearInstTrainPlanEntity(entities, adjusts, adjust.GetCancelRecordByAdjustFormId(""), "G3A2", t));
             DataRow entity = Assert.Single(adjust.GetDetailListOfAdjustmentForm(" AND YEAR='2035'").Rows.Cast<DataRow>());
             Assert.Equal(("新", "调整", 20), (entity["TRAINPROJECTNAME"], entity["MARK"], entity["NUMBEROFTRAINING"]));
         }

@@ -22,8 +22,6 @@ namespace EDPortal.BLL.Tests
         private readonly DbFixture db;
         public G4Tests(DbFixture db) { this.db = db; }
 
-        private object Scalar(string sql) { return db.Query(sql).Rows[0][0]; }
-
         [Fact]
         public void J1_TableHelpers()
         {
@@ -44,9 +42,9 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(0, CommonFunction.GetCountByConditon("", "G4T", ""));
 
             CommonFunction.UpdateFieldMark("ID", "G4T", new Guid(g));
-            Assert.Equal(1, Scalar("SELECT Mark FROM G4T WHERE ID='" + g + "'"));
+            Assert.Equal(1, db.Scalar("SELECT Mark FROM G4T WHERE ID='" + g + "'"));
             CommonFunction.DeleteData("ID", "G4T", new Guid(g));
-            Assert.Equal(0, Scalar("SELECT Mark FROM G4T WHERE ID='" + g + "'"));
+            Assert.Equal(0, db.Scalar("SELECT Mark FROM G4T WHERE ID='" + g + "'"));
         }
 
         [Fact]
@@ -160,8 +158,8 @@ namespace EDPortal.BLL.Tests
             db.Exec("INSERT INTO WorkflowProcessInstance (ProcessInstanceId, PriorityLevel) VALUES ('" + prc.ToString().ToUpper() + "', 0);" +
                     "INSERT INTO ActivityInstanceExtend VALUES ('" + act.ToString().ToUpper() + "', '" + prc.ToString().ToUpper() + "', NULL)");
             FormHelper.UpdateOpinionAndPriority(prc, act, "已阅", 2);
-            Assert.Equal("已阅", Scalar("SELECT OpinionContent FROM ActivityInstanceExtend WHERE ActivityInstanceId='" + act.ToString().ToUpper() + "'"));
-            Assert.Equal(2, Scalar("SELECT PriorityLevel FROM WorkflowProcessInstance WHERE ProcessInstanceId='" + prc.ToString().ToUpper() + "'"));
+            Assert.Equal("已阅", db.Scalar("SELECT OpinionContent FROM ActivityInstanceExtend WHERE ActivityInstanceId='" + act.ToString().ToUpper() + "'"));
+            Assert.Equal(2, db.Scalar("SELECT PriorityLevel FROM WorkflowProcessInstance WHERE ProcessInstanceId='" + prc.ToString().ToUpper() + "'"));
         }
 
         [Fact]
@@ -175,7 +173,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("请假单", Assert.Single(FormHelper.GetFormByModuleId("g4m1").Rows.Cast())["FORMNAME"]);
             Assert.Single(FormHelper.GetFormByFormId("101"));
             Assert.True(FormHelper.CancelPublishForm("g4a1"));
-            Assert.Equal(0, Scalar("SELECT Flag FROM WorkflowFormDefinition WHERE ObjectId='G4A1'"));
+            Assert.Equal(0, db.Scalar("SELECT Flag FROM WorkflowFormDefinition WHERE ObjectId='G4A1'"));
             Assert.False(FormHelper.CancelPublishForm("g4none"));
 
             // publishing one form unpublishes the other forms of its code
@@ -266,7 +264,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(new object[] { 50m, 50m, 50m, 50m }, exe.ItemArray);
 
             BMHelper.RollBackBudProVal("G4F1", user);
-            Assert.Equal(0, Scalar("SELECT IsConfirm FROM BM_BUDPROEXESHEET WHERE BudProExeSheetId='G4S1'"));
+            Assert.Equal(0, db.Scalar("SELECT IsConfirm FROM BM_BUDPROEXESHEET WHERE BudProExeSheetId='G4S1'"));
             exe = db.Query("SELECT YE, YF, ME3, MF3 FROM BMISBudgetProjectExecuteEntity WHERE BudgetProjectExecuteEntityId='G4E11'").Rows[0];
             Assert.Equal(new object[] { 0m, 0m, 0m, 0m }, exe.ItemArray);
         }
@@ -311,12 +309,12 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("SELECT * FROM MBM_BIDPLANFIXORCHANGE WHERE BIDPLANFIXORCHANGEID='G4X1'", form.InitBusinessObjectData()["MBM_BIDPLANFIXORCHANGE"]);
             form.Update(null);
             Assert.EndsWith("BIDPLANFIXORCHANGEID=''", new BidPlanFixOrChange().InitBusinessObjectData()["MBM_BIDPLANFIXORCHANGE"]);
-            Assert.Equal("B-01", Scalar("SELECT BidNumber FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
+            Assert.Equal("B-01", db.Scalar("SELECT BidNumber FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
             form.DeleteFileByFileId("G4F2");
             Assert.Single(form.GetRelFileByBid("").Rows.Cast());
             form.DeleteBidByFlowID();
-            Assert.Equal(0, Scalar("SELECT COUNT(*)::int FROM MBM_BIDFILEDETAIL WHERE BidPlanFixOrChangeId='G4X1'"));
-            Assert.Equal(0, Scalar("SELECT COUNT(*)::int FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
+            Assert.Equal(0, db.Scalar("SELECT COUNT(*)::int FROM MBM_BIDFILEDETAIL WHERE BidPlanFixOrChangeId='G4X1'"));
+            Assert.Equal(0, db.Scalar("SELECT COUNT(*)::int FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
         }
     }
 

@@ -16,8 +16,6 @@ namespace EDPortal.BLL.Tests
         private readonly DbFixture db;
         public G6Tests(DbFixture db) { this.db = db; }
 
-        private object Value(string sql) { return db.Query(sql).Rows[0][0]; }
-
         private static DataRow One(DataTable table)
         {
             Assert.Single(table.Rows);
@@ -117,10 +115,10 @@ namespace EDPortal.BLL.Tests
 
             db.Exec("UPDATE MCM_CONTRACTENTITY SET CONTRACTVALUE = 2000 WHERE CONTRACTID='g6C3'");
             contract.UpdateContractHadCharge("g6C3");
-            Assert.Equal("收费中", Value("SELECT CHARGESTATE FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C3'"));
+            Assert.Equal("收费中", db.Scalar("SELECT CHARGESTATE FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C3'"));
 
             contract.UpdateContractHadPay(500);
-            Assert.Equal(1500m, Value("SELECT HADPAY FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C3'"));
+            Assert.Equal(1500m, db.Scalar("SELECT HADPAY FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C3'"));
             Assert.Equal(2, contract.PayNum);
             contract.InitExecingPayInfo("g6PAY3");
             Assert.Equal(1, contract.ExecingPayNum);
@@ -147,9 +145,9 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(300m, One(mid.GetContractRelMarket())["ITEMVALUE"]);
 
             mid.InitAccountDetailByPreEntity(mid.GetAllContractSplitDetail(), "g6K2", "合同结算");
-            Assert.Equal(3, Value("SELECT COUNT(*)::int FROM MCM_MIDSPLITPHASEVALUE WHERE FOREIGNKEYID='g6K2' AND ITEMTYPE='结算额'"));
+            Assert.Equal(3, db.Scalar("SELECT COUNT(*)::int FROM MCM_MIDSPLITPHASEVALUE WHERE FOREIGNKEYID='g6K2' AND ITEMTYPE='结算额'"));
             mid.InitAccountDetailByPreEntity(mid.GetContractSplitDetailByCon(" AND ITEMTYPE='结算额' "), "g6K3", "合同结算");
-            Assert.Equal(0, Value("SELECT COUNT(*)::int FROM MCM_MIDSPLITPHASEVALUE WHERE FOREIGNKEYID='g6K3'"));
+            Assert.Equal(0, db.Scalar("SELECT COUNT(*)::int FROM MCM_MIDSPLITPHASEVALUE WHERE FOREIGNKEYID='g6K3'"));
 
             mid.DeleteData();
             Assert.Empty(mid.GetContractMainBody().Rows);
@@ -201,11 +199,11 @@ namespace EDPortal.BLL.Tests
             Assert.Single(signers.Tables["RoleUsers"].Rows);
 
             check.UpdateContractType();
-            Assert.Equal("g6T7", Value("SELECT PARAMCONTRACTTYPEID FROM MCM_CONTRACTCHECKFORM WHERE CONTRACTCHECKFORMID='g6CK1'"));
+            Assert.Equal("g6T7", db.Scalar("SELECT PARAMCONTRACTTYPEID FROM MCM_CONTRACTCHECKFORM WHERE CONTRACTCHECKFORMID='g6CK1'"));
             check.DeleteContractCheck(new List<string> { "g6CK1" });
-            Assert.Equal("废弃", Value("SELECT CHECKSTATE FROM MCM_CONTRACTCHECKFORM WHERE CONTRACTCHECKFORMID='g6CK1'"));
-            Assert.Equal(2, Value("SELECT FLAG FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C7'"));
-            Assert.Equal(5, Value("SELECT ProcessStatus FROM WorkflowProcessInstance WHERE ProcessInstanceId='g6PI1'"));
+            Assert.Equal("废弃", db.Scalar("SELECT CHECKSTATE FROM MCM_CONTRACTCHECKFORM WHERE CONTRACTCHECKFORMID='g6CK1'"));
+            Assert.Equal(2, db.Scalar("SELECT FLAG FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C7'"));
+            Assert.Equal(5, db.Scalar("SELECT ProcessStatus FROM WorkflowProcessInstance WHERE ProcessInstanceId='g6PI1'"));
         }
 
         [Fact]
@@ -238,7 +236,7 @@ namespace EDPortal.BLL.Tests
                       INSERT INTO MCM_CONTRACTCHANGEFORM (CONTRACTCHANGEFORMID, CONTRACTID) VALUES ('g6CC1', 'g6C6')");
             string change = new ContractChange { ContractChangeFormID = "g6CC1" }.GetBusinessObjectData()["MCM_CONTRACTCHANGEFORM"];
             Assert.EndsWith("WHERE CONTRACTCHANGEFORMID='g6CC1'", change);
-            Assert.Equal("HT-6", One(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, change).Tables[0])["CONTRACTCODE"]);
+            Assert.Equal("HT-6", One(db.PortalRows(change))["CONTRACTCODE"]);
             db.Exec("INSERT INTO MCM_GRIDCONACCONTFORM (GRIDCONTRACTACCONTID, CONTRACTID) VALUES ('g6GA1', 'g6C6')");
             GridContractAccount account = MCMHelper.CreateContractAccountById("g6GA1");
             Assert.Equal("g6GA1", account.GridContractAccountID);
@@ -261,7 +259,7 @@ namespace EDPortal.BLL.Tests
             };
             foreach (var bo in sqls)
                 foreach (var sql in bo.Values)
-                    Assert.Empty(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0].Rows);
+                    Assert.Empty(db.PortalRows(sql).Rows);
         }
 
         [Fact]
@@ -289,7 +287,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("初设g6", One(new ParamCarryforward().GetCarryForward("g6B10"))["ScheduleBaseName"]);
             db.Exec("INSERT INTO MCM_PARAMSPLITITEM (PARAMSPLITITEMID, FLAG) VALUES ('g6I1', 0), ('g6I2', 0), ('g6I3', 0)");
             MCMHelper.UpdateParamSplitItemFlag(new List<string> { "g6I1", "g6I2" }, 2);
-            Assert.Equal(2, Value("SELECT COUNT(*)::int FROM MCM_PARAMSPLITITEM WHERE PARAMSPLITITEMID LIKE 'g6I%' AND FLAG = 2"));
+            Assert.Equal(2, db.Scalar("SELECT COUNT(*)::int FROM MCM_PARAMSPLITITEM WHERE PARAMSPLITITEMID LIKE 'g6I%' AND FLAG = 2"));
         }
 
         [Fact]
@@ -301,7 +299,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(1, MMParam.GetCheckNum("g6P1", "项目类型g6"));
             Assert.Equal("g6PD1", One(MMParam.GetParam("项目类型g6"))["PARAMDETAILID"]);
             MMParam.SetParamViewById("MM_PARAMNAME", "PARAMNAMEID", "g6P2");
-            Assert.Equal(0, Value("SELECT FLAG FROM MM_PARAMNAME WHERE PARAMNAMEID='g6P2'"));
+            Assert.Equal(0, db.Scalar("SELECT FLAG FROM MM_PARAMNAME WHERE PARAMNAMEID='g6P2'"));
             One(MMParam.GetInfoByTableName("MM_PARAMNAME", " AND PARAMNAMEID LIKE 'g6%'"));
             Assert.Equal("北京市", One(new CityEntity().GetCityByParentID("g6110000"))["NAME"]);
 
@@ -335,14 +333,14 @@ namespace EDPortal.BLL.Tests
             var task = new TaskConChangeForm { TaskConChangeFormID = "g6TC1" };
             Assert.Equal("任务", One(task.GetTaskChangeDetailByID())["TASKNAME"]);
             task.UpdateTaskCustomerInfo();
-            Assert.Equal("g6CU2", Value("SELECT CUSTOMERID FROM MDM_TASKINFOFORM WHERE TASKINFOFORMID='g6TK1'"));
-            Assert.NotEqual(DBNull.Value, Value("SELECT UPDATETIME FROM MM_TASKCONCHANGEDETAIL WHERE TASKCONCHANGEDETAILID='g6TD1'"));
+            Assert.Equal("g6CU2", db.Scalar("SELECT CUSTOMERID FROM MDM_TASKINFOFORM WHERE TASKINFOFORMID='g6TK1'"));
+            Assert.NotEqual(DBNull.Value, db.Scalar("SELECT UPDATETIME FROM MM_TASKCONCHANGEDETAIL WHERE TASKCONCHANGEDETAILID='g6TD1'"));
 
             var contract = new TaskConChangeForm { TaskConChangeFormID = "g6TC2" };
             contract.UpdateContractManagerInfo();
             contract.UpdateContractCustomerInfo();
-            Assert.Equal("g6M2", Value("SELECT UNDERTAKEUSERID FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C11'"));
-            Assert.Equal("g6M2", Value("SELECT MANAGERID FROM MDM_MARKETPROJECTENTITY WHERE MARKETPROJECTID='g6MP11'"));
+            Assert.Equal("g6M2", db.Scalar("SELECT UNDERTAKEUSERID FROM MCM_CONTRACTENTITY WHERE CONTRACTID='g6C11'"));
+            Assert.Equal("g6M2", db.Scalar("SELECT MANAGERID FROM MDM_MARKETPROJECTENTITY WHERE MARKETPROJECTID='g6MP11'"));
             DataRow body = db.Query("SELECT * FROM MCM_MAINBODY WHERE MAINBODYID='g6MB11'").Rows[0];
             Assert.Equal("K2", body["mainbodycode"]);
             Assert.Equal("王五", body["contactname"]);

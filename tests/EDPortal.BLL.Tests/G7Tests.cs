@@ -16,11 +16,7 @@ namespace EDPortal.BLL.Tests
         private readonly DbFixture db;
         public G7Tests(DbFixture db) { this.db = db; }
 
-        private string Scalar(string sql) => db.Query(sql).Rows[0][0].ToString();
-
-        /// <summary>The business data the workflow engine loads runs on the portal database.</summary>
-        private static DataTable Bo(Dictionary<string, string> bo, string table) =>
-            AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bo[table]).Tables[0];
+        private string Scalar(string sql) => db.Scalar(sql).ToString();
 
         [Fact]
         public void BidPlanCountsProjectsSecuritiesAndRegistersNotices()
@@ -46,7 +42,7 @@ namespace EDPortal.BLL.Tests
             plan.DeleteBidProj(new List<string>());
             Assert.Equal("投标", Scalar("SELECT ISBID FROM MDM_MIDMARKETPROJECT WHERE MIDMARKETPROJECTID='G7MM1'"));
             plan.MidMarketProjectID = "G7MM1";
-            DataRow bid = Bo(plan.GetBussinessObjectBidProjData(), "MDM_MIDMARKETPROJECT").Rows[0];
+            DataRow bid = db.PortalRows(plan.GetBussinessObjectBidProjData()["MDM_MIDMARKETPROJECT"]).Rows[0];
             Assert.Equal("初设", bid["PHASENAME"]);
 
             plan.CreatNewFile("G7R1");
@@ -89,7 +85,7 @@ namespace EDPortal.BLL.Tests
             product.BidProductEntityId = "G7BP3";
             Assert.Equal("N1", ((DataRow)Assert.Single(product.GetBidPlanProject().Rows))["MARKETPROJECTNAME"]);
             Assert.Equal(100m, product.GetMarketProductInfo("G7M3", "G7B3").Rows[0]["BIDPRICE"]);
-            Assert.Equal("业主", Bo(product.GetBusinessObjectData(), "MBM_BIDPRODUCTENTITY").Rows[0]["BIDCUSTOMERNAME"]);
+            Assert.Equal("业主", db.PortalRows(product.GetBusinessObjectData()["MBM_BIDPRODUCTENTITY"]).Rows[0]["BIDCUSTOMERNAME"]);
             product.DeleteBidProduct("G7BP3");
             Assert.Empty(product.GetBidPlanProject().Rows);
         }
@@ -150,7 +146,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("张三", apply.GetSupplier(1).Rows[0]["CONTACTER"]);
             apply.DeleteWorkFlow(new List<string> { "G7A6" });
             Assert.Equal("2 3", Scalar("SELECT F.FLAG || ' ' || W.ProcessStatus FROM MBM_PURCHASEAPPLYORBGFORM F, WorkflowProcessInstance W WHERE F.APPLYID='G7A6' AND W.BusinessId='G7A6'"));
-            Assert.Single(Bo(new PurchaseApplyManage { ApplyId = "G7A6" }.GetBusinessObjData(), "MBM_PURCHASEAPPLYORBGFORM").Rows);
+            Assert.Single(db.PortalRows(new PurchaseApplyManage { ApplyId = "G7A6" }.GetBusinessObjData()["MBM_PURCHASEAPPLYORBGFORM"]).Rows);
         }
 
         [Fact]
@@ -245,7 +241,7 @@ namespace EDPortal.BLL.Tests
             PurchaseContractPay pay = MBMHelper.CreatePurchasePayRecord();
             Assert.Equal(2.5, ((DataRow)Assert.Single(pay.GetContractPayData().Rows))["PayMoney"]);
             pay.FormId = "G7F11";
-            Assert.Single(Bo(pay.GetPayBusinessObjData(), "MBM_PurchaseContractPayForm").Rows);
+            Assert.Single(db.PortalRows(pay.GetPayBusinessObjData()["MBM_PurchaseContractPayForm"]).Rows);
         }
 
         [Fact]
@@ -273,11 +269,11 @@ namespace EDPortal.BLL.Tests
             invoice.InvoiceRegisterFormId = "G7V13";
             TenderCashApply cash = MBMHelper.CreateTenderCashApply();
             cash.TenderCashApplyFormId = "G7T13";
-            Assert.Single(Bo(contract.GetBusinessObjData(), "MBM_CONTRACTENTITY").Rows);
-            Assert.Single(Bo(notReturned.GetBusinessObjData(), "MCM_CONTRACTENTITY").Rows);
-            Assert.Single(Bo(invoice.GetBusinessObjData(), "MBM_InvoiceRegisterForm").Rows);
-            Assert.Single(Bo(cash.GetBussinessObjectData(), "MBM_TenderCashApplyForm").Rows);
-            Assert.Empty(Bo(new NotReturnContract().GetBusinessObjData(), "MCM_CONTRACTENTITY").Rows);
+            Assert.Single(db.PortalRows(contract.GetBusinessObjData()["MBM_CONTRACTENTITY"]).Rows);
+            Assert.Single(db.PortalRows(notReturned.GetBusinessObjData()["MCM_CONTRACTENTITY"]).Rows);
+            Assert.Single(db.PortalRows(invoice.GetBusinessObjData()["MBM_InvoiceRegisterForm"]).Rows);
+            Assert.Single(db.PortalRows(cash.GetBussinessObjectData()["MBM_TenderCashApplyForm"]).Rows);
+            Assert.Empty(db.PortalRows(new NotReturnContract().GetBusinessObjData()["MCM_CONTRACTENTITY"]).Rows);
             Assert.IsType<PurchaseContractCheck>(MBMHelper.CreatePurchaseCheck());
             Assert.IsType<CustomerManage>(CRMHelper.CreateEmptyCustomer());
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.Common;
 using EDPortal.BLL.MM.MIM;
 using EDPortal.BLL.MM.MM;
 using Xunit;
@@ -32,11 +31,6 @@ namespace EDPortal.BLL.Tests
             return table.Rows[0];
         }
 
-        private object Scalar(string sql)
-        {
-            return db.Query(sql).Rows[0][0];
-        }
-
         [Fact]
         public void J1_SigningFormBecomesAgreementWithPhases()
         {
@@ -61,7 +55,7 @@ namespace EDPortal.BLL.Tests
             One(entity);
             Assert.Equal("p", entity.Rows[0]["projectname"]);
             Assert.Equal(1, entity.Rows[0]["agreementstate"]);
-            Assert.Equal(entity.Rows[0]["internalagreementid"], Scalar("SELECT INTERNALAGREEMENTID FROM MIM_INTERNALAGREEMENTMAGFORM WHERE INTERNALAGREEMENTMAGID = 'G8F1'"));
+            Assert.Equal(entity.Rows[0]["internalagreementid"], db.Scalar("SELECT INTERNALAGREEMENTID FROM MIM_INTERNALAGREEMENTMAGFORM WHERE INTERNALAGREEMENTMAGID = 'G8F1'"));
 
             ia.CreateAgreementPro("G8F1", "NBXY20240007");
             DataTable pro = db.Query("SELECT * FROM MIM_INTAGREEPROMAP ORDER BY ORGANIZATIONID");
@@ -92,9 +86,9 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("NBXY20240002BG02", bg.GetAgreementDataByCode("NBXY20240002BG01").Rows[0]["CODE"]);
             Assert.Equal(123.46m, bg.GetProjectDataByCode("NBXY20240001", "X", null).Rows[0]["PROCONT"]);
 
-            Assert.Empty(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bg.GetBusinessObjectData()["MIM_INTERNALAGREEMENTMAGFORM"]).Tables[0].Rows);
+            Assert.Empty(db.PortalRows(bg.GetBusinessObjectData()["MIM_INTERNALAGREEMENTMAGFORM"]).Rows);
             bg.InternalAgreementMagId = "G8F2";
-            One(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bg.GetBusinessObjectData()["MIM_INTERNALAGREEMENTMAGFORM"]).Tables[0]);
+            One(db.PortalRows(bg.GetBusinessObjectData()["MIM_INTERNALAGREEMENTMAGFORM"]));
             bg.UpdateAgreement();
             DataTable entity = db.Query("SELECT * FROM MIM_INTERNALAGREEMENTENTITY WHERE INTERNALAGREEMENTID = 'G8E1'");
             Assert.Equal("NBXY20240001BG01", entity.Rows[0]["internalagreementcode"]);
@@ -119,7 +113,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("0001", comp.GetMaxCode("2024"));
 
             comp.UpdateCompensationState(2, "NBXY20240001");
-            Assert.Equal(2, Scalar("SELECT COMPENSATIONSTATE FROM MIM_INTERNALAGREEMENTENTITY"));
+            Assert.Equal(2, db.Scalar("SELECT COMPENSATIONSTATE FROM MIM_INTERNALAGREEMENTENTITY"));
         }
 
         [Fact]
@@ -136,7 +130,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(DBNull.Value, row["SUGGESTSANCTIONVAL"]);
 
             judge.UpdateAgreementProj();
-            Assert.Equal(DBNull.Value, Scalar("SELECT JUDGEACCOUNTVAL FROM MIM_INTAGREEPROMAP"));
+            Assert.Equal(DBNull.Value, db.Scalar("SELECT JUDGEACCOUNTVAL FROM MIM_INTAGREEPROMAP"));
         }
 
         [Fact]
@@ -158,7 +152,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("G8U1", One(MIMHelper.GetDesignName("G8P1"))["UserId"]);
 
             MIMHelper.UpdateApplyState(1, "RYJY20240001BG01", null);
-            Assert.Equal("G8B2", Scalar("SELECT PERSONBORROWORBGFORMID FROM MIM_PERSONBORROWORBGFORM WHERE ISENABLED = 1"));
+            Assert.Equal("G8B2", db.Scalar("SELECT PERSONBORROWORBGFORMID FROM MIM_PERSONBORROWORBGFORM WHERE ISENABLED = 1"));
             MIMHelper.UpdateAgreementState(1, "NBXY20240001");
             Assert.Equal("NBXY20240001", One(MIMHelper.GetAgreementCode(1))[0]);
         }
@@ -216,9 +210,9 @@ namespace EDPortal.BLL.Tests
             One(new HandleMargin().GetHandleMarginList(""));
 
             string bo = ed.InitBusinessObjectData("G8H1")["FM_HANDLEMARGIN"];
-            One(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bo).Tables[0]);
+            One(db.PortalRows(bo));
             bo = MMHelper.GetHandleMargin().InitBusinessObjectData("G8H'1")["FM_HANDLEMARGIN"];
-            Assert.Empty(AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, bo).Tables[0].Rows);
+            Assert.Empty(db.PortalRows(bo).Rows);
         }
 
         [Fact]
@@ -234,14 +228,8 @@ namespace EDPortal.BLL.Tests
             Assert.Null(MMHelper.GetMoaneyApplyByID("G8none").MoneyApplyID);
 
             apply.ListType = "B";
-            using (DbConnection connection = AppConfig.PortalDataBase.CreateConnection())
-            {
-                connection.Open();
-                DbTransaction tran = connection.BeginTransaction();
-                apply.SaveMoneyApplyInfo(tran);
-                tran.Commit();
-            }
-            Assert.Equal("B", Scalar("SELECT LISTTYPE FROM FM_MONEYAPPLY"));
+            db.InTransaction(apply.SaveMoneyApplyInfo);
+            Assert.Equal("B", db.Scalar("SELECT LISTTYPE FROM FM_MONEYAPPLY"));
         }
 
         [Fact]
