@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Web.UI.WebControls;
 using Belbeto.Organization.Standard;
 using Belbeto.Portal;
@@ -88,7 +89,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(Guid.Empty, CommonFunction.GetSecondDeptByUserID("nobody"));
 
             DataTable heads = CommonFunction.GetYardHeaders().Tables[0];
-            Assert.Equal(user, Assert.Single(heads.Rows.Cast()).ItemArray[0]);
+            Assert.Equal(user, Assert.Single(heads.Rows.Cast<DataRow>()).ItemArray[0]);
             Users users = CommonFunction.GetOrganizationUsersByRoles(org, "院长;主管院领导");
             Assert.Equal("张三", Assert.Single(users).UserName);
             Assert.Single(CommonFunction.GetProjectAllUsers(org));
@@ -149,10 +150,10 @@ namespace EDPortal.BLL.Tests
             Guid userId = new Guid("0f8fad5b-d9cb-469f-a165-70867728950e");
             Assert.Equal(2, FormHelper.GetOpinionList(userId, "同").Rows.Count);
             DataTable agree = FormHelper.GetOpinionList(userId, "不");
-            Assert.Equal("不同意", Assert.Single(agree.Rows.Cast())["OPINIONCONTENT"]);
+            Assert.Equal("不同意", Assert.Single(agree.Rows.Cast<DataRow>())["OPINIONCONTENT"]);
             Assert.Equal(2, FormHelper.GetOpinionList(userId, "").Rows.Count);
             Assert.True(FormHelper.DeleteOpinion(new Guid(agree.Rows[0]["OPINIONID"].ToString())));
-            Assert.Single(FormHelper.GetOpinionList(userId, null).Rows.Cast());
+            Assert.Single(FormHelper.GetOpinionList(userId, null).Rows.Cast<DataRow>());
 
             Guid prc = Guid.NewGuid(), act = Guid.NewGuid();
             db.Exec("INSERT INTO WorkflowProcessInstance (ProcessInstanceId, PriorityLevel) VALUES ('" + prc.ToString().ToUpper() + "', 0);" +
@@ -170,7 +171,7 @@ namespace EDPortal.BLL.Tests
             Assert.Equal(101, FormHelper.GetFormIdByPackage("EHR.Leave"));
             Assert.Equal(101, CommonFunction.GetFormIdByPackage("EHR.Leave"));
             Assert.Equal(-1, FormHelper.GetFormIdByPackage("none"));
-            Assert.Equal("请假单", Assert.Single(FormHelper.GetFormByModuleId("g4m1").Rows.Cast())["FORMNAME"]);
+            Assert.Equal("请假单", Assert.Single(FormHelper.GetFormByModuleId("g4m1").Rows.Cast<DataRow>())["FORMNAME"]);
             Assert.Single(FormHelper.GetFormByFormId("101"));
             Assert.True(FormHelper.CancelPublishForm("g4a1"));
             Assert.Equal(0, db.Scalar("SELECT Flag FROM WorkflowFormDefinition WHERE ObjectId='G4A1'"));
@@ -206,7 +207,7 @@ namespace EDPortal.BLL.Tests
 
             Guid main = Guid.NewGuid(), linked = Guid.NewGuid();
             FormHelper.AddWorkflowMapping(main, new List<Guid> { linked }, new User { UserId = "g4u1", UserName = "张三" });
-            Assert.Equal(linked.ToString().ToUpper(), Assert.Single(FormHelper.GetWorkflowMapping(main).Rows.Cast())["LINKEDPROCESSID"]);
+            Assert.Equal(linked.ToString().ToUpper(), Assert.Single(FormHelper.GetWorkflowMapping(main).Rows.Cast<DataRow>())["LINKEDPROCESSID"]);
             Assert.True(FormHelper.DeleteWorkflowMapping(main, linked));
             Assert.False(FormHelper.DeleteWorkflowMapping(main, linked));
         }
@@ -237,15 +238,15 @@ namespace EDPortal.BLL.Tests
                     "BusinessDeptName, BudgetProjectCode, BudgetProjectName, ParamCostItemsId, Y, YE, M3, ME3) VALUES " +
                     "('G4E1', 1, 0, 2024, 'G4D1', '01', '设计部', 'P01', '设计费', 'G4C1', 100, 30, 10, 5), " +
                     "('G4E2', 1, 0, 2024, 'G4D2', '02', '财务部', 'P02', '审计费', NULL, 50, 0, 0, 0)");
-            Assert.Single(BMHelper.GetParamCostItemsByName("差旅费").Rows.Cast());
-            Assert.Empty(BMHelper.GetParamCostItemsByName("旧费用").Rows.Cast());
+            Assert.Single(BMHelper.GetParamCostItemsByName("差旅费").Rows.Cast<DataRow>());
+            Assert.Empty(BMHelper.GetParamCostItemsByName("旧费用").Rows.Cast<DataRow>());
 
             DataTable lines = BMHelper.GetBudProDSByAppCode("", "2024", "3", "'01'", null, null, null, null).Tables[0];
-            DataRow line = Assert.Single(lines.Rows.Cast());
+            DataRow line = Assert.Single(lines.Rows.Cast<DataRow>());
             Assert.Equal(new object[] { "G4E1", "设计部P01", 100m, 70m, 10m, 5m, "2024", "3", "差旅费" },
                 new[] { line["id"], line["name"], line["Y"], line["NotExeY"], line["M"], line["NotExeM"], line["Year"], line["Month"], line["ParamCostItemsName"] });
             Assert.Equal(2, BMHelper.GetBudProDSByAppCode("", "2024", "3", "''", null, null, null, null).Tables[0].Rows.Count);
-            Assert.Single(BMHelper.GetBudProDSByAppCode("", "2024", "3", "''", null, null, null, "审计").Tables[0].Rows.Cast());
+            Assert.Single(BMHelper.GetBudProDSByAppCode("", "2024", "3", "''", null, null, null, "审计").Tables[0].Rows.Cast<DataRow>());
             Assert.Equal("", BMHelper.GetFirLevProIDByAppCode("G4none"));
         }
 
@@ -284,19 +285,19 @@ namespace EDPortal.BLL.Tests
                     "INSERT INTO WorkflowFormDefinition (ObjectId, FormId, FormName) VALUES ('G4F12', '112', '请假单');" +
                     "INSERT INTO ActivityInstanceForward VALUES ('G4W12', 'G4P12', '112', 'G4U12', NULL)");
             DataTable old = BMHelper.GetOldToDoList(-1, 10, "G4U12", "");
-            Assert.Equal("OA", Assert.Single(old.Rows.Cast())["app_name"]);
+            Assert.Equal("OA", Assert.Single(old.Rows.Cast<DataRow>())["app_name"]);
             Assert.Equal(1, BMHelper.GetOldToDoItemsNum("G4U12", ""));
             db.Exec("UPDATE Org_Delegates SET End_Time = now() + interval '1 day'");
             Assert.Equal(2, BMHelper.GetOldToDoItemsNum("G4U12", ""));
             Assert.Equal("G4X12", BMHelper.GetDICPUserIdByLoginId("zhangsan"));
             Assert.Equal("", BMHelper.GetDICPUserIdByLoginId("nobody"));
-            Assert.Empty(BMHelper.GetOldToDoList(-1, 10, "G4U12", " AND a.NoSuchColumn=1").Rows.Cast());
+            Assert.Empty(BMHelper.GetOldToDoList(-1, 10, "G4U12", " AND a.NoSuchColumn=1").Rows.Cast<DataRow>());
             Assert.Equal("G4K12", BMHelper.GetKPMSUserIdByLoginId("zhangsan", AppConfig.PortalDataBase));
 
-            Assert.Equal("G4A12", Assert.Single(BMHelper.GetYSToDoList(0, 10, "G4U12", "", "", AppConfig.WorkflowDataBase).Rows.Cast())["ACTIVITYINSTANCEID"]);
-            Assert.Single(BMHelper.GetYSToDoList(0, 10, "G4U12", "", "", AppConfig.WorkflowDataBase, "").Rows.Cast());
+            Assert.Equal("G4A12", Assert.Single(BMHelper.GetYSToDoList(0, 10, "G4U12", "", "", AppConfig.WorkflowDataBase).Rows.Cast<DataRow>())["ACTIVITYINSTANCEID"]);
+            Assert.Single(BMHelper.GetYSToDoList(0, 10, "G4U12", "", "", AppConfig.WorkflowDataBase, "").Rows.Cast<DataRow>());
             Assert.Equal(1, BMHelper.GetYSToDoItemsNum("G4U12", "", AppConfig.WorkflowDataBase));
-            Assert.Equal("请假单", Assert.Single(BMHelper.GetForwardList("G4U12", "").Rows.Cast())["FormName"]);
+            Assert.Equal("请假单", Assert.Single(BMHelper.GetForwardList("G4U12", "").Rows.Cast<DataRow>())["FormName"]);
         }
 
         [Fact]
@@ -305,24 +306,16 @@ namespace EDPortal.BLL.Tests
             db.Exec("INSERT INTO MBM_BIDPLANFIXORCHANGE (BidPlanFixOrChangeId) VALUES ('G4X1');" +
                     "INSERT INTO MBM_BIDFILEDETAIL VALUES ('G4F1', 'G4X1', 'S1'), ('G4F2', 'G4X1', 'S2')");
             var form = new BidPlanFixOrChange { BidPlanFixOrChangeId = "G4X1", BidNumber = "B-01" };
-            Assert.Single(form.GetRelFileByFileSourceId("S1").Rows.Cast());
+            Assert.Single(form.GetRelFileByFileSourceId("S1").Rows.Cast<DataRow>());
             Assert.Equal("SELECT * FROM MBM_BIDPLANFIXORCHANGE WHERE BIDPLANFIXORCHANGEID='G4X1'", form.InitBusinessObjectData()["MBM_BIDPLANFIXORCHANGE"]);
             form.Update(null);
             Assert.EndsWith("BIDPLANFIXORCHANGEID=''", new BidPlanFixOrChange().InitBusinessObjectData()["MBM_BIDPLANFIXORCHANGE"]);
             Assert.Equal("B-01", db.Scalar("SELECT BidNumber FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
             form.DeleteFileByFileId("G4F2");
-            Assert.Single(form.GetRelFileByBid("").Rows.Cast());
+            Assert.Single(form.GetRelFileByBid("").Rows.Cast<DataRow>());
             form.DeleteBidByFlowID();
             Assert.Equal(0, db.Scalar("SELECT COUNT(*)::int FROM MBM_BIDFILEDETAIL WHERE BidPlanFixOrChangeId='G4X1'"));
             Assert.Equal(0, db.Scalar("SELECT COUNT(*)::int FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
-        }
-    }
-
-    internal static class G4Rows
-    {
-        public static IEnumerable<DataRow> Cast(this DataRowCollection rows)
-        {
-            foreach (DataRow row in rows) yield return row;
         }
     }
 }
