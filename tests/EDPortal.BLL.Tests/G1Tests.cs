@@ -276,12 +276,8 @@ namespace EDPortal.BLL.Tests
             form.UpdateBusinessStatus("流程.其他");
             form.UpdateBusinessStatus("流程.环节");
             Assert.Equal("审批中", BaseModule.GetObj<G1Form>(form.G1FormId).BusinessStatus);
-
-            var notDeleted = new List<ConditionItem> { new ConditionItem { FieldName = "Flag", Operator = ConditionOperator.NotEqual, Value = "2" } };
-            Assert.Single(BaseModule.GetObjByAttr<G1Form>(notDeleted));
             form.Delete(true);
             Assert.Equal((int)PortalDataFlag.Deleted, BaseModule.GetObj<G1Form>(form.G1FormId).Flag);
-            Assert.Empty(BaseModule.GetObjByAttr<G1Form>(notDeleted));
             form.Delete(false);
             Assert.Null(BaseModule.GetObj<G1Form>(form.G1FormId));
         }

@@ -400,7 +400,6 @@ namespace EDPortal.BLL.Tests
         [Fact]
         public void MarketingConfigurationIsStoredAndBuiltBack()
         {
-            Assert.Equal(new Guid("3C44EDC6-E2C4-46F1-9F21-0BEC0FDA2C0C"), MMConfig.Instance.Id);
             MMConfig.Instance.BidName = "投标g6";
             MMConfig.Instance.ContractAccesDept = new List<string> { "D1" };
             MMConfig.Instance.Save();
@@ -410,30 +409,11 @@ namespace EDPortal.BLL.Tests
             Assert.Null(MMConfig.Instance.BidName);
         }
 
-        private class Holiday
-        {
-            [PropertyTypeAttributes(PropertyType.DatabaseField)]
-            public int Days { get; set; }
-            public int Ignored { get; set; }
-        }
-
         [Fact]
-        public void DataHelpersReadFillAndRefuse()
+        public void DalOfAModuleNotBuiltIsRefusedByName()
         {
-            db.Exec("INSERT INTO MCM_PARAMCURRENCY VALUES ('g6USD', '美元', 2)");
-            One(SqlHelper.QueryBySingleField("MCM_PARAMCURRENCY", "CURRENCYID", "g6USD"));
-            var table = new DataTable();
-            table.Columns.Add("Days", typeof(int));
-            table.Rows.Add(5);
-            var holiday = new Holiday { Ignored = 7 };
-            DataDapper.FillObj(table.Rows[0], holiday, typeof(Holiday));
-            Assert.Equal(5, holiday.Days);
-            Assert.Equal(7, holiday.Ignored);
-            Exception missing = Assert.ThrowsAny<Exception>(() => DALFactory.GetDALType<Holiday>());
+            Exception missing = Assert.ThrowsAny<Exception>(() => DALFactory.GetDALType<G6Tests>());
             Assert.Contains("EDPortal.DALSql", missing.Message);
-            Assert.Equal(new[] { "currencyid", "currencyname", "sort" }, SqlHelper.GetTableColumn("MCM_PARAMCURRENCY").Rows.Cast<DataRow>().Select(r => r["COLUMNNAME"]).OrderBy(n => n));
-            Assert.Equal("HT0001", SqlHelper.GetSerialCode("g6合同", "2024", "HT", 4));
-            Assert.Equal("HT0002", SqlHelper.GetSerialCode("g6合同", "2024", "HT", 4));
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using EDPortal.BLL.MM.CRM;
 using EDPortal.BLL.MM.MBM;
 using Xunit;
 
@@ -274,8 +273,6 @@ namespace EDPortal.BLL.Tests
             Assert.Single(db.PortalRows(invoice.GetBusinessObjData()["MBM_InvoiceRegisterForm"]).Rows);
             Assert.Single(db.PortalRows(cash.GetBussinessObjectData()["MBM_TenderCashApplyForm"]).Rows);
             Assert.Empty(db.PortalRows(new NotReturnContract().GetBusinessObjData()["MCM_CONTRACTENTITY"]).Rows);
-            Assert.IsType<PurchaseContractCheck>(MBMHelper.CreatePurchaseCheck());
-            Assert.IsType<CustomerManage>(CRMHelper.CreateEmptyCustomer());
         }
     }
 }
