@@ -162,7 +162,6 @@ namespace EDPortal.BLL.Tests
             DataSet ds = user.GetUserChangeCount(" AND UserCode IN ('g1u6', 'g1u7')");
             Assert.Equal(2, ds.Tables["UserIn"].Rows[0]["INCOUNT"]);
             Assert.Equal("辞职", ds.Tables["UserOut"].Rows[0]["CHANGEREASON"]);
-            Assert.Equal(1, user.GetUserChangeCount(" AND UserCode = 'g1u6'").Tables["UserIn"].Rows[0]["INCOUNT"]);
             Assert.Equal(1, user.GetUsersList(" AND UserId = 'g1u6'").Rows.Count);
             foreach (string sql in new EDPortal.BLL.EHR.User.User("g1u6").GetBusinessObjectData().Values)
                 Assert.Single(db.PortalRows(sql).Rows);

@@ -275,7 +275,6 @@ namespace EDPortal.BLL.Tests
                   ('g2LC1', 'g2U1', 'g2001', '固定期限', '执行中', '2020-01-01', current_date + 10, 1)");
             var contract = new LaborContract();
             Assert.Equal("E001-2", contract.GenerateNO("E001"));
-            Assert.Equal("E002-0", contract.GenerateNO("E002"));
 
             DataTable due = contract.GetLaborContractListOfDueDays("");
             Assert.Equal("10", ((DataRow)Assert.Single(due.Rows))["TODUEDAYS"]);

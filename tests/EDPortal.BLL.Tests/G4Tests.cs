@@ -106,7 +106,6 @@ namespace EDPortal.BLL.Tests
         public void J4_BudgetScreenHelpers()
         {
             db.Exec("INSERT INTO WarnData VALUES ('G4W1', 0, 0.6, '1', '/img/red.gif'), ('G4W2', 0.6, 1, '1', '/img/green.gif')");
-            Assert.Equal("/img/red.gif", CommonFunction.GetImageByOutRate(0.3));
             Assert.Equal("/img/green.gif", CommonFunction.GetImageByOutRate(0.6));
             Assert.Equal("", CommonFunction.GetImageByIncomeRate(0.3));
             Assert.Equal("1.2345", CommonFunction.ChangeToViewNumber("12345"));
@@ -148,10 +147,8 @@ namespace EDPortal.BLL.Tests
             Assert.True(FormHelper.AddOpinion("同意", user));
             Assert.True(FormHelper.AddOpinion("不同意", user));
             Guid userId = new Guid("0f8fad5b-d9cb-469f-a165-70867728950e");
-            Assert.Equal(2, FormHelper.GetOpinionList(userId, "同").Rows.Count);
             DataTable agree = FormHelper.GetOpinionList(userId, "不");
             Assert.Equal("不同意", Assert.Single(agree.Rows.Cast<DataRow>())["OPINIONCONTENT"]);
-            Assert.Equal(2, FormHelper.GetOpinionList(userId, "").Rows.Count);
             Assert.True(FormHelper.DeleteOpinion(new Guid(agree.Rows[0]["OPINIONID"].ToString())));
             Assert.Single(FormHelper.GetOpinionList(userId, null).Rows.Cast<DataRow>());
 

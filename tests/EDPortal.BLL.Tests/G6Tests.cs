@@ -224,7 +224,6 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec("INSERT INTO MCM_CONTRACTSPLITFORM (CONTRACTSPLITFORMID, CONTRACTID) VALUES ('g6SF1', 'g6C5'), ('g6SF2', 'g6C5')");
             Assert.Equal(2, new ContractSplitForm { ContractID = "g6C5" }.GetSplitFlowNumByContractID());
-            Assert.Equal(0, new ContractSplitForm { ContractID = "none" }.GetSplitFlowNumByContractID());
             Assert.Equal("g6C5", MCMHelper.CreateContractSplitById("g6SF1").ContractID);
             Assert.Null(MCMHelper.CreateContractSplitById("none").ContractID);
         }

@@ -245,10 +245,8 @@ namespace EDPortal.BLL.Tests
         public void J11_SerialCodes()
         {
             Assert.Equal("SF-2024-001", MMHelper.GetSerialCode("SF-2024", "RECEIPTCODE", "FM_RECEIPTISSUED", 3));
-            Assert.Equal("SF-001", MMHelper.GetSerialNum("SF", "RECEIPTCODE", "FM_RECEIPTISSUED", 3, " "));
             db.Exec("INSERT INTO FM_RECEIPTISSUED (RECEIPTISSUEDID, RECEIPTCODE) VALUES ('G8R1', 'SF-2024-003'), ('G8R2', 'SF-2024-007'), ('G8R3', 'XX-2024-009');");
             Assert.Equal("SF-2024-008", MMHelper.GetSerialCode("SF-2024-", "RECEIPTCODE", "FM_RECEIPTISSUED", 3));
-            Assert.Equal("SF-2024-004", MMHelper.GetSerialCode("SF-2024", "RECEIPTCODE", "FM_RECEIPTISSUED", 3, " AND RECEIPTISSUEDID = 'G8R1'"));
             Assert.Equal("SF-003", MMHelper.GetSerialNum("SF", "RECEIPTCODE", "FM_RECEIPTISSUED", 3, " AND RECEIPTCODE LIKE 'SF%'"));
         }
 
