@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Web.UI.WebControls;
+using Belbeto.Portal.UI;
 using Belbeto.Configuration;
 using System.Data;
 using System.Web.UI;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Web;
 using Belbeto.SOA;
 using Belbeto.XPDL.Standard;
+using Belbeto.XPDL.Common;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
 using Belbeto.Organization.Standard;

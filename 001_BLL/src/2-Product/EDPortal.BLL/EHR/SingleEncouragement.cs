@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Belbeto.Portal;
+using Belbeto.Organization;
 
 namespace EDPortal.BLL.EHR
 {

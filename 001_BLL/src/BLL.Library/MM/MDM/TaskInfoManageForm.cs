@@ -5,7 +5,9 @@ using System.Text;
 using System.Data;
 using System.Security.Permissions;
 using Belbeto.Framework;
+using EDPortal.DAL;
 using System.Data.Common;
+using EDPortal.BLL.MM.MCM;
 using System.Text.RegularExpressions;
 using Belbeto.SqlDialect;
 

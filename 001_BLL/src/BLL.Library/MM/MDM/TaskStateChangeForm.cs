@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Belbeto.Framework;
 using System.Data;
+using EDPortal.DAL;
 using System.Data.Common;
 using Belbeto.SqlDialect;
 

@@ -5,6 +5,7 @@ using System.Data.Common;
 using Belbeto.SqlDialect;
 
 using System.Data.SqlClient;
+using Belbeto.Portal.UI.Controls;
 using Belbeto.Framework;
 
 namespace EDPortal.BLL.EHR.QualifManagement

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using System.Data.Common;
+using Belbeto.Organization.Standard;
 using Belbeto.SqlDialect;
 using EDPortal.BLL.MM.MDM;
 using Belbeto.Portal;

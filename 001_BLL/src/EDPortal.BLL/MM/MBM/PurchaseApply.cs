@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
+using Belbeto.Portal.UI;
 using Belbeto.XPDL.Standard;
 using System.Web;
 using System.Xml.Serialization;

@@ -2,12 +2,15 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
+using Belbeto.Portal.UI;
 using Belbeto.Configuration;
 using Belbeto.XPDL.Standard;
+using Belbeto.Portal.UI.Controls;
 using System.Web;
 using System.Xml.Serialization;
 using System.Net.Mail;
 using EDPortal.DAL;
+using Belbeto.Organization.Standard;
 using Dapper;
 namespace EDPortal.BLL.MM.MBM
 {

@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Belbeto.Framework;
 using Belbeto.SqlDialect;
+using Belbeto.Portal.UI;
 using Belbeto.XPDL.Standard;
 using System.Web;
 using System.Xml.Serialization;
 using System.Net.Mail;
 using EDPortal.DAL;
+using Belbeto.Organization.Standard;
 using Dapper;
 
 namespace EDPortal.BLL.MM.MBM

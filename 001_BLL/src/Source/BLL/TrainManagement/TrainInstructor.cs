@@ -4,6 +4,7 @@ using Belbeto.Framework;
 using System.Data;
 using System.Data.Common;
 using Belbeto.Portal;
+using Belbeto.Organization;
 
 namespace EDPortal.BLL.EHR.TrainManagement
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using Belbeto.Framework;
+using Belbeto.Organization;
 using Belbeto.Portal;
 
 namespace EDPortal.BLL.EHR.User

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using Belbeto.Portal;
+using Belbeto.Organization;
 using EDPortal.BLL.EHR;
 using Belbeto.Framework;
 using System;

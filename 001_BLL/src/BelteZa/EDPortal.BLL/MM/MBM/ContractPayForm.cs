@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using Belbeto.Framework;
 using Belbeto.Portal;
+using Belbeto.Portal.UI.Controls;
 using Belbeto.SqlDialect;
 using EDPortal.DAL;
 using EDPortal.DAL.MM.MBM;

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Belbeto.SqlDialect;
+using Belbeto.Portal.UI.Controls;
 using Belbeto.Framework;
 using Dapper;
 using Belbeto.Portal;
+using Belbeto.Organization.Standard;
 
 namespace EDPortal.BLL.MM.MBM
 {

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Belbeto.Framework;
 using Belbeto.Portal;
+using Belbeto.Portal.UI.Controls;
 using Belbeto.SqlDialect;
 using EDPortal.DAL;
 using EDPortal.DAL.MM.MBM;

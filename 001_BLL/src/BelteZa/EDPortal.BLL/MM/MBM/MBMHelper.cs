@@ -4,6 +4,7 @@ using Belbeto.Portal;
 using Belbeto.SqlDialect;
 using System.Data.SqlClient;
 using EDPortal.DAL;
+using Belbeto.Portal.UI.Controls;
 using Belbeto.SOA;
 using System.Data.Common;
 using System.Collections.Generic;

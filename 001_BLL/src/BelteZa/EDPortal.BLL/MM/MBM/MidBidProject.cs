@@ -3,6 +3,7 @@ using Belbeto.Framework;
 using Belbeto.Portal;
 using Belbeto.SqlDialect;
 using EDPortal.DAL;
+using Belbeto.Portal.UI.Controls;
 using Belbeto.SOA;
 using System.Data;
 using Dapper;

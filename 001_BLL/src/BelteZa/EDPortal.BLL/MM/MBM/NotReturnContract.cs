@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using Belbeto.Framework;
 using Belbeto.Portal;
+using Belbeto.Portal.UI.Controls;
 using Belbeto.SqlDialect;
 using EDPortal.DAL;
 using EDPortal.DAL.MM.MBM;

@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.Common;
 using Belbeto.Portal;
 using Belbeto.Framework;
+using Belbeto.Organization.Standard;
 using Belbeto.SqlDialect;
 
 namespace EDPortal.BLL.MM.MBM

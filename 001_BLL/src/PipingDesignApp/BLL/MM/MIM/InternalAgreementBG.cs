@@ -7,6 +7,7 @@ using Belbeto.SqlDialect;
 
 
 using Belbeto.Configuration;
+using Belbeto.Portal.UI.Controls;
 using static AppConfig;
 using Dapper;
 using EDPortal.BLL.GENERAL;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using EDPortal.DAL;
 using Belbeto.SqlDialect;
 using Belbeto.Framework;
 

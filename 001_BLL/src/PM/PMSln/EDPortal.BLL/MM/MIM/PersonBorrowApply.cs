@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Common;
 using System.Data;
+using EDPortal.DAL;
 using System.Xml;
 using Belbeto.SqlDialect;
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belbeto.Framework;
+using Belbeto.Organization.Standard;
 using Belbeto.Portal;
 using Belbeto.SqlDialect;
 
