@@ -219,8 +219,8 @@ namespace EDPortal.BLL.MM.MBM
             {
                 sql.AppendFormat("UPDATE MDM_MIDMARKETPROJECT SET ISBID='{1}' WHERE MIDMARKETPROJECTID IN ({0});"
                                  , ids, EscapeSqlValue(state));
+                AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
             }
-            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
         }
 
         /// <summary>
@@ -240,8 +240,8 @@ namespace EDPortal.BLL.MM.MBM
                 sql.AppendFormat("DELETE FROM PortalFileStorage WHERE FileId IN ({0});",ids);
                 sql.AppendFormat("DELETE FROM MBM_BIDPRODUCTATTACHMENT WHERE OUTLINEATTACHMENTID IN ({0});"
                                  ,  ids);
+                AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
             }
-            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
         }
 
         /// <summary>
@@ -261,8 +261,8 @@ namespace EDPortal.BLL.MM.MBM
                 sql.AppendFormat("DELETE FROM PortalFileStorage WHERE FileId IN ({0});", ids);
                 sql.AppendFormat("DELETE FROM MBM_BIDNOTICES WHERE BIDNOTICESID IN ({0});"
                                  , ids);
+                AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
             }
-            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, sql.ToString());
         }
 
         /// <summary>
@@ -440,8 +440,8 @@ namespace EDPortal.BLL.MM.MBM
             if (!string.IsNullOrEmpty(ids))
             {
                 str = string.Format("DELETE FROM MBM_BIDNOTICES WHERE BIDNOTICESID IN ({0});", ids);
+                AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, str.ToString());
             }
-            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, str.ToString());
         }
 
         /// <summary>
@@ -507,8 +507,8 @@ namespace EDPortal.BLL.MM.MBM
             if (!string.IsNullOrEmpty(ids))
             {
                 str = string.Format("DELETE FROM MBM_BIDPRODUCTATTACHMENT WHERE OUTLINEATTACHMENTID IN ({0});", ids);
+                AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, str.ToString());
             }
-            if (!string.IsNullOrEmpty(ids)) AppConfig.PortalDataBase.ExecuteNonQuery(CommandType.Text, str.ToString());
         }
 
         /// <summary>
