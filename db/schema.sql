@@ -70,7 +70,7 @@ SELECT O.OrgUnitId, O.OrgUnitCode, O.OrgUnitName, D.OrgUnitId AS DeptID, D.OrgUn
 FROM OrganizationOfficial O
 JOIN OrganizationOfficial D ON D.OrgUnitId = CASE WHEN O.OrgUnitLevel > 2 THEN O.ParentID ELSE O.OrgUnitId END;
 
--- The HR view of the active users.
+-- The HR view of the portal's users.
 CREATE VIEW V_EHR_USERS AS
 SELECT U.UserId, U.UserCode, U.UserName, U.LoginId, U.Flag, O.OrgUnitId, O.OrgUnitCode, O.OrgUnitName,
        P.Sex, DATEDIFF('year', P.Birthday, GETDATE()) AS Age, P.WorkDate, P.FormalExternal, P.State, P.IsInCorp, P.InCorpDate,
@@ -1571,7 +1571,7 @@ CREATE TABLE MM_PARAMDEPTSHORTHAND (
     ORGUNITID varchar(36), SHOTTYPE varchar(10), SHORTHAND varchar(50),
     PRIMARY KEY (ORGUNITID, SHOTTYPE)
 );
--- DICP tables read as {DicpDBCatlog}.dbo.X (same database); merge with other groups' DICP tables in place
+-- DICP tables read as {DicpDBCatlog}.dbo.X (same database)
 CREATE TABLE ProjectEntity (
     ProjectPhaseId varchar(36) PRIMARY KEY, ProjectPhaseCode varchar(100), ProjectPhaseName varchar(500), ProjectId varchar(36),
     TypeID varchar(36), DesignName varchar(100), DesignID varchar(100), DesignBName varchar(100), TaskSourceID varchar(36),
