@@ -70,7 +70,7 @@ SELECT O.OrgUnitId, O.OrgUnitCode, O.OrgUnitName, D.OrgUnitId AS DeptID, D.OrgUn
 FROM OrganizationOfficial O
 JOIN OrganizationOfficial D ON D.OrgUnitId = CASE WHEN O.OrgUnitLevel > 2 THEN O.ParentID ELSE O.OrgUnitId END;
 
--- The HR view of the active users.
+-- The HR view of the portal's users.
 CREATE VIEW V_EHR_USERS AS
 SELECT U.UserId, U.UserCode, U.UserName, U.LoginId, U.Flag, O.OrgUnitId, O.OrgUnitCode, O.OrgUnitName,
        P.Sex, DATEDIFF('year', P.Birthday, GETDATE()) AS Age, P.WorkDate, P.FormalExternal, P.State, P.IsInCorp, P.InCorpDate,
@@ -1033,13 +1033,11 @@ CREATE TABLE BMISBudgetProjectExecuteEntity (
 
 CREATE VIEW USV_BudgetProjectExe AS SELECT * FROM BMISBudgetProjectExecuteEntity;
 
-CREATE TABLE BizTables (
+CREATE TABLE USV_BizTablesView (
     BizId varchar(50) PRIMARY KEY,
     BizCode varchar(100),
     BizName varchar(200)
 );
-
-CREATE VIEW USV_BizTablesView AS SELECT BizId, BizCode, BizName FROM BizTables;
 
 -- The ancestors (ExeId, level) of a budget project's execution row of a year, for its prepare or its business dept.
 CREATE FUNCTION USF_BMIS_GetParentProjectInfo(p_budgetprojectid varchar, p_year varchar, p_preparedeptid varchar)
@@ -1154,7 +1152,7 @@ CREATE TABLE MDM_PROCOMMONPARAM (
   PROCOMMONPARAMID varchar(50) PRIMARY KEY, PARAMTYPE varchar(100), PARAMNAME varchar(200), PROJECTTYPEID varchar(50), FLAG int, SORT int);
 CREATE TABLE MDM_PARAMPROATTRIBUTE (
   PARAMPROATTRIBUTEID varchar(50) PRIMARY KEY, PARAMPROATTRIBUTENAME varchar(200), PROJECTTYPEID varchar(50), PARENTID varchar(50), FLAG int, SORT int);
-CREATE TABLE MDM_PARAMPROJNATURE (PARAMPROJNATUREID varchar(50) PRIMARY KEY, PROJECTTYPEID varchar(50), NATURENAME varchar(200));
+CREATE TABLE MDM_PARAMPROJNATURE (PARAMPROJNATUREID varchar(50) PRIMARY KEY, PROJECTTYPEID varchar(50));
 CREATE TABLE MDM_MIDPROATTRIBUTE (
   MIDPROATTRIBUTEID varchar(50) PRIMARY KEY, MIDMARKETPROJECTID varchar(50), PARAMPROATTRIBUTEID varchar(50),
   PARAMPROATTRIBUTENAME varchar(200), ATTRIBUTEVALUE varchar(500), SORT int);
@@ -1171,13 +1169,13 @@ CREATE TABLE MDM_TASKISSUEDPHASE (
 CREATE TABLE MDM_TASKREALTEPROJECT (
   TASKREALTEPROJECTID varchar(50) PRIMARY KEY, ORGANIZATIONID varchar(50), MARKETPROJECTID varchar(50), TASKINFOFORMID varchar(50));
 CREATE TABLE MDM_TASKSTATECHANGEFORM (
-  TASKSTATECHANGEFORMID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50), CHANGEREASON text,
+  TASKSTATECHANGEFORMID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50),
   CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
   LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
 CREATE TABLE MDM_TASKSTATECHANGEDETAIL (
   TASKSTATECHANGEDETAILID varchar(50) PRIMARY KEY, TASKSTATECHANGEFORMID varchar(50), ORGANIZATIONID varchar(50));
 CREATE TABLE MDM_PROJNOTSIGNFORM (
-  PROJNOTSIGNFORMID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50), REASON text,
+  PROJNOTSIGNFORMID varchar(50) PRIMARY KEY, TASKINFOFORMID varchar(50),
   CreateUserId varchar(50), CreateUserName varchar(100), CreateDate timestamp, LastModifyUserId varchar(50),
   LastModifyUserName varchar(100), LastModifyDate timestamp, Flag int, BusinessStatus varchar(100));
 CREATE TABLE MDM_PROJNOTSIGNDETAIL (PROJNOTSIGNDETAILID varchar(50) PRIMARY KEY, PROJNOTSIGNFORMID varchar(50), ORGANIZATIONID varchar(50));
@@ -1437,7 +1435,7 @@ CREATE TABLE MBM_BIDPROJECTENTITY (BIDPROJECTENTITYID varchar(50), BIDPRODUCTENT
   BASICCALCUAMOUNT numeric(18,2), BIDPRICE numeric(18,2), OTHERBIDDINGNAME varchar(500), BIDPRICEDOWNFLOATPRO numeric(18,4),
   OSTATICINVESTAMOUNT numeric(18,2), OTHERBIDDINGUNITPRICE numeric(18,2), OBIDPRICEDOWNFLOATPRO numeric(18,4));
 CREATE TABLE MBM_OTHERBIDUNIT (OTHERBIDUNITID varchar(50) PRIMARY KEY, BIDPRODUCTENTITYID varchar(50), TENDERENTITYID varchar(50),
-    MIDMARKETPROJECTID varchar(50), BIDUNITNAME varchar(500) -- g5
+    MIDMARKETPROJECTID varchar(50) -- g5
 );
 -- purchasing
 CREATE TABLE MBM_PURCHASEAPPLYORBGFORM (APPLYID varchar(50) PRIMARY KEY, APPLYCODE varchar(50), APPLYBCODE varchar(50), APPLYBIGTYPE varchar(50),
@@ -1571,7 +1569,7 @@ CREATE TABLE MM_PARAMDEPTSHORTHAND (
     ORGUNITID varchar(36), SHOTTYPE varchar(10), SHORTHAND varchar(50),
     PRIMARY KEY (ORGUNITID, SHOTTYPE)
 );
--- DICP tables read as {DicpDBCatlog}.dbo.X (same database); merge with other groups' DICP tables in place
+-- DICP tables read as {DicpDBCatlog}.dbo.X (same database)
 CREATE TABLE ProjectEntity (
     ProjectPhaseId varchar(36) PRIMARY KEY, ProjectPhaseCode varchar(100), ProjectPhaseName varchar(500), ProjectId varchar(36),
     TypeID varchar(36), DesignName varchar(100), DesignID varchar(100), DesignBName varchar(100), TaskSourceID varchar(36),
