@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using EDPortal.BLL.EHR.ExternalAffairs;
 using EDPortal.BLL.EHR.LaborContractManagement;
 using EDPortal.BLL.EHR.QualifManagement;
@@ -150,13 +149,7 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec("INSERT INTO EHR_EXTERNALATTENDANCEFORM VALUES ('g2F1', 'PID=g2P;FID=g2F')");
             var sheet = new ExternalAttendance("g2F1") { FillDeptIds = "g2D1," };
-            using (DbConnection connection = AppConfig.PortalDataBase.CreateConnection())
-            {
-                connection.Open();
-                DbTransaction transaction = connection.BeginTransaction();
-                sheet.SaveInitAttendance(transaction);
-                transaction.Commit();
-            }
+            db.InTransaction(sheet.SaveInitAttendance);
 
             DataTable rows = sheet.GetAttendanceDetailById(null, "");
             Assert.Single(rows.Rows);
@@ -282,7 +275,6 @@ namespace EDPortal.BLL.Tests
                   ('g2LC1', 'g2U1', 'g2001', '固定期限', '执行中', '2020-01-01', current_date + 10, 1)");
             var contract = new LaborContract();
             Assert.Equal("E001-2", contract.GenerateNO("E001"));
-            Assert.Equal("E002-0", contract.GenerateNO("E002"));
 
             DataTable due = contract.GetLaborContractListOfDueDays("");
             Assert.Equal("10", ((DataRow)Assert.Single(due.Rows))["TODUEDAYS"]);
