@@ -194,8 +194,6 @@ namespace Belbeto.SqlDialect
                         .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && IsSimple(p.PropertyType)).ToList();
                     string table = type.GetCustomAttribute<TableAttribute>(true)?.Name ?? type.Name;
                     PropertyInfo key = properties.FirstOrDefault(p => p.GetCustomAttribute<KeyAttribute>(true) != null)
-                        ?? properties.FirstOrDefault(p => p.Name.Equals(table + "ID", StringComparison.OrdinalIgnoreCase) || p.Name.Equals(type.Name + "ID", StringComparison.OrdinalIgnoreCase))
-                        ?? properties.FirstOrDefault(p => p.Name.Equals("Id", StringComparison.OrdinalIgnoreCase))
                         ?? throw new InvalidOperationException(type.Name + " has no [Key] property.");
                     return Maps[type] = new Map { Table = table, Key = key, Properties = properties };
                 }
