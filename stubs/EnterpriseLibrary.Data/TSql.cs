@@ -112,16 +112,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                     continue;
                 }
                 else if (word == "SELECT")
-                    split = !(previous == "UNION" || previous == "ALL" || previous == "EXCEPT" || previous == "INTERSECT" || previous == ")" && first == "WITH" && !hasSelect
-                              || (first == "INSERT" && !hasSelect) || first == "WITH" && !hasSelect || first == "CREATE" && !hasSelect);
+                    split = !(previous == "UNION" || previous == "ALL" || previous == "EXCEPT" || previous == "INTERSECT"
+                              || !hasSelect && (first == "INSERT" || first == "WITH" || first == "CREATE"));
                 else if (word == "SET")
                     split = !(first == "UPDATE" && !hasSet);
-                else if (word == "DECLARE" || word == "INSERT" || word == "DROP" || word == "TRUNCATE")
+                else if (word == "DECLARE" || word == "INSERT" || word == "DROP" || word == "TRUNCATE" || word == "CREATE")
                     split = true;
                 else if (word == "UPDATE" || word == "DELETE")
                     split = first != "CREATE" && !(first == "WITH" && !hasSelect);
-                else if (word == "CREATE")
-                    split = true;
                 else if (word == "WITH")
                     split = Regex.IsMatch(mask.Substring(m.Index), @"^WITH\s+\w+\s*(\([\w\s,]*\)\s*)?AS\s*\(", I);
                 if (split)
