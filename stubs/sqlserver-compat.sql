@@ -11,7 +11,6 @@ CREATE OR REPLACE FUNCTION charindex(text, text) RETURNS int LANGUAGE sql IMMUTA
 CREATE OR REPLACE FUNCTION year(timestamp) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT extract(year FROM $1)::int';
 CREATE OR REPLACE FUNCTION month(timestamp) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT extract(month FROM $1)::int';
 CREATE OR REPLACE FUNCTION day(timestamp) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT extract(day FROM $1)::int';
-CREATE OR REPLACE FUNCTION "left"(numeric, int) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT left($1::text, $2)';
 CREATE OR REPLACE FUNCTION "right"(numeric, int) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT right($1::text, $2)';
 CREATE OR REPLACE FUNCTION stuff(text, int, int, text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT overlay($1 placing $4 from $2 for $3)';
 
