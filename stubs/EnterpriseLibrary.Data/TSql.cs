@@ -266,9 +266,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         private static readonly (Regex, string)[] Rules =
         {
             (new Regex(@"\[([^\]]+)\]"), "$1"),
-            (new Regex(@"\bWITH\s*\(\s*NOLOCK\s*\)", I), ""),
             (new Regex(@"\b\w+\.dbo\.", I), "dbo."),
-            (new Regex(@"\b\w+\.\.(?=\w)"), "dbo."),
             (new Regex(@"#(\w+)"), "tmp_$1"),
             (new Regex(@"\b(DATEDIFF|DATEADD|DATENAME|DATEPART)\s*\(\s*(\w+)\s*,", I), "$1('$2',"),
             (new Regex(@"^(\s*)DELETE\s+(?!FROM\b)([\w.]+)(?=\s+WHERE\b|\s*$)", I), "$1DELETE FROM $2"),
