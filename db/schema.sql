@@ -1039,29 +1039,33 @@ CREATE TABLE USV_BizTablesView (
     BizName varchar(200)
 );
 
--- The ancestors (ExeId, level) of a budget project's execution row of a year, for its prepare or its business dept.
+-- The ancestors (ExeId, level) above a budget project's execution rows of a year, for its prepare or its business dept:
+-- the rows of other projects up the ParentExeId chain, each once, with its own ProjectLevel, so that the UNION of the
+-- two (BMHelper.UpdateParentSum) names each ancestor once and leaves out the project's own rows, which it posts itself.
 CREATE FUNCTION USF_BMIS_GetParentProjectInfo(p_budgetprojectid varchar, p_year varchar, p_preparedeptid varchar)
 RETURNS TABLE (ExeId varchar, plevel int) LANGUAGE sql AS $$
     WITH RECURSIVE up AS (
-        SELECT e.ParentExeId AS ExeId, 1 AS plevel FROM BMISBudgetProjectExecuteEntity e
+        SELECT e.ParentExeId AS ExeId FROM BMISBudgetProjectExecuteEntity e
         WHERE upper(e.BudgetProjectId) = upper(p_budgetprojectid) AND e.FillInYear::varchar = p_year
           AND e.PrepareDeptId = p_preparedeptid AND e.ParentExeId IS NOT NULL
-        UNION ALL
-        SELECT e.ParentExeId, up.plevel + 1 FROM BMISBudgetProjectExecuteEntity e
+        UNION
+        SELECT e.ParentExeId FROM BMISBudgetProjectExecuteEntity e
         JOIN up ON e.BudgetProjectExecuteEntityId = up.ExeId WHERE e.ParentExeId IS NOT NULL)
-    SELECT ExeId, plevel FROM up;
+    SELECT a.BudgetProjectExecuteEntityId, a.ProjectLevel FROM up JOIN BMISBudgetProjectExecuteEntity a ON a.BudgetProjectExecuteEntityId = up.ExeId
+    WHERE upper(a.BudgetProjectId) IS DISTINCT FROM upper(p_budgetprojectid);
 $$;
 
 CREATE FUNCTION USF_BMIS_GetParentProjectInfo2(p_budgetprojectid varchar, p_year varchar, p_businessdeptid varchar)
 RETURNS TABLE (ExeId varchar, plevel int) LANGUAGE sql AS $$
     WITH RECURSIVE up AS (
-        SELECT e.ParentExeId AS ExeId, 1 AS plevel FROM BMISBudgetProjectExecuteEntity e
+        SELECT e.ParentExeId AS ExeId FROM BMISBudgetProjectExecuteEntity e
         WHERE upper(e.BudgetProjectId) = upper(p_budgetprojectid) AND e.FillInYear::varchar = p_year
           AND e.BusinessDeptId = p_businessdeptid AND e.ParentExeId IS NOT NULL
-        UNION ALL
-        SELECT e.ParentExeId, up.plevel + 1 FROM BMISBudgetProjectExecuteEntity e
+        UNION
+        SELECT e.ParentExeId FROM BMISBudgetProjectExecuteEntity e
         JOIN up ON e.BudgetProjectExecuteEntityId = up.ExeId WHERE e.ParentExeId IS NOT NULL)
-    SELECT ExeId, plevel FROM up;
+    SELECT a.BudgetProjectExecuteEntityId, a.ProjectLevel FROM up JOIN BMISBudgetProjectExecuteEntity a ON a.BudgetProjectExecuteEntityId = up.ExeId
+    WHERE upper(a.BudgetProjectId) IS DISTINCT FROM upper(p_budgetprojectid);
 $$;
 
 CREATE TABLE BM_BUDPROEXESHEET (
@@ -1392,7 +1396,7 @@ CREATE TABLE MBM_BIDPLANFIXORCHANGE (
   BIDDINGDOCSUBMIT varchar(100), TBBIDSUBMITPLACE varchar(200), ISCOMPETITION varchar(10), SPLICINGDATETIME varchar(50),
   BAILSUM varchar(50), BIDSECURITYSUMIT varchar(100));
 CREATE TABLE MBM_PACKAGEDETAIL (PACKAGEDETAILID varchar(50) PRIMARY KEY, BIDPLANFIXORCHANGEID varchar(50),
-  PROJECTINFOID varchar(50), MANAGERID varchar(50), MANAGERNAME varchar(100));
+  PROJECTINFOID varchar(50));
 CREATE TABLE MDM_PROJECTINFOFORM (PROJECTINFOID varchar(50) PRIMARY KEY, TASKNAME varchar(500), PROJECTTYPEID varchar(50),
   BELONGPLATEID varchar(50), ISOLD int, PROVINCE varchar(50), AREA varchar(50),
     PROXYNUMBER varchar(50), MANAGERNAME varchar(100), MANAGERID varchar(50), SERVICETYPE varchar(50), TASKRESOURCE varchar(100), ISCHURCHYARD varchar(10), FROXYDATE timestamp, FILLUSERID varchar(50), FILLUSERNAME varchar(100), IMPLEVEL varchar(50), BELONGDEPTID varchar(50), BELONGDEPTNAME varchar(200), CONDITIONDESCRIPTION text, CUSTOMERID varchar(50), CUSTOMERNAME varchar(500), CONTACTID varchar(50), CONTACTNAME varchar(100), CONTACTTELEPHONE varchar(100), ADDITIONINFO text, OTHERTASKSOURCE varchar(500), RESOURCEEXPLAIN text, TASKGIVESTATE varchar(50), FLAG int, CREATEDATE timestamp, OLDPROJECTINFOID varchar(50) -- g5

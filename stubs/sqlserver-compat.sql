@@ -3,7 +3,12 @@
 -- (TOP, CONVERT, unit words, SELECT INTO #t, variables) is rewritten by stubs/EnterpriseLibrary.Data/TSql.cs.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
-CREATE OR REPLACE FUNCTION isnull(anycompatible, anycompatible) RETURNS anycompatible LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
+-- ISNULL keeps the type of its first argument: a decimal's fallback has the scale of the product's decimal(18,2) columns
+-- (ISNULL(SUM(ISNULL(ItemValue,0)),0) is 0.00 over no rows), an integer's (COUNT, SUM of int) stays an integer.
+CREATE OR REPLACE FUNCTION isnull(anycompatible, anycompatible) RETURNS anycompatible LANGUAGE plpgsql IMMUTABLE AS $$ BEGIN
+    IF $1 IS NULL AND pg_typeof($2) = 'numeric'::regtype THEN RETURN round($2::numeric, greatest(scale($2::numeric), 2)); END IF;
+    RETURN COALESCE($1, $2);
+END $$;
 CREATE OR REPLACE FUNCTION getdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';
 CREATE OR REPLACE FUNCTION newid() RETURNS varchar LANGUAGE sql VOLATILE AS 'SELECT upper(gen_random_uuid()::text)';
 CREATE OR REPLACE FUNCTION len(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT length(rtrim($1))';

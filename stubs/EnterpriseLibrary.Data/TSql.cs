@@ -144,6 +144,9 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 
         private static void Add(List<string> statements, string statement)
         {
+            // a comment after the statement's last code (the heading of the next one) is dropped, so that nothing the rewrite
+            // appends to the statement (LIMIT n, WHERE ...) lands inside it
+            statement = statement.Substring(0, CodeMask(statement).TrimEnd().Length);
             string code = CodeMask(statement).Trim();
             // a BEGIN ... END block around statements: the statements themselves
             Match begin = Regex.Match(code, @"^BEGIN\s+(?!TRAN|TRY\b|CATCH\b)", I);
@@ -297,6 +300,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 sql = sql.Insert(m.Index + 1, " AS");
             sql = Convert(sql);
             sql = ForXmlPath(sql);
+            sql = OrderByNulls(sql);
             sql = Top(sql);
             sql = SelectInto(sql);
             sql = UpdateFrom(sql);
@@ -379,6 +383,28 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 sql = sql.Substring(0, start) + "string_agg(CAST(" + sql.Substring(start, from.Index - start).Trim() + " AS text), '') "
                     + sql.Substring(from.Index, x.Index - from.Index) + sql.Substring(x.Index + x.Length);
             }
+        }
+
+        /// <summary>Every ORDER BY item sorts NULLs as SQL Server does, lowest: NULLS FIRST ascending, NULLS LAST descending.</summary>
+        private static string OrderByNulls(string sql)
+        {
+            // from the last ORDER BY back, so that an ORDER BY inside another one's list is done first and its positions hold
+            foreach (Match m in Regex.Matches(CodeMask(sql), @"\bORDER\s+BY\b", I).Cast<Match>().Reverse())
+            {
+                string mask = CodeMask(sql);
+                int depth = 0, end = mask.Length;
+                for (int i = m.Index + m.Length; i < mask.Length && end == mask.Length; i++)
+                {
+                    if (mask[i] == '(') depth++;
+                    else if (mask[i] == ')' && --depth < 0 || mask[i] == ';' && depth == 0) end = i;
+                }
+                foreach (var (from, to) in TopLevel(mask, m.Index + m.Length, end, ',').AsEnumerable().Reverse())
+                {
+                    string item = mask.Substring(from, to - from).TrimEnd();
+                    sql = sql.Insert(from + item.Length, Regex.IsMatch(item, @"\bDESC$", I) ? " NULLS LAST" : " NULLS FIRST");
+                }
+            }
+            return sql;
         }
 
         /// <summary>SELECT [DISTINCT] TOP n ... as ... LIMIT n at the end of that SELECT; TOP n PERCENT as no limit.</summary>

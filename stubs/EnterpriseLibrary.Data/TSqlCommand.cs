@@ -199,10 +199,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 string name = reader.GetName(i);
                 // a name PostgreSQL folded to lower case is answered in upper case, as the product's tables declare their
                 // columns and as the code compares DataColumn.ColumnName (ContractEntity.cs:1065, ContractMidChild.cs:440)
-                if (name == name.ToLowerInvariant()) name = name.ToUpperInvariant();
-                if (name == "?column?") name = "Column" + (i + 1);
-                string unique = name;
-                for (int n = 1; table.Columns.Contains(unique); n++)
+                // a column without a name is Column1, Column2 ..., as ADO.NET names it
+                bool unnamed = name == "?column?";
+                if (unnamed) name = "Column";
+                else if (name == name.ToLowerInvariant()) name = name.ToUpperInvariant();
+                string unique = unnamed ? name + 1 : name;
+                for (int n = unnamed ? 2 : 1; table.Columns.Contains(unique); n++)
                     unique = name + n;
                 table.Columns.Add(unique, type);
             }

@@ -242,7 +242,9 @@ namespace EDPortal.BLL.Tests
             DataTable info = passport.GetPassportInfo(" AND BUSINESSPASSPORTID='g2BP1' ORDER BY PASSPORTINFOID");
             Assert.Equal(new object[] { "否", "是", "" }, new[] { info.Rows[0]["ISOVERDUED"], info.Rows[1]["ISOVERDUED"], info.Rows[2]["ISOVERDUED"] });
             Assert.Equal("是", passport.GetExitProveInfo("").Rows[0]["ISOVERDUED"]);
-            Assert.Equal(3, passport.GetBusinessPassportByCondition("").Rows.Count);
+            DataTable passports = passport.GetBusinessPassportByCondition("");
+            Assert.Equal(3, passports.Rows.Count);
+            Assert.Equal("张三g2001", passports.Rows[0]["Column1"]);
             Assert.Single(ExternalAffairsHelper.GetReturnPassport().GetReturnByCondition("").Rows);
         }
 

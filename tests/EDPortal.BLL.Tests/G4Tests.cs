@@ -133,10 +133,13 @@ namespace EDPortal.BLL.Tests
         {
             Assert.Equal(new NpgsqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["DICP"].ConnectionString).Database, DatabaseExtend.DicpDBCatlog);
             Assert.NotNull(DatabaseExtend.BmKpmsWorkflowDataBase);
-            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modules", "General", "Project");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "URLXML.xml"), "<urls><url key=\"g4a\" value=\"/x\"/><url key=\"g4a\" value=\"/y\"/></urls>");
+            // the URL map shipped beside the program loads; a key given twice keeps its first value
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modules", "General", "Project", "URLXML.xml");
+            string shipped = File.ReadAllText(file);
             CommonFunction.InitURL();
+            File.WriteAllText(file, "<urls><url key=\"g4a\" value=\"/x\"/><url key=\"g4a\" value=\"/y\"/></urls>");
+            try { CommonFunction.InitURL(); }
+            finally { File.WriteAllText(file, shipped); }
             Assert.Equal("/x", CommonFunction.URLList["g4a"]);
         }
 
@@ -250,21 +253,23 @@ namespace EDPortal.BLL.Tests
         [Fact]
         public void J11_BudgetPosting()
         {
-            Guid project = Guid.NewGuid();
-            db.Exec("INSERT INTO BMISBudgetProjectExecuteEntity (BudgetProjectExecuteEntityId, FillInYear, YE, YF, ME3, MF3) VALUES ('G4E11', 2024, 0, 0, 0, 0);" +
-                    "INSERT INTO BM_BUDPROEXESHEET (BudProExeSheetId, RelBussinessId, IsConfirm, BudgetProjectId, BudProExeEntityId, Year, Month, ThisYE) " +
-                    "VALUES ('G4S1', 'G4F1', 0, '" + project.ToString().ToUpper() + "', 'G4E11', '2024', '3', 50)");
+            // X6 <- X4 (the project's row) <- X5 (its department row, charged): each gets the amount once
+            string project = Guid.NewGuid().ToString().ToUpper();
+            db.Exec("INSERT INTO BMISBudgetProjectExecuteEntity (BudgetProjectExecuteEntityId, ParentExeId, BudgetProjectId, FillInYear, PrepareDeptId, BusinessDeptId, YE, YF, ME3, MF3) VALUES " +
+                    "('G4X6', NULL, 'G4P6', 2024, 'G4D', NULL, 0, 0, 0, 0), ('G4X4', 'G4X6', '" + project + "', 2024, 'G4D', NULL, 0, 0, 0, 0), " +
+                    "('G4X5', 'G4X4', '" + project + "', 2024, 'G4D', 'G4B', 0, 0, 0, 0);" +
+                    "INSERT INTO BM_BUDPROEXESHEET (BudProExeSheetId, RelBussinessId, IsConfirm, BudgetProjectId, BudProExeEntityId, ParentExeId, Year, Month, BusinessDeptId, PrepareDeptId, ThisYE) " +
+                    "VALUES ('G4S1', 'G4F1', 0, '" + project + "', 'G4X5', 'G4X4', '2024', '3', 'G4B', 'G4D', 20)");
+            const string amounts = "SELECT string_agg(BudgetProjectExecuteEntityId || ' ' || YE || ' ' || YF || ' ' || ME3 || ' ' || MF3, ', ' ORDER BY BudgetProjectExecuteEntityId) FROM BMISBudgetProjectExecuteEntity WHERE BudgetProjectExecuteEntityId LIKE 'G4X%'";
             var user = new User { UserId = "G4U11", UserName = "张三" };
             BMHelper.RunBudProVal("G4F1", user);
             DataRow sheet = db.Query("SELECT IsConfirm, HandleUserId FROM BM_BUDPROEXESHEET WHERE BudProExeSheetId='G4S1'").Rows[0];
             Assert.Equal(new object[] { 1, "G4U11" }, sheet.ItemArray);
-            DataRow exe = db.Query("SELECT YE, YF, ME3, MF3 FROM BMISBudgetProjectExecuteEntity WHERE BudgetProjectExecuteEntityId='G4E11'").Rows[0];
-            Assert.Equal(new object[] { 50m, 50m, 50m, 50m }, exe.ItemArray);
+            Assert.Equal("G4X4 20.00 20.00 20.00 20.00, G4X5 20.00 20.00 20.00 20.00, G4X6 20.00 20.00 20.00 20.00", db.Scalar(amounts));
 
             BMHelper.RollBackBudProVal("G4F1", user);
             Assert.Equal(0, db.Scalar("SELECT IsConfirm FROM BM_BUDPROEXESHEET WHERE BudProExeSheetId='G4S1'"));
-            exe = db.Query("SELECT YE, YF, ME3, MF3 FROM BMISBudgetProjectExecuteEntity WHERE BudgetProjectExecuteEntityId='G4E11'").Rows[0];
-            Assert.Equal(new object[] { 0m, 0m, 0m, 0m }, exe.ItemArray);
+            Assert.Equal("G4X4 0.00 0.00 0.00 0.00, G4X5 0.00 0.00 0.00 0.00, G4X6 0.00 0.00 0.00 0.00", db.Scalar(amounts));
         }
 
         [Fact]

@@ -73,6 +73,7 @@ namespace EDPortal.BLL.Tests
                       INSERT INTO MDM_MIDPROATTRIBUTE(MIDPROATTRIBUTEID,MIDMARKETPROJECTID) VALUES('g5j3a','g5j3m');
                       INSERT INTO MDM_MIDPROESTIMATEVALUES(MIDPROESTIMATEVALUESID,MIDMARKETPROJECTID,PARAMSPLITITEMID) VALUES('g5j3e','g5j3m','g5j3s');
                       INSERT INTO MCM_PARAMSPLITITEM(PARAMSPLITITEMID,PHASEID) VALUES('g5j3s','g5j3ph')");
+            Assert.All(new MidMarketProject().GetEmptyProjectTableStruct().Tables.Cast<DataTable>(), t => Assert.Empty(t.Rows));
             var project = new MidMarketProject { MidMarketProjectID = "g5j3m", ProjectInfoID = "g5j3pi" };
             Assert.Equal("g5可研", project.GetProjectPhase().Rows[0]["PHASENAME"]);
             DataSet all = project.GetProjectAllInfoByFormID("g5j3pi");
@@ -206,7 +207,8 @@ namespace EDPortal.BLL.Tests
             db.Exec(@"INSERT INTO MM_Publish_ApplyForm(ApplyFormId,ProjectId,Flag) VALUES('g5j10a','g5j10p',1),('g5j10b','g5j10p',2);
                       INSERT INTO MM_Publish_ApplyFormDetail(ApplyFormDetailId,ApplyFormId,FileCode,CreateDate) VALUES('g5j10d','g5j10a','F-01',now()),('g5j10e','g5j10b','F-02',now());
                       INSERT INTO WorkflowProcessInstance(ProcessInstanceId,BusinessId) VALUES('g5j10w','g5j10a');
-                      INSERT INTO ProcessActivityInstance(ActivityInstanceId,ProcessInstanceId,ActivityId,PartName) VALUES('g5j10i','g5j10w','act1','张三')");
+                      INSERT INTO ProcessActivityInstance(ActivityInstanceId,ProcessInstanceId,ActivityId,PartName,FinishDateTime)
+                        VALUES('g5j10i','g5j10w','act1','张三',now()),('g5j10j','g5j10w','act1','李四',NULL)");
             DataTable files = new PublishApplyForm().GetPublishApplyDetailById("g5j10p", null, null);
             Assert.Equal("F-01", ((DataRow)Assert.Single(files.Rows))["FileCode"]);
             DataTable activities = PublishHelper.GetProcessActivityData("g5j10a");
