@@ -57,6 +57,13 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("1 1", board["BID"] + " " + board["NOTRESULT"]);
             new BidPlanFixChange { ProjectInfoId = "G7B1s", MidMarketProjectId = "G7MM1", Flag = 1 }.Save();
             Assert.Equal("G7MM1", Scalar("SELECT MIDMARKETPROJECTID FROM MBM_BIDPLANFIXORCHANGE WHERE PROJECTINFOID='G7B1s'"));
+
+            db.Exec(@"INSERT INTO MDM_MIDMARKETPROJECT(MIDMARKETPROJECTID,PROJECTINFOID) VALUES('G7MM9','G7B9');
+                INSERT INTO MDM_PROJECTINFOFORM(PROJECTINFOID,MANAGERNAME) VALUES('G7B1','王五');
+                INSERT INTO MBM_PACKAGEDETAIL(PACKAGEDETAILID,BIDPLANFIXORCHANGEID,PROJECTINFOID) VALUES('G7D1','G7B1','G7B1')");
+            Assert.Single(plan.GetProjectBybizId().Rows);
+            Assert.Single(plan.GetMarketProjectById("G7MM1").Rows);
+            Assert.Equal("王五", plan.GetPackageDetailByFormID().Rows[0]["MANAGERNAME"]);
         }
 
         [Fact]
@@ -143,6 +150,9 @@ namespace EDPortal.BLL.Tests
                 INSERT INTO WorkflowProcessInstance(ProcessInstanceId,BusinessId,ProcessStatus) VALUES('G7W6','G7A6',1)");
             Assert.Equal("0008", apply.GetMaxCode("2024", "1"));
             Assert.Equal("张三", apply.GetSupplier(1).Rows[0]["CONTACTER"]);
+            db.Exec(@"INSERT INTO ESD_PROJECTPHASEENTITY(ORGANIZATIONID,MARKETPROJECTID,PROJECTCODE) VALUES('G7P6','G7M6','G7C6');
+                INSERT INTO MCM_SPLITPHASEVALUE(SPLITPHASEVALUEID,ORGANIZATIONID,ITEMTYPE,ITEMVALUE) VALUES('G7V6','G7M6','合同额',30)");
+            Assert.Equal(30m, apply.GetProj("G7P6").Rows[0]["Value"]);
             apply.DeleteWorkFlow(new List<string> { "G7A6" });
             Assert.Equal("2 3", Scalar("SELECT F.FLAG || ' ' || W.ProcessStatus FROM MBM_PURCHASEAPPLYORBGFORM F, WorkflowProcessInstance W WHERE F.APPLYID='G7A6' AND W.BusinessId='G7A6'"));
             Assert.Single(db.PortalRows(new PurchaseApplyManage { ApplyId = "G7A6" }.GetBusinessObjData()["MBM_PURCHASEAPPLYORBGFORM"]).Rows);

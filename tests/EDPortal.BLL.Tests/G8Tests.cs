@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using EDPortal.BLL.MM.MIM;
 using EDPortal.BLL.MM.MM;
 using Xunit;
@@ -79,8 +80,9 @@ namespace EDPortal.BLL.Tests
                       INSERT INTO MIM_INTERNALAGREEMENTMAGFORM (INTERNALAGREEMENTMAGID, CHANGEAGREEMENTCODE, SIGNORCHANGE, INTERNALAGREEMENTID, ENTRUSTEDWORK)
                       VALUES ('G8F2', 'NBXY20240001BG01', '1', 'G8E1', 'new');
                       INSERT INTO MIM_INTAGREEPROMAGMAP (INTAGREEPROMAGMAPID, INTERNALAGREEMENTMAGID, ORGANIZATIONID, PROCONTVAL, DIVISIONPROCONTVAL, DESIGNNAME)
-                      VALUES ('G8M1', 'G8F1', 'G8PH1', 1234567, NULL, NULL), ('G8M2', 'G8F2', 'G8PH1', NULL, 5000, 'd2');
-                      INSERT INTO MIM_INTAGREEPROMAP (INTAGREEPROMAPID, INTERNALAGREEMENTID, ORGANIZATIONID) VALUES ('G8A1', 'G8E1', 'G8PH1');");
+                      VALUES ('G8M1', 'G8F1', 'G8PH1', 1234567, NULL, NULL), ('G8M2', 'G8F2', 'G8PH1', NULL, 5000, 'd'), ('G8M3', 'G8F2', 'G8PH2', NULL, 7000, 'd3');
+                      UPDATE MIM_INTAGREEPROMAGMAP SET DESIGNNAME = 'd2' WHERE INTAGREEPROMAGMAPID = 'G8M2';
+                      INSERT INTO MIM_INTAGREEPROMAP (INTAGREEPROMAPID, INTERNALAGREEMENTID, ORGANIZATIONID) VALUES ('G8A1', 'G8E1', 'G8PH1'), ('G8A2', 'G8E1', 'G8PH2');");
             InternalAgreementBG bg = MIMHelper.GetInternalAgreementBG();
             Assert.Equal("NBXY20240001BG01", bg.GetAgreementDataByCode("NBXY20240001").Rows[0]["CODE"]);
             Assert.Equal("NBXY20240002BG02", bg.GetAgreementDataByCode("NBXY20240002BG01").Rows[0]["CODE"]);
@@ -93,9 +95,8 @@ namespace EDPortal.BLL.Tests
             DataTable entity = db.Query("SELECT * FROM MIM_INTERNALAGREEMENTENTITY WHERE INTERNALAGREEMENTID = 'G8E1'");
             Assert.Equal("NBXY20240001BG01", entity.Rows[0]["internalagreementcode"]);
             Assert.Equal("new", entity.Rows[0]["entrustedwork"]);
-            DataTable pro = db.Query("SELECT * FROM MIM_INTAGREEPROMAP");
-            Assert.Equal(5000m, pro.Rows[0]["divisionprocontvalnew"]);
-            Assert.Equal("d2", pro.Rows[0]["designnamenew"]);
+            DataTable pro = db.Query("SELECT DIVISIONPROCONTVALNEW || DESIGNNAMENEW FROM MIM_INTAGREEPROMAP WHERE INTERNALAGREEMENTID = 'G8E1' ORDER BY ORGANIZATIONID");
+            Assert.Equal(new object[] { "5000.00d2", "7000.00d3" }, pro.Rows.Cast<DataRow>().Select(r => r[0]));
         }
 
         [Fact]

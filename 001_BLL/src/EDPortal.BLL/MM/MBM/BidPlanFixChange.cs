@@ -116,7 +116,7 @@ namespace EDPortal.BLL.MM.MBM
         public DataTable GetProjectBybizId()
         {
             string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(@"SELECT P.MARKETPROJECTCODE,P.MARKETPROJECTNAME,B.INVITEPHASE 
-                                             FROM MDM_MIDMARKETPROJECT P,MBM_BIDPLANFIXORCHANGE B WHERE B.BIDPLANFIXORCHANGEID={0}", "BidPlanFixOrChangeId");
+                                             FROM MDM_MIDMARKETPROJECT P,MBM_BIDPLANFIXORCHANGE B WHERE P.PROJECTINFOID=B.PROJECTINFOID AND B.BIDPLANFIXORCHANGEID={0}", "BidPlanFixOrChangeId");
             DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
             AppConfig.PortalDataBase.AddInParameter(cmd, "BidPlanFixOrChangeId", DbType.String, BidPlanFixOrChangeId);
             return AppConfig.PortalDataBase.ExecuteDataSet(cmd).Tables[0];
@@ -143,7 +143,7 @@ namespace EDPortal.BLL.MM.MBM
         public DataTable GetMarketProjectById(string marketProjectId)
         {
             string strSql = string.Format(@"SELECT P.MARKETPROJECTCODE,P.MARKETPROJECTNAME,B.INVITEPHASE,F.PROJECTINFOID
-                               FROM MDM_MIDMARKETPROJECT P,MBM_BIDPLANFIXORCHANGE B,MDM_PROJECTINFOFORM F WHERE P.PROJECTINFOID=F.PROJECTINFOID AND P.MIDMARKETPROJECTID IN ('{0}')",marketProjectId);
+                               FROM MDM_MIDMARKETPROJECT P,MBM_BIDPLANFIXORCHANGE B,MDM_PROJECTINFOFORM F WHERE P.PROJECTINFOID=F.PROJECTINFOID AND P.PROJECTINFOID=B.PROJECTINFOID AND P.MIDMARKETPROJECTID IN ('{0}')",marketProjectId);
             return AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, strSql).Tables[0];
         }
 

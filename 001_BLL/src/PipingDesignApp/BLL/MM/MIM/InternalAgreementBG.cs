@@ -188,10 +188,10 @@ namespace EDPortal.BLL.MM.MIM
                                                   SELECT * FROM MIM_INTERNALAGREEMENTMAGFORM 
                                                          WHERE INTERNALAGREEMENTMAGID={0};
                                                   SELECT * FROM MIM_INTAGREEPROMAGMAP 
-                                                         WHERE INTERNALAGREEMENTMAGID={0};
+                                                         WHERE INTERNALAGREEMENTMAGID={0} ORDER BY ORGANIZATIONID;
                                                   SELECT * FROM MIM_INTAGREEPROMAP 
                                                          WHERE INTERNALAGREEMENTID=
-                                                              (SELECT INTERNALAGREEMENTID FROM MIM_INTERNALAGREEMENTMAGFORM WHERE INTERNALAGREEMENTMAGID={0})",
+                                                              (SELECT INTERNALAGREEMENTID FROM MIM_INTERNALAGREEMENTMAGFORM WHERE INTERNALAGREEMENTMAGID={0}) ORDER BY ORGANIZATIONID",
                                                                         "INTERNALAGREEMENTMAGID");
 
             DataSet ds = new DataSet();
