@@ -6,7 +6,7 @@ CREATE SCHEMA IF NOT EXISTS dbo;
 -- ISNULL keeps the type of its first argument: a decimal's fallback has the scale of the product's decimal(18,2) columns
 -- (ISNULL(SUM(ISNULL(ItemValue,0)),0) is 0.00 over no rows), an integer's (COUNT, SUM of int) stays an integer.
 CREATE OR REPLACE FUNCTION isnull(anycompatible, anycompatible) RETURNS anycompatible LANGUAGE plpgsql IMMUTABLE AS $$ BEGIN
-    IF $1 IS NULL AND pg_typeof($2) = 'numeric'::regtype THEN RETURN round($2::numeric, greatest(scale($2::numeric), 2)); END IF;
+    IF $1 IS NULL AND pg_typeof($2) = 'numeric'::regtype THEN RETURN round($2, greatest(scale($2), 2)); END IF;
     RETURN COALESCE($1, $2);
 END $$;
 CREATE OR REPLACE FUNCTION getdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';

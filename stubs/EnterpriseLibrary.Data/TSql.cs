@@ -392,13 +392,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             foreach (Match m in Regex.Matches(CodeMask(sql), @"\bORDER\s+BY\b", I).Cast<Match>().Reverse())
             {
                 string mask = CodeMask(sql);
-                int depth = 0, end = mask.Length;
-                for (int i = m.Index + m.Length; i < mask.Length && end == mask.Length; i++)
-                {
-                    if (mask[i] == '(') depth++;
-                    else if (mask[i] == ')' && --depth < 0 || mask[i] == ';' && depth == 0) end = i;
-                }
-                foreach (var (from, to) in TopLevel(mask, m.Index + m.Length, end, ',').AsEnumerable().Reverse())
+                foreach (var (from, to) in TopLevel(mask, m.Index + m.Length, SelectEnd(mask, m.Index), ',').AsEnumerable().Reverse())
                 {
                     string item = mask.Substring(from, to - from).TrimEnd();
                     sql = sql.Insert(from + item.Length, Regex.IsMatch(item, @"\bDESC$", I) ? " NULLS LAST" : " NULLS FIRST");
@@ -417,16 +411,22 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 if (!m.Success) return sql;
                 Group top = m.Groups[2];
                 string n = m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value;
-                int depth = 0, end = mask.Length;
-                for (int i = top.Index; i < mask.Length; i++)
-                {
-                    if (mask[i] == '(') depth++;
-                    else if (mask[i] == ')' && --depth < 0) { end = i; break; }
-                    else if (mask[i] == ';' && depth == 0) { end = i; break; }
-                }
+                int end = SelectEnd(mask, top.Index);
                 string limit = m.Groups[5].Success ? "" : " LIMIT " + n;
                 sql = sql.Substring(0, top.Index) + sql.Substring(top.Index + top.Length, end - top.Index - top.Length).TrimEnd() + limit + sql.Substring(end);
             }
+        }
+
+        /// <summary>Where the SELECT around mask[from] ends: at the parenthesis that closes it, its ';' or the end.</summary>
+        private static int SelectEnd(string mask, int from)
+        {
+            int depth = 0;
+            for (int i = from; i < mask.Length; i++)
+            {
+                if (mask[i] == '(') depth++;
+                else if (mask[i] == ')' && --depth < 0 || mask[i] == ';' && depth == 0) return i;
+            }
+            return mask.Length;
         }
 
         /// <summary>SELECT ... INTO t FROM ... as CREATE [TEMP] TABLE t AS SELECT ... FROM ...</summary>

@@ -203,9 +203,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 bool unnamed = name == "?column?";
                 if (unnamed) name = "Column";
                 else if (name == name.ToLowerInvariant()) name = name.ToUpperInvariant();
-                string unique = unnamed ? name + 1 : name;
-                for (int n = unnamed ? 2 : 1; table.Columns.Contains(unique); n++)
-                    unique = name + n;
+                int n = 1;
+                string unique = unnamed ? name + n++ : name;
+                while (table.Columns.Contains(unique))
+                    unique = name + n++;
                 table.Columns.Add(unique, type);
             }
             table.BeginLoadData();
