@@ -55,7 +55,7 @@ CREATE TABLE OrganizationUserProfile (
     InCorpDate timestamp,
     IdentityCardNO varchar(50),
     Specialty varchar(100),
-    BankCardNumber numeric(20,0),
+    BankCardNumber varchar(50),
     ComputerCode varchar(50),
     PoliticalLandscape varchar(50),
     UserRank varchar(50),

@@ -190,6 +190,7 @@ namespace EDPortal.BLL.Tests
             Assert.True(salary.IsHasFormalWorkBasicSalary());
 
             Assert.Equal("6222001", salary.GetBankCardNumber());
+            Assert.Equal("0", new FormalWorkBasicSalary { UserId = "g2U2" }.GetBankCardNumber());
             Assert.Equal("0", new FormalWorkBasicSalary { UserId = "nobody" }.GetBankCardNumber());
         }
 
