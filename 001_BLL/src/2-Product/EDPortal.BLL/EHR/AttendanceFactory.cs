@@ -17,24 +17,24 @@ namespace EDPortal.BLL.EHR
 
         public static AnnualLeaveEntity GetAnnualLeave(string userId, int year)
         {
-            if (!AnnualLeaveDict.ContainsKey(userId + year.ToString()))
+            lock (AnnualLeaveObject)
             {
-                lock (AnnualLeaveObject)
+                if (!AnnualLeaveDict.ContainsKey(userId + year.ToString()))
                 {
-                    if (!AnnualLeaveDict.ContainsKey(userId + year.ToString()))
-                    {
-                        AnnualLeaveEntity annualLeaveObj = GetAnnualLeaveObject(userId, year);
-                        AnnualLeaveDict.Add(userId + year.ToString(), annualLeaveObj);
-                    }
+                    AnnualLeaveEntity annualLeaveObj = GetAnnualLeaveObject(userId, year);
+                    AnnualLeaveDict.Add(userId + year.ToString(), annualLeaveObj);
                 }
-            }
 
-            return AnnualLeaveDict[userId + year.ToString()];
+                return AnnualLeaveDict[userId + year.ToString()];
+            }
         }
 
         public static void ClearAnnualLeaveDict()
         {
-            AnnualLeaveDict.Clear();
+            lock (AnnualLeaveObject)
+            {
+                AnnualLeaveDict.Clear();
+            }
         }
 
         public static AnnualLeaveEntity GetAnnualLeaveObject(string userId, int year)
@@ -59,24 +59,24 @@ namespace EDPortal.BLL.EHR
 
         public static SwitchFestivalLeaveEntity GetSwitchFestivalLeave(string userId)
         {
-            if (!SwitchFestivalLeaveDict.ContainsKey(userId))
+            lock (SwitchFestivalLeaveObject)
             {
-                lock (SwitchFestivalLeaveObject)
+                if (!SwitchFestivalLeaveDict.ContainsKey(userId))
                 {
-                    if (!SwitchFestivalLeaveDict.ContainsKey(userId))
-                    {
-                        SwitchFestivalLeaveEntity switchFestivalLeaveObj = GetSwitchFestivalLeaveObject(userId);
-                        SwitchFestivalLeaveDict.Add(userId, switchFestivalLeaveObj);
-                    }
+                    SwitchFestivalLeaveEntity switchFestivalLeaveObj = GetSwitchFestivalLeaveObject(userId);
+                    SwitchFestivalLeaveDict.Add(userId, switchFestivalLeaveObj);
                 }
-            }
 
-            return SwitchFestivalLeaveDict[userId];
+                return SwitchFestivalLeaveDict[userId];
+            }
         }
 
         public static void ClearSwitchFestivalLeaveDict()
         {
-            SwitchFestivalLeaveDict.Clear();
+            lock (SwitchFestivalLeaveObject)
+            {
+                SwitchFestivalLeaveDict.Clear();
+            }
         }
 
         public static SwitchFestivalLeaveEntity GetSwitchFestivalLeaveObject(string userId)
