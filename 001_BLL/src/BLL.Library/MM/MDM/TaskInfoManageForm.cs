@@ -236,7 +236,7 @@ namespace EDPortal.BLL.MM.MDM
             int orderNumber = 1;//同年任务单序号
             //查询该市场项目的最大生产任务单编码或该年份的最大生产任务单编码（不区分市场项目）
             string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(@"
-                                SELECT TOP 1 TASKCODE FROM MDM_TASKINFOFORM WHERE MARKETPROJECTID={0} ORDER BY TASKCODE
+                                SELECT TOP 1 TASKCODE FROM MDM_TASKINFOFORM WHERE MARKETPROJECTID={0} ORDER BY TASKCODE DESC
                                 SELECT TOP 1 TASKCODE FROM MDM_TASKINFOFORM WHERE SUBSTRING(TASKCODE,1,4)={1} ORDER BY TASKCODE DESC
                                 SELECT TASKCODE FROM MDM_TASKINFOFORM WHERE TASKINFOFORMID={2}
                              ", "marketProjectID", "year", "oldTaskID");
@@ -259,6 +259,10 @@ namespace EDPortal.BLL.MM.MDM
                         {
                             maxTaskCode = dtAllMaxCode.Rows[0]["TASKCODE"].ToString();
                         }
+                    }
+                    else
+                    {
+                        maxTaskCode = dtMaxCode.Rows[0]["TASKCODE"].ToString();
                     }
                     string maxNumberString = string.Empty;
                     if (!string.IsNullOrEmpty(maxTaskCode))
