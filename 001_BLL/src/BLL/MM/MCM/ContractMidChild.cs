@@ -502,8 +502,11 @@ namespace EDPortal.BLL.MM.MCM
                 }
                 else
                 {
-                    string contractSignTempID = Convert.ToString(drAccounts[0]["CONTRACTSIGNTEMPID"]);
-                    InitDetailByPreEntity(foreignKeyID, drAccounts, dtEmptySplit, foreignFlowName, contractSignTempID);
+                    foreach (var drAccount in drAccounts)
+                    {
+                        string contractSignTempID = Convert.ToString(drAccount["CONTRACTSIGNTEMPID"]);
+                        InitDetailByPreEntity(foreignKeyID, new[] { drAccount }, dtEmptySplit, foreignFlowName, contractSignTempID);
+                    }
                 }
                 DataBaseExtend.UpdateScopeDataSet(AppConfig.PortalDataBase, dtEmptySplit.DataSet, "MCM_MIDSPLITPHASEVALUE", dtEmptySplit.TableName);
             }
