@@ -265,7 +265,7 @@ namespace EDPortal.BLL.MM
                     startCode += "-";
                 }
             }
-            string sql = @"declare @FormCode INT
+            string sql = @"declare @FormCode INT;
                                                     WITH T AS(
                                                     SELECT SUBSTRING({0},LEN('{3}')+1,{1}) Code
                                                     FROM {2}
@@ -286,7 +286,7 @@ namespace EDPortal.BLL.MM
             object obj = AppConfig.PortalDataBase.ExecuteScalar(command);
             if (obj != DBNull.Value && obj != null)
             {
-                code = string.Format("{1}{0}", (Convert.ToInt16(obj) + 1).ToString().PadLeft(serialLength, '0'), startCode);
+                code = string.Format("{1}{0}", (Convert.ToInt32(obj) + 1).ToString().PadLeft(serialLength, '0'), startCode);
             }
             return code;
         }
