@@ -246,7 +246,14 @@ namespace EDPortal.BLL.EHR.SalaryManagement
                 AppConfig.PortalDataBase.AddInParameter(dbCommand, "@allowanceAmount", DbType.Decimal, dr["ALLOWANCEAMOUNT"]);
                 AppConfig.PortalDataBase.AddInParameter(dbCommand, "@isNeedTax", DbType.String, dr["ISNEEDTAX"]);
                 AppConfig.PortalDataBase.AddInParameter(dbCommand, "@allowanceListId", DbType.String, dr["ALLOWANCELISTID"]);
-                AppConfig.PortalDataBase.ExecuteNonQuery(dbCommand);
+                if (globalTransaction != null)
+                {
+                    AppConfig.PortalDataBase.ExecuteNonQuery(dbCommand, globalTransaction);
+                }
+                else
+                {
+                    AppConfig.PortalDataBase.ExecuteNonQuery(dbCommand);
+                }
             }
         }
         #endregion
