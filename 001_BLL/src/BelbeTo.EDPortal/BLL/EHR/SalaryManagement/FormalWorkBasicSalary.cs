@@ -197,6 +197,10 @@ namespace EDPortal.BLL.EHR.SalaryManagement
             DbCommand dbCommand = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
             AppConfig.PortalDataBase.AddInParameter(dbCommand, "@userCode", DbType.String, UserCode);
             DataTable dt = AppConfig.PortalDataBase.ExecuteDataSet(dbCommand).Tables[0];
+            if (dt.Rows.Count == 0)
+            {
+                return;
+            }
             UserId = dt.Rows[0]["USERID"].ToString();
             DeptId = dt.Rows[0]["DEPTID"].ToString();
             DeptName = dt.Rows[0]["DEPTNAME"].ToString();
