@@ -581,7 +581,11 @@ JOIN EPMS_ProjectEntity PE ON M.PHASENAME=PE.PhaseName AND PE.MarketProjectID=M.
         /// <returns></returns>
         public DataTable GetRelFileByCon(string condition)
         {
-            return SqlHelper.QueryBySingleField("MCM_CONTRACTFILEDETAIL", "CONTRACTID", ContractID);
+            string sql = SqlDialectFactory.DBDialectInstance.FormatSql(@"SELECT * FROM MCM_CONTRACTFILEDETAIL WHERE CONTRACTID={0} ", "contractID");
+            sql += condition;
+            DbCommand sqlComm = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
+            AppConfig.PortalDataBase.AddInParameter(sqlComm, "contractID", DbType.String, ContractID);
+            return AppConfig.PortalDataBase.ExecuteScopeDataSet(sqlComm).Tables[0];
         }
 
         /// <summary>
