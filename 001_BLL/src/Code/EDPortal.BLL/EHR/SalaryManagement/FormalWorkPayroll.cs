@@ -117,7 +117,7 @@ namespace EDPortal.BLL.EHR.SalaryManagement
                     ,0.00 AS SHOULDBESENTAMOUNT,0.00 AS SUMDEDUCT,0.00 AS ACTUALPAYAMOUNT,0.00 AS TAXABLEWAGES,0.00 AS PERSONALTAX,0.00 AS INCARDAMOUNT,0.00 AS ACTUALINCARDAMOUNT   --需要计算的字段
                     FROM  EHR_FORMALWORKPAYROLLDETAIL PRD
                     LEFT JOIN EHR_FORMALWORKPAYROLLFORM PRW ON PRD.FORMALWORKPAYROLLFORMID = PRW.FORMALWORKPAYROLLFORMID
-                    LEFT JOIN EHR_FORMALWORKBASICSALARY BS ON PRD.USERID = BS.USERID
+                    LEFT JOIN EHR_FORMALWORKBASICSALARY BS ON PRD.USERID = BS.USERID AND ISNULL(BS.FLAG,0)<>2
                     LEFT JOIN OrganizationUserProfile OUP ON PRD.USERID = OUP.UserId
                     WHERE PRD.USERID='{0}'
                     AND 1=1 {1}
@@ -146,7 +146,7 @@ namespace EDPortal.BLL.EHR.SalaryManagement
                     0.00 AS SHOULDBESENTAMOUNT,0.00 AS SUMDEDUCT,0.00 AS ACTUALPAYAMOUNT,0.00 AS TAXABLEWAGES,0.00 AS PERSONALTAX,0.00 AS INCARDAMOUNT,0.00 AS ACTUALINCARDAMOUNT   --需要计算的字段
                     FROM EHR_FORMALWORKPAYROLLFORM PRW
                     LEFT JOIN EHR_FORMALWORKPAYROLLDETAIL PRD ON PRD.FORMALWORKPAYROLLFORMID = PRW.FORMALWORKPAYROLLFORMID
-                    LEFT JOIN EHR_FORMALWORKBASICSALARY BS ON PRD.USERID = BS.USERID
+                    LEFT JOIN EHR_FORMALWORKBASICSALARY BS ON PRD.USERID = BS.USERID AND ISNULL(BS.FLAG,0)<>2
                     LEFT JOIN OrganizationUserProfile OUP ON PRD.USERID = OUP.UserId
                     WHERE 1=1  {0}
                     ORDER BY PRD.DEPTCODE,PRD.USERCODE", strCondition);
@@ -621,12 +621,13 @@ namespace EDPortal.BLL.EHR.SalaryManagement
                 if (absenteeism > 2)
                 {
                     personalLeave_sum = positionSalary;
+                    personalLeave_workingSalary_sum = workingSalary;
                 }
                 else
                 {
                     personalLeave_sum += positionSalary_month * absenteeism;
+                    personalLeave_workingSalary_sum += workingSalary_month * absenteeism;
                 }
-                personalLeave_workingSalary_sum += workingSalary_month * absenteeism;
 
                 if (personalLeave_sum > positionSalary)
                 {
@@ -786,12 +787,13 @@ namespace EDPortal.BLL.EHR.SalaryManagement
             if (absenteeism > 2)
             {
                 personalLeave_sum = positionSalary;
+                personalLeave_workingSalary_sum = workingSalary;
             }
             else
             {
                 personalLeave_sum += positionSalary_month * absenteeism;
+                personalLeave_workingSalary_sum += workingSalary_month * absenteeism;
             }
-            personalLeave_workingSalary_sum += workingSalary_month * absenteeism;
 
             if (personalLeave_sum > positionSalary)
             {
