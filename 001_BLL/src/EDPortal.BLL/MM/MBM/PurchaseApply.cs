@@ -30,7 +30,7 @@ namespace EDPortal.BLL.MM.MBM
         {
             Dictionary<string, string> ht = new Dictionary<string, string>();
             ht.Add("MBM_PURCHASEAPPLYORBGFORM", string.Format(@"SELECT * FROM MBM_PURCHASEAPPLYORBGFORM 
-                                         WHERE APPLYID='{0}'", ApplyId));
+                                         WHERE APPLYID='{0}'", (ApplyId ?? string.Empty).Replace("'", "''")));
             return ht;
         }
 
