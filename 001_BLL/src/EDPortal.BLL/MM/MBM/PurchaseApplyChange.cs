@@ -31,7 +31,7 @@ namespace EDPortal.BLL.MM.MBM
         {
             Dictionary<string, string> ht = new Dictionary<string, string>();
             ht.Add("MBM_PURCHASEAPPLYORBGFORM", string.Format(@"SELECT * FROM MBM_PURCHASEAPPLYORBGFORM 
-                                         WHERE APPLYID='{0}'", ApplyId));
+                                         WHERE APPLYID='{0}'", (ApplyId ?? string.Empty).Replace("'", "''")));
             return ht;
         }
 
@@ -138,7 +138,7 @@ namespace EDPortal.BLL.MM.MBM
                 string sql = SqlDialectFactory.DBDialectInstance.FormatSql("SELECT APPLYID FROM MBM_PURCHASEAPPLYORBGFORM WHERE APPLYCODE={0}", "APPLYCODE");
                 DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
                 AppConfig.PortalDataBase.AddInParameter(cmd, "APPLYCODE", DbType.String, code);
-                parentId = AppConfig.PortalDataBase.ExecuteScalar(cmd).ToString();
+                parentId = Convert.ToString(AppConfig.PortalDataBase.ExecuteScalar(cmd));
             }
             return parentId;
         }
