@@ -31,7 +31,7 @@ namespace EDPortal.BLL.MM.MBM
             ht.Add("MBM_PURCHASEAPPLYORBGFORM", string.Format(@"SELECT A.*,B.ReadDateTime,C.SIGNSTATE FROM MBM_PURCHASEAPPLYORBGFORM A
                                                           LEFT JOIN ProcessActivityInstance B ON A.APPLYID=B.ProcessInstanceId
                                                           LEFT JOIN ESD_PROJECTPHASEENTITY C ON C.ORGANIZATIONID=A.PROJECTID AND ActivityName='采购室意见'
-                                                          WHERE A.APPLYID='{0}'", ApplyId));
+                                                          WHERE A.APPLYID='{0}'", (ApplyId ?? string.Empty).Replace("'", "''")));
             return ht;
         }
     }
