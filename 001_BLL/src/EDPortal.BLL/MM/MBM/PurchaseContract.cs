@@ -28,7 +28,7 @@ namespace EDPortal.BLL.MM.MBM
         {
             Dictionary<string, string> ht = new Dictionary<string, string>();
             ht.Add("MBM_CONTRACTENTITY", string.Format(@"SELECT * FROM MBM_CONTRACTENTITY 
-                                         WHERE CONTRACTID='{0}'", ContractId));
+                                         WHERE CONTRACTID='{0}'", (ContractId ?? string.Empty).Replace("'", "''")));
             return ht;
         }
     }
