@@ -23,7 +23,7 @@ namespace EDPortal.BLL.MM.MIM
         {
             Dictionary<string, string> dict = new Dictionary<string, string>();
             dict.Add("MIM_INTERNALAGREEMENTMAGFORM", String.Format(@"SELECT * FROM MIM_INTERNALAGREEMENTMAGFORM 
-                                         WHERE INTERNALAGREEMENTMAGID='{0}'", InternalAgreementMagId));
+                                         WHERE INTERNALAGREEMENTMAGID='{0}'", (InternalAgreementMagId ?? string.Empty).Replace("'", "''")));
             return dict;
         }
 
