@@ -183,14 +183,14 @@ namespace EDPortal.BLL
             if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.DB2 || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlServer)
             {
                 sqlText = string.Format(sqlText, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(D,STARTDATE,GETDATE())>=0 AND DATEDIFF(D,ENDDATE,GETDATE())<=0"
-                    , "TOP " + (end - start) //DB2使用Top
+                    , "TOP " + end //DB2使用Top
                     , string.Empty);
             }
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
             {
                 sqlText = string.Format(sqlText, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE"
                     , string.Empty//Oracle使用rownum
-                    , "AND ROWNUM>=" + start + "AND ROWNUM<=" + end);
+                    , "AND ROWNUM<=" + end);
             }
             if (!string.IsNullOrEmpty(filter))
             {
@@ -204,7 +204,13 @@ namespace EDPortal.BLL
             db.AddInParameter(cmdGi, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, userId);
             try
             {
-                return DataBaseExtend.ExecuteScopeDataSet(db, cmdGi).Tables[0];
+                DataTable dt = DataBaseExtend.ExecuteScopeDataSet(db, cmdGi).Tables[0];
+                int skip = SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle ? start - 1 : start;
+                for (int i = 0; i < skip && dt.Rows.Count > 0; i++)
+                {
+                    dt.Rows.RemoveAt(0);
+                }
+                return dt;
             }
             catch (Exception ex)
             {
@@ -515,8 +521,8 @@ namespace EDPortal.BLL
                     dr["CONFIRMDATE"] = DateTime.Now.ToString();
                     dr["HANDLEUSERID"] = handleUser.UserId;
                     dr["HANDLEUSERNAME"] = handleUser.UserName;
+                    UpdateParentSum(dr, true);
                 }
-                UpdateParentSum(dr, true);
             }
             
             DataBaseExtend.UpdateScopeDataSet(AppConfig.PortalDataBase, ds, "BM_BUDPROEXESHEET", "budProExeSheet");
@@ -543,8 +549,8 @@ namespace EDPortal.BLL
                     dr["CONFIRMDATE"] = DateTime.Now.ToString();
                     dr["HANDLEUSERID"] = handleUser.UserId;
                     dr["HANDLEUSERNAME"] = handleUser.UserName; 
+                    UpdateParentSum(dr, false);
                 }
-                UpdateParentSum(dr, false);
             }
             DataBaseExtend.UpdateScopeDataSet(AppConfig.PortalDataBase, ds, "BM_BUDPROEXESHEET", "budProExeSheet");
         }
