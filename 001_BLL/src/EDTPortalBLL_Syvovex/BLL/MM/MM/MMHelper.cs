@@ -154,7 +154,7 @@ namespace EDPortal.BLL.MM.MM
             object obj = AppConfig.PortalDataBase.ExecuteScalar(cmd);
             if (obj != DBNull.Value && obj != null)
             {
-                getSerialCode = string.Format("{1}{0}", (Convert.ToInt16(obj) + 1).ToString().PadLeft(serialLength, '0'), startCode);
+                getSerialCode = string.Format("{1}{0}", (Convert.ToInt32(obj) + 1).ToString().PadLeft(serialLength, '0'), startCode);
             }
             return getSerialCode;
         }
@@ -192,7 +192,7 @@ namespace EDPortal.BLL.MM.MM
             object obj = AppConfig.PortalDataBase.ExecuteScalar(cmd);
             if (obj != DBNull.Value && obj != null)
             {
-                getSerialCode = string.Format("{1}{0}", (Convert.ToInt16(obj) + 1).ToString().PadLeft(serialLength, '0'), startCode);
+                getSerialCode = string.Format("{1}{0}", (Convert.ToInt32(obj) + 1).ToString().PadLeft(serialLength, '0'), startCode);
             }
             return getSerialCode;
         }
