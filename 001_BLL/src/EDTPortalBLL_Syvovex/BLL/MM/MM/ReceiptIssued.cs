@@ -109,7 +109,7 @@ namespace EDPortal.BLL.MM.MM
                             "FROM FM_RECEIPTISSUED \r\n" +
                             "WHERE FLAG=1");
             strBuilder.Append(condition);
-            strBuilder.Append("ORDER BY PAYMENTTIME DESC");
+            strBuilder.Append(" ORDER BY PAYMENTTIME DESC");
 
             using (DataTable dt = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, strBuilder.ToString()).Tables[0])
             {
