@@ -37,7 +37,7 @@ namespace EDPortal.BLL.EHR
         public Dictionary<string, string> GetBusinessObjectData()
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
-            result.Add("EHR_ANNUALLEAVEAPPLYFORM", string.Format("SELECT * FROM EHR_ANNUALLEAVEAPPLYFORM WHERE ANNUALLEAVEAPPLYFORMID='{0}'", AnnualLeaveApplyFormId));
+            result.Add("EHR_ANNUALLEAVEAPPLYFORM", string.Format("SELECT * FROM EHR_ANNUALLEAVEAPPLYFORM WHERE ANNUALLEAVEAPPLYFORMID='{0}'", (AnnualLeaveApplyFormId ?? string.Empty).Replace("'", "''")));
             return result;
         }
         /// <summary>
