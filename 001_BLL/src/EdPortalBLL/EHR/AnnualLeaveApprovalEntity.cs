@@ -201,7 +201,7 @@ namespace EDPortal.BLL.EHR
         public Dictionary<string, string> GetBusinessObjectData()
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
-            result.Add("EHR_ANNUALLEAVEAPPROVAL", string.Format("SELECT * FROM EHR_ANNUALLEAVEAPPROVAL WHERE ANNUALLEAVEAPPROVALID='{0}' AND ISNULL(FLAG,0)<>2", AnnualLeaveApprovalId));
+            result.Add("EHR_ANNUALLEAVEAPPROVAL", string.Format("SELECT * FROM EHR_ANNUALLEAVEAPPROVAL WHERE ANNUALLEAVEAPPROVALID='{0}' AND ISNULL(FLAG,0)<>2", (AnnualLeaveApprovalId ?? string.Empty).Replace("'", "''")));
             return result;
         }
 
@@ -217,25 +217,33 @@ namespace EDPortal.BLL.EHR
             strCondition.AppendFormat("AND 1=1");
             if (!string.IsNullOrEmpty(this.ApprovalYear))
             {
-                strCondition.AppendFormat(" AND APPROVALYEAR='{0}'", this.ApprovalYear);
+                strCondition.AppendFormat(" AND APPROVALYEAR='{0}'", EscapeSqlText(this.ApprovalYear));
             }
             if (!string.IsNullOrEmpty(this.UserName))
             {
-                strCondition.AppendFormat(" AND (AP.USERCODE LIKE '%{0}%' OR AP.USERNAME LIKE '%{0}%' OR OU.AbbrName LIKE '%{0}%')", this.UserName);
+                strCondition.AppendFormat(" AND (AP.USERCODE LIKE '%{0}%' OR AP.USERNAME LIKE '%{0}%' OR OU.AbbrName LIKE '%{0}%')", EscapeSqlText(this.UserName));
             }
             if (!string.IsNullOrEmpty(this.DeptId))
             {
-                strCondition.AppendFormat(" AND (AP.DEPTID = '{0}' or OO.ParentID = '{0}')", this.DeptId);
+                strCondition.AppendFormat(" AND (AP.DEPTID = '{0}' or OO.ParentID = '{0}')", EscapeSqlText(this.DeptId));
             }
             if(!string.IsNullOrEmpty(workDateFrom) && !string.IsNullOrEmpty(workDateTo))
             {
-                strCondition.AppendFormat(" AND WORKDATE >='{0}' AND WORKDATE <='{1}'", workDateFrom, workDateTo);
+                strCondition.AppendFormat(" AND WORKDATE >='{0}' AND WORKDATE <='{1}'", EscapeSqlText(workDateFrom), EscapeSqlText(workDateTo));
             }
             if (!string.IsNullOrEmpty(this.FormalExternal))
             {
-                strCondition.AppendFormat(" AND FORMALEXTERNAL='{0}'", this.FormalExternal);
+                strCondition.AppendFormat(" AND FORMALEXTERNAL='{0}'", EscapeSqlText(this.FormalExternal));
             }
             return strCondition.ToString();
+        }
+
+        /// <summary>
+        /// 转义SQL字符串常量中的单引号
+        /// </summary>
+        private static string EscapeSqlText(string value)
+        {
+            return value == null ? null : value.Replace("'", "''");
         }
 
         /// <summary>
