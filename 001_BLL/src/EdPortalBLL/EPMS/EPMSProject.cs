@@ -117,6 +117,7 @@ namespace EDPortal.BLL.EPMS
             string specialtyParam = SqlDialectFactory.DBDialectInstance.ParameterPrefix + "specialty";
             bool useRoleParam = false;
             bool useSpecialtyParam = false;
+            string specialtyFilter = string.Empty;
             string strSql = " SELECT USERID FROM ORGANIZATIONUSERSINROLES WHERE 1>2 ";
             if (roleName == "分管院领导")
             {
@@ -128,7 +129,7 @@ namespace EDPortal.BLL.EPMS
             }
             else if (roleName == "主管总工")
             {
-                strSql += string.Format(@"UNION SELECT SUBMASTERDESIGNID AS USERID FROM PROJECTPHASEENTITY WHERE ORGANIZATIONID={0} AND SUBMASTERDESIGNID IS NOT NULL
+                strSql += string.Format(@"UNION SELECT SUBMASTERDESIGNID AS USERID FROM PROJECTPHASEENTITY WHERE ORGANIZATIONID={0} AND SUBMASTERDESIGNID IS NOT NULL {{SPECIALTY}}
                         UNION SELECT SUBMASTERDESIGNBID AS USERID FROM PROJECTPHASEENTITY WHERE ORGANIZATIONID={0} AND SUBMASTERDESIGNBID IS NOT NULL ", orgParam);
             }
             else
@@ -144,16 +145,19 @@ namespace EDPortal.BLL.EPMS
                 try
                 {
                     Guid id = new Guid(specialty);
-                    strSql += string.Format(" AND SPECIALTYOFPROJECTENTITYID='{0}'", id);
+                    specialtyFilter = string.Format(" AND SPECIALTYOFPROJECTENTITYID='{0}'", id);
+                    strSql += specialtyFilter;
 
                 }
                 catch (Exception)
                 {
-                    strSql += string.Format(" AND SPECIALTYID={0}", specialtyParam);
+                    specialtyFilter = string.Format(" AND SPECIALTYID={0}", specialtyParam);
+                    strSql += specialtyFilter;
                     useSpecialtyParam = true;
                 }
 
             }
+            strSql = strSql.Replace("{SPECIALTY}", specialtyFilter);
 
             var PortalCommand = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
             AppConfig.PortalDataBase.AddInParameter(PortalCommand, orgParam, DbType.String, organizationId.ToUpper());
