@@ -35,7 +35,7 @@ namespace EDPortal.BLL.EPMS.Test
         public Dictionary<string, string> GetBussinessObjectData()
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
-            result.Add("EPMS_PROJECTNOTIFYFORM", string.Format("SELECT * FROM EPMS_PROJECTNOTIFYFORM WHERE PROJECTNOTIFYFORMID='{0}'", ProjectNotifyFormId));
+            result.Add("EPMS_PROJECTNOTIFYFORM", string.Format("SELECT * FROM EPMS_PROJECTNOTIFYFORM WHERE PROJECTNOTIFYFORMID='{0}'", (ProjectNotifyFormId ?? string.Empty).Replace("'", "''")));
             return result;
 
         }
