@@ -71,6 +71,12 @@ namespace EDPortal.BLL.EHR.TrainManagement
                                               WHERE UserCode='{0}' AND VU.Flag = 1", EscapeSql(UserCode));
             var dataSet = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sb.ToString());
             var dt = dataSet.Tables[0];
+            if (dt.Rows.Count == 0)
+            {
+                Age = 0;
+                Education = string.Empty;
+                return;
+            }
             var strAge = dt.Rows[0]["Age"].ToString();
             if (dt.Rows[0]["Age"] != DBNull.Value && !string.IsNullOrEmpty(strAge))
                 Age = Convert.ToInt32(strAge);
