@@ -188,8 +188,10 @@ namespace EDPortal.BLL.MM.MBM
                     row["CONTACTMANNAME"] = ContactManName;
                     row["CONTACTMANPHONE"] = ContactManPhone;
                     row["BIDNUM"] = BidNum;
+                    row["PACKAGENUMBER"] = PackageNumber;
                     row["SCALERANK"] = ScaleRank;
                     row["PROJECTITEMCOUNT"] = ProjectItemCount;
+                    row["BUILDTYPE"] = BuildType;
                     row["TENDERCHARACTER"] = TenderCharacter;
                     row["BUSINESSDOCSUBMIT"] = BusinessDocSubmit;
                     row["TECHNOLOGYDOCSUBMIT"] = TechnologyDocSubmit;
