@@ -224,7 +224,7 @@ namespace EDPortal.BLL.MM.MIM
 
             if (childDt.Rows.Count > 0 && newChildDt.Rows.Count > 0)
             {
-                for (int i = 0; i < newChildDt.Rows.Count; i++)
+                for (int i = 0; i < newChildDt.Rows.Count && i < childDt.Rows.Count; i++)
                 {
                     if (!string.IsNullOrEmpty(childDt.Rows[i]["DIVISIONPROCONTVAL"].ToString()))
                     {
