@@ -156,6 +156,7 @@ namespace EDPortal.BLL.EHR.TrainManagement
                                             FROM EHR_YEARINSTTRAINPLANDT DT
                                             LEFT JOIN EHR_YEARINSTTRAINPLANFORM FM ON DT.YEARINSTTRAINPLANFORMID = FM.YEARINSTTRAINPLANFORMID
                                             WHERE ISNULL(FM.FLAG,0) <> 2
+                                            AND ISNULL(DT.FLAG,0) <> 2
                                             AND DT.TYPE ='计划内'
                                             {0}
                                             ORDER BY FM.FILLDEPTCODE,DT.PLANSTDATE",
@@ -238,6 +239,7 @@ namespace EDPortal.BLL.EHR.TrainManagement
         {
             string strSql = string.Format(@"SELECT * FROM EHR_INSTTRAINPLANADJUSTDT
                                                WHERE YEARINSTTRAINPLANENTITYID='{0}'
+                                               AND ISNULL(FLAG,0)<>2
                                                AND ISNULL(MARK,0) = '取消'",
                                                 SqlSafe(id));
             object objRows=AppConfig.PortalDataBase.ExecuteScalar(CommandType.Text, strSql);
