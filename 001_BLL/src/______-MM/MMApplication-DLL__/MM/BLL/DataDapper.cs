@@ -61,7 +61,15 @@ namespace EDPortal.BLL
                         }
                         break;
                     default:
-                        property.SetValue(obj, value.ToString(), null);
+                        if (property.PropertyType.IsAssignableFrom(typeof(string)))
+                        {
+                            property.SetValue(obj, value.ToString(), null);
+                        }
+                        else if (value != DBNull.Value)
+                        {
+                            Type targetType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                            property.SetValue(obj, Convert.ChangeType(value, targetType), null);
+                        }
                         break;
                 }
             }
