@@ -36,7 +36,7 @@ namespace EDPortal.BLL.EHR.ExternalAffairs
         {
             Dictionary<string, string> dicData = new Dictionary<string, string>();
             dicData.Add("EHR_ABROADINSURANCE", string.Format(
-@"SELECT * FROM EHR_ABROADINSURANCE WHERE ABROADINSURANCEID='{0}' AND ISNULL(FLAG,0)<>{1}", AbroadInsuranceId, PortalDataFlag.Deleted.GetHashCode()));
+@"SELECT * FROM EHR_ABROADINSURANCE WHERE ABROADINSURANCEID='{0}' AND ISNULL(FLAG,0)<>{1}", (AbroadInsuranceId ?? string.Empty).Replace("'", "''"), PortalDataFlag.Deleted.GetHashCode()));
             return dicData;
         }
 
