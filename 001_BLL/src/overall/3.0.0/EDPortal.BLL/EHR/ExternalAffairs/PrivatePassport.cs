@@ -39,7 +39,7 @@ namespace EDPortal.BLL.EHR.ExternalAffairs
         {
             Dictionary<string, string> dicData = new Dictionary<string, string>();
             dicData.Add("EHR_PRIVATEPASSPORT", string.Format(
-@"SELECT * FROM EHR_PRIVATEPASSPORT WHERE PRIVATEPASSPORTID='{0}' AND ISNULL(FLAG,0)<>{1}", PrivatePassportId, PortalDataFlag.Deleted.GetHashCode()));
+@"SELECT * FROM EHR_PRIVATEPASSPORT WHERE PRIVATEPASSPORTID='{0}' AND ISNULL(FLAG,0)<>{1}", (PrivatePassportId ?? string.Empty).Replace("'", "''"), PortalDataFlag.Deleted.GetHashCode()));
             return dicData;
         }
 
