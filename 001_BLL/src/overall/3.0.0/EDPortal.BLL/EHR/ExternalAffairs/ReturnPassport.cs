@@ -18,7 +18,7 @@ namespace EDPortal.BLL.EHR.ExternalAffairs
         {
             Dictionary<string, string> dicData = new Dictionary<string, string>();
             dicData.Add("EHR_BUSINESSPASSPORT", string.Format(
-@"SELECT * FROM EHR_BUSINESSPASSPORT WHERE BUSINESSPASSPORTID='{0}'", BusinessPassportId));
+@"SELECT * FROM EHR_BUSINESSPASSPORT WHERE BUSINESSPASSPORTID='{0}'", (BusinessPassportId ?? string.Empty).Replace("'", "''")));
             return dicData;
         }
 
