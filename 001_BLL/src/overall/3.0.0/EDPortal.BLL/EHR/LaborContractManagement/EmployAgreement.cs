@@ -18,7 +18,7 @@ namespace EDPortal.BLL.EHR.LaborContractManagement
         public static Dictionary<string, string> GetBusinessObjectData(string bizId)
         {
             Dictionary<string, string> dicData = new Dictionary<string, string>();
-            dicData.Add("EHR_UC_EmployAgreement", string.Format("SELECT * FROM EHR_UC_EmployAgreement WHERE EmployAgreementID='{0}'", bizId));
+            dicData.Add("EHR_UC_EmployAgreement", string.Format("SELECT * FROM EHR_UC_EmployAgreement WHERE EmployAgreementID='{0}'", (bizId ?? string.Empty).Replace("'", "''")));
             return dicData;
         }
 
