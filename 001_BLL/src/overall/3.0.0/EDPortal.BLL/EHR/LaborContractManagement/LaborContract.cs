@@ -64,7 +64,7 @@ namespace EDPortal.BLL.EHR.LaborContractManagement
         {
             Dictionary<string, string> dicData = new Dictionary<string, string>();
             dicData.Add("EHR_LABORCONTRACT", string.Format(
-@"SELECT * FROM EHR_LABORCONTRACT WHERE LABORCONTRACTID='{0}' AND ISNULL(FLAG,0)<>{1}", LaborContractId, PortalDataFlag.Deleted.GetHashCode()));
+@"SELECT * FROM EHR_LABORCONTRACT WHERE LABORCONTRACTID='{0}' AND ISNULL(FLAG,0)<>{1}", (LaborContractId ?? string.Empty).Replace("'", "''"), PortalDataFlag.Deleted.GetHashCode()));
             return dicData;
         }
 
@@ -76,7 +76,7 @@ namespace EDPortal.BLL.EHR.LaborContractManagement
         {
             Dictionary<string, string> dicData = new Dictionary<string, string>();
             dicData.Add("EHR_LABORCONTRACTEXPIRENT", string.Format(
-@"SELECT * FROM EHR_LABORCONTRACTEXPIRENT WHERE LABORCONTRACTEXPIRENTID='{0}' AND ISNULL(FLAG,0)<>{1}", businessId, PortalDataFlag.Deleted.GetHashCode()));
+@"SELECT * FROM EHR_LABORCONTRACTEXPIRENT WHERE LABORCONTRACTEXPIRENTID='{0}' AND ISNULL(FLAG,0)<>{1}", (businessId ?? string.Empty).Replace("'", "''"), PortalDataFlag.Deleted.GetHashCode()));
             return dicData;
         }
 
@@ -138,7 +138,7 @@ namespace EDPortal.BLL.EHR.LaborContractManagement
                                             LEFT JOIN V_OU_GroupAndDept GAD ON LC.DEPTID = GAD.OrgUnitId 
                                             LEFT JOIN OrganizationUsers OU ON LC.USERID = OU.UserId
                                             WHERE ISNULL(LC.FLAG,0) <> {0}
-                                            AND CONTRACTTYPE != '无固定期限' and  CONTRACTSTATE = '执行'
+                                            AND CONTRACTTYPE != '无固定期限' and  CONTRACTSTATE = '执行中'
                                             {1}
                                             ORDER BY ENDDATE,LC.DEPTCODE,LC.USERCODE", PortalDataFlag.Deleted.GetHashCode(), strCondition);
             using (DataTable dtSource = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, strSql).Tables[0])
