@@ -297,13 +297,14 @@ namespace EDPortal.BLL.Sys
                     {
                         if (instance == null)
                         {
-                            instance = new SysConfig();
+                            SysConfig created = new SysConfig();
 
-                            SysConfig c = BuildInstance<SysConfig>(instance.Id);
+                            SysConfig c = BuildInstance<SysConfig>(created.Id);
                             if (c != null)
                             {
-                                instance = c;
+                                created = c;
                             }
+                            instance = created;
                         }
                     }
                 }
