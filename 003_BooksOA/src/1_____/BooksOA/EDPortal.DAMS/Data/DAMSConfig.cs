@@ -266,13 +266,14 @@ namespace EDPortal.DAMS
                     {
                         if (instance == null)
                         {
-                            instance = new DAMSConfig();
+                            DAMSConfig created = new DAMSConfig();
 
-                            DAMSConfig c = BuildInstance<DAMSConfig>(instance.Id);
+                            DAMSConfig c = BuildInstance<DAMSConfig>(created.Id);
                             if (c != null)
                             {
-                                instance = c;
+                                created = c;
                             }
+                            instance = created;
                         }
                     }
                 }
