@@ -481,13 +481,14 @@ namespace EDPortal.EPMS
                     {
                         if (instance == null)
                         {
-                            instance = new EPMSConfig();
+                            EPMSConfig created = new EPMSConfig();
 
-                            EPMSConfig c = BuildInstance<EPMSConfig>(instance.Id);
+                            EPMSConfig c = BuildInstance<EPMSConfig>(created.Id);
                             if (c != null)
                             {
-                                instance = c;
+                                created = c;
                             }
+                            instance = created;
                         }
                     }
                 }
