@@ -238,7 +238,7 @@ namespace EDPortal.BLL.MM.Publish
             dic.Add("MM_Publish_ApplyForm",
                        string.Format(@"
                                                SELECT * FROM MM_Publish_ApplyForm 
-                                               WHERE ApplyFormID='{0}'", this.ApplyFormId)); 
+                                               WHERE ApplyFormID='{0}'", (this.ApplyFormId ?? string.Empty).Replace("'", "''"))); 
             return dic;
         }
         public Dictionary<string, string> GetAddBusinessObjectData()
@@ -247,7 +247,7 @@ namespace EDPortal.BLL.MM.Publish
             dic.Add("MM_Publish_ApplyAddCopyForm",
                        string.Format(@"
                                                SELECT * FROM MM_Publish_ApplyAddCopyForm 
-                                               WHERE ApplyAddCopyFormId='{0}'", this.ApplyFormId));
+                                               WHERE ApplyAddCopyFormId='{0}'", (this.ApplyFormId ?? string.Empty).Replace("'", "''")));
             return dic;
         }
         public Dictionary<string, string> GetReportSendBusinessObjectData()
@@ -256,7 +256,7 @@ namespace EDPortal.BLL.MM.Publish
             dic.Add("MM_Publish_ApplyReportSendForm",
                        string.Format(@"
                                                SELECT * FROM MM_Publish_ApplyReportSendForm 
-                                               WHERE ApplyReportSendFormId='{0}'", this.ApplyFormId));
+                                               WHERE ApplyReportSendFormId='{0}'", (this.ApplyFormId ?? string.Empty).Replace("'", "''")));
             return dic;
         }
 

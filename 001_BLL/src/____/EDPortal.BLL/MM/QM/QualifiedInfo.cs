@@ -19,21 +19,21 @@ namespace EDPortal.BLL.MM.QM
         public Dictionary<string, string> GetCompanyQualifiedBussinessObjectData()
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Add("MQM_CompanyQualifiedEntity", string.Format("SELECT  * FROM MQM_CompanyQualifiedEntity WHERE CompanyQualifiedEntityId='{0}'", this.BaseId));
+            dic.Add("MQM_CompanyQualifiedEntity", string.Format("SELECT  * FROM MQM_CompanyQualifiedEntity WHERE CompanyQualifiedEntityId='{0}'", (this.BaseId ?? string.Empty).Replace("'", "''")));
             return dic;
         }
 
         public Dictionary<string, string> GetPersonalQualifiedBussinessObjectData()
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Add("MQM_PersonalQualifiedEntity", string.Format("SELECT  * FROM MQM_PersonalQualifiedEntity WHERE PersonalQualifiedEntityId='{0}'", this.BaseId));
+            dic.Add("MQM_PersonalQualifiedEntity", string.Format("SELECT  * FROM MQM_PersonalQualifiedEntity WHERE PersonalQualifiedEntityId='{0}'", (this.BaseId ?? string.Empty).Replace("'", "''")));
             return dic;
         }
 
         public Dictionary<string, string> GetQualifiedBorrowBussinessObjectData()
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Add("MBM_QualifiedBorrowForm", string.Format("SELECT  * FROM MBM_QualifiedBorrowForm WHERE QualifiedBorrowFormId='{0}'", this.BaseId));
+            dic.Add("MBM_QualifiedBorrowForm", string.Format("SELECT  * FROM MBM_QualifiedBorrowForm WHERE QualifiedBorrowFormId='{0}'", (this.BaseId ?? string.Empty).Replace("'", "''")));
             return dic;
         }
 
