@@ -69,12 +69,13 @@ namespace EDPortal.BLL.EHR
                     {
                         if (instance == null)
                         {
-                            instance = new EHRConfig();
-                            EHRConfig baseConfig = BuildInstance<EHRConfig>(instance.Id);
+                            EHRConfig created = new EHRConfig();
+                            EHRConfig baseConfig = BuildInstance<EHRConfig>(created.Id);
                             if (baseConfig != null)
                             {
-                                instance = baseConfig;
+                                created = baseConfig;
                             }
+                            instance = created;
                         }
                     }
                 }

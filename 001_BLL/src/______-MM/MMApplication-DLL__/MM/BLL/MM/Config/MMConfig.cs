@@ -174,12 +174,13 @@ namespace EDPortal.BLL.MM
                         if (instance == null)
                         {
                             //从基类获取实例
-                            instance = new MMConfig();
-                            MMConfig tmpInstance = BaseConfig.BuildInstance<MMConfig>(instance.Id);
+                            MMConfig created = new MMConfig();
+                            MMConfig tmpInstance = BaseConfig.BuildInstance<MMConfig>(created.Id);
                             if (tmpInstance != null)
                             {
-                                instance = tmpInstance;
+                                created = tmpInstance;
                             }
+                            instance = created;
                         }
                     }
                 }
