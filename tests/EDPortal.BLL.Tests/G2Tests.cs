@@ -198,10 +198,11 @@ namespace EDPortal.BLL.Tests
         public void J11_PayrollDeductionsSlipsAndTax()
         {
             db.Exec(@"INSERT INTO EHR_FORMALWORKBASICSALARY (FORMALWORKBASICSALARYID, USERID, POSITIONSALARY, SKILLSALARY, TARGETAWARD, FLAG)
-                  VALUES ('g2B3', 'g2U2', 2175, 435, 1000, 1);
+                  VALUES ('g2B3', 'g2U2', 2175, 435, 1000, 1), ('g2B0', 'g2U2', 1000, 100, 0, 2);
                 INSERT INTO EHR_FORMALWORKPAYROLLFORM VALUES ('g2PF1', '2016', '1', NULL)");
             var payroll = new FormalWorkPayroll("g2PF1") { FillDeptIds = "g2D1", Year = "2016", Month = "1" };
             Assert.Equal(new double[] { 20, 100, 12, 120, 252, 690 }, payroll.Calculate("g2U2", 1, 1, 0, 0, 0, 1, 1, 2));
+            Assert.Equal(2610, payroll.Calculate("g2U2", 0, 0, 0, 3, 0, 0, 0, 0)[3]);
 
             payroll.SaveInitPayroll(null);
             DataTable detail = payroll.GetPayrollDetailById(null, "");
@@ -282,6 +283,7 @@ namespace EDPortal.BLL.Tests
             DataTable due = contract.GetLaborContractListOfDueDays("");
             Assert.Equal("10", ((DataRow)Assert.Single(due.Rows))["TODUEDAYS"]);
             Assert.Equal(1, contract.GetLaborContractList("").Rows[0]["LCCount"]);
+            Assert.Single(contract.GetLaborContractListOfSelector("").Rows);
 
             DataSet notice = Belbeto.Portal.CommonHelper.GetTableStruct("EHR_LABORCONTRACTEXPIRENTDT").DataSet;
             contract.AddLaborContractToExpireNotice("<x><o LABORCONTRACTID='g2LC1' id='g2U1' USERCODE='g2001' name='张三' DEPTID='g2D1a' DEPTCODE='g2-0101' DEPTNAME='设计一室' CONTRACTBELONGTO='' ENDDATE='2030-01-01'/></x>", "g2N1", notice);

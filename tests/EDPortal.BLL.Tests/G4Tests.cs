@@ -263,10 +263,12 @@ namespace EDPortal.BLL.Tests
             const string amounts = "SELECT string_agg(BudgetProjectExecuteEntityId || ' ' || YE || ' ' || YF || ' ' || ME3 || ' ' || MF3, ', ' ORDER BY BudgetProjectExecuteEntityId) FROM BMISBudgetProjectExecuteEntity WHERE BudgetProjectExecuteEntityId LIKE 'G4X%'";
             var user = new User { UserId = "G4U11", UserName = "张三" };
             BMHelper.RunBudProVal("G4F1", user);
+            BMHelper.RunBudProVal("G4F1", user);
             DataRow sheet = db.Query("SELECT IsConfirm, HandleUserId FROM BM_BUDPROEXESHEET WHERE BudProExeSheetId='G4S1'").Rows[0];
             Assert.Equal(new object[] { 1, "G4U11" }, sheet.ItemArray);
             Assert.Equal("G4X4 20.00 20.00 20.00 20.00, G4X5 20.00 20.00 20.00 20.00, G4X6 20.00 20.00 20.00 20.00", db.Scalar(amounts));
 
+            BMHelper.RollBackBudProVal("G4F1", user);
             BMHelper.RollBackBudProVal("G4F1", user);
             Assert.Equal(0, db.Scalar("SELECT IsConfirm FROM BM_BUDPROEXESHEET WHERE BudProExeSheetId='G4S1'"));
             Assert.Equal("G4X4 0.00 0.00 0.00 0.00, G4X5 0.00 0.00 0.00 0.00, G4X6 0.00 0.00 0.00 0.00", db.Scalar(amounts));
@@ -307,12 +309,13 @@ namespace EDPortal.BLL.Tests
         {
             db.Exec("INSERT INTO MBM_BIDPLANFIXORCHANGE (BidPlanFixOrChangeId) VALUES ('G4X1');" +
                     "INSERT INTO MBM_BIDFILEDETAIL VALUES ('G4F1', 'G4X1', 'S1'), ('G4F2', 'G4X1', 'S2')");
-            var form = new BidPlanFixOrChange { BidPlanFixOrChangeId = "G4X1", BidNumber = "B-01" };
+            var form = new BidPlanFixOrChange { BidPlanFixOrChangeId = "G4X1", BidNumber = "B-01", PackageNumber = "2" };
             Assert.Single(form.GetRelFileByFileSourceId("S1").Rows.Cast<DataRow>());
             Assert.Equal("SELECT * FROM MBM_BIDPLANFIXORCHANGE WHERE BIDPLANFIXORCHANGEID='G4X1'", form.InitBusinessObjectData()["MBM_BIDPLANFIXORCHANGE"]);
             form.Update(null);
             Assert.EndsWith("BIDPLANFIXORCHANGEID=''", new BidPlanFixOrChange().InitBusinessObjectData()["MBM_BIDPLANFIXORCHANGE"]);
             Assert.Equal("B-01", db.Scalar("SELECT BidNumber FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
+            Assert.Equal("2", db.Scalar("SELECT PackageNumber FROM MBM_BIDPLANFIXORCHANGE WHERE BidPlanFixOrChangeId='G4X1'"));
             form.DeleteFileByFileId("G4F2");
             Assert.Single(form.GetRelFileByBid("").Rows.Cast<DataRow>());
             form.DeleteBidByFlowID();

@@ -142,6 +142,7 @@ namespace EDPortal.BLL.Tests
             var task = new TaskInfoManageForm();
             Assert.Equal(Y + "998-01", task.CreateTaskCode(false, null, "g5j6none"));
             Assert.Equal(Y + "997-02", task.CreateTaskCode(true, "g5j6t0", null));
+            Assert.Equal(Y + "998-01", task.CreateTaskCode(false, null, "g5j6other"));
             Assert.Single(task.GetExistsTaskInfo("g5j6pi").Tables["phaseInfo"].Rows);
 
             var issued = new DataTable();
