@@ -9,9 +9,9 @@ using Xunit;
 
 namespace EDPortal.BLL.Tests
 {
-    /// <summary>g2: HR qualifications, salary and payroll, external affairs, labour contracts.</summary>
+    /// <summary>HR qualifications, salary and payroll, external affairs, labour contracts.</summary>
     [Collection("db")]
-    public class G2Tests
+    public class HrQualificationSalaryAndContractTests
     {
         private static readonly string[] Tables =
         {
@@ -27,7 +27,7 @@ namespace EDPortal.BLL.Tests
 
         /// <summary>Empties the g2 tables and sets up a department g2D1 with its sub-unit g2D1a, holding a contract
         /// worker g2U1 and a formal employee g2U2.</summary>
-        public G2Tests(DbFixture db)
+        public HrQualificationSalaryAndContractTests(DbFixture db)
         {
             this.db = db;
             foreach (string table in Tables)
@@ -45,7 +45,7 @@ namespace EDPortal.BLL.Tests
         private static string Months(int n) => "date_trunc('day', now()) + interval '" + n + " months'";
 
         [Fact]
-        public void J1_PracticeRegisterCountsHoldersPerDepartmentAndUnit()
+        public void PracticeRegisterCountsHoldersPerDepartmentAndUnit()
         {
             db.Exec(@"INSERT INTO EHR_ParamDetail VALUES ('g2P1', '一级建造师', 1, 2), ('g2P2', '甲院', 1, 1);
                 INSERT INTO EHR_PRACTICEQUALIF (PRACTICEQUALIFID, PERSONNELINFOID, TYPEFLAG, FLAG, DEPTID, QUAFLIFICATIONNAME,
@@ -68,7 +68,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J2_SpecialistIsListedUntilDeleted()
+        public void SpecialistIsListedUntilDeleted()
         {
             db.Exec("INSERT INTO EHR_PRACTICEQUALIF (PRACTICEQUALIFID, PERSONNELINFOID, TYPEFLAG, FLAG) VALUES ('g2PQ2', 'g2U1', 2, 1)");
             SpecialtyPosition specialty = QualifManagementHelper.GetSpecialtyPosition();
@@ -80,14 +80,14 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J3_ProjectManagerShowsMonthsLeft()
+        public void ProjectManagerShowsMonthsLeft()
         {
             db.Exec("INSERT INTO EHR_PRACTICEQUALIF (PRACTICEQUALIFID, PERSONNELINFOID, TYPEFLAG, FLAG, EFFECTIVEENDTIME) VALUES ('g2PQ3', 'g2U1', 3, 1, " + Months(6) + ")");
             Assert.Equal(6, QualifManagementHelper.GetProjectManage().GetProjectByCondition("").Rows[0]["EFFECTIVEMONTH"]);
         }
 
         [Fact]
-        public void J4_BatchTitleKeepsOneHighestPerPerson()
+        public void BatchTitleKeepsOneHighestPerPerson()
         {
             db.Exec("INSERT INTO EHR_TECHQUALIF (TECHQUALIFID, USERID, TECHQUALIFNAME, QUALIFYINGTIME, ISHIGHEST, FLAG) VALUES ('g2T0', 'g2U1', '工程师', '2010-01-01', 1, 1)");
             TechQualif tech = QualifManagementHelper.GetTechQualif();
@@ -106,7 +106,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J5_PositionSalaryOfARank()
+        public void PositionSalaryOfARank()
         {
             db.Exec("INSERT INTO EHR_POSITIONSALARY VALUES ('g2S1', 'A1', 3000, 1)");
             var salary = new PositionSalary { PositionSalaryRank = "A1" };
@@ -121,7 +121,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J6_SkillSalaryOfARankAndDeleteOfSeveral()
+        public void SkillSalaryOfARankAndDeleteOfSeveral()
         {
             db.Exec("INSERT INTO EHR_SKILLSALARY VALUES ('g2K1', 'B2', 800, 1), ('g2K2', 'B3', 900, 1)");
             var salary = new SkillSalary { SkillSalaryRank = "B2" };
@@ -134,7 +134,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J7_SalaryAdjustmentListAndDetailDelete()
+        public void SalaryAdjustmentListAndDetailDelete()
         {
             db.Exec(@"INSERT INTO EHR_US_SalaryAdjustment VALUES ('g2A1', 2016, 3, 1);
                 INSERT INTO EHR_US_SalaryAdjustmentDetail VALUES ('g2AD1', 'g2A1', 1, now())");
@@ -145,7 +145,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J8_AttendanceSheetStartsWithTheDepartmentsContractWorkers()
+        public void AttendanceSheetStartsWithTheDepartmentsContractWorkers()
         {
             db.Exec("INSERT INTO EHR_EXTERNALATTENDANCEFORM VALUES ('g2F1', 'PID=g2P;FID=g2F')");
             var sheet = new ExternalAttendance("g2F1") { FillDeptIds = "g2D1," };
@@ -163,7 +163,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J9_AllowanceLinesAndTheirSum()
+        public void AllowanceLinesAndTheirSum()
         {
             db.Exec(@"INSERT INTO EHR_FORMALWORKALLOWANCE (FORMALWORKALLOWANCEID, USERID, YEAR, MONTH, FLAG) VALUES ('g2W1', 'g2U2', '2016', '1', 1);
                 INSERT INTO EHR_ALLOWANCELIST VALUES ('g2L1', 'g2W1', '取暖补贴', 100, '否'), ('g2L2', 'g2W1', '节日补贴', 50, '否'), ('g2L3', 'g2W1', 'x', 0, '否')");
@@ -179,7 +179,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J10_SeniorityPayRaiseAndBankCard()
+        public void SeniorityPayRaiseAndBankCard()
         {
             db.Exec("INSERT INTO EHR_FORMALWORKBASICSALARY (FORMALWORKBASICSALARYID, USERID, WORKINGAGESALARY, FLAG) VALUES ('g2B1', 'g2U1', NULL, 1), ('g2B2', 'g2U2', 10, 1)");
             var salary = new FormalWorkBasicSalary { UserId = "g2U1" };
@@ -195,7 +195,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J11_PayrollDeductionsSlipsAndTax()
+        public void PayrollDeductionsSlipsAndTax()
         {
             db.Exec(@"INSERT INTO EHR_FORMALWORKBASICSALARY (FORMALWORKBASICSALARYID, USERID, POSITIONSALARY, SKILLSALARY, TARGETAWARD, FLAG)
                   VALUES ('g2B3', 'g2U2', 2175, 435, 1000, 1), ('g2B0', 'g2U2', 1000, 100, 0, 2);
@@ -225,7 +225,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J12_DepartmentListInSortOrder()
+        public void DepartmentListInSortOrder()
         {
             db.Exec("INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitCode, Sort, Flag) VALUES ('g2D2', 'g2-02', 1, 1), ('g2D3', 'g2-03', 0, 0)");
             DataTable units = new EDPortal.BLL.EHR.Organization.Organization().GetOrganizationList(" AND OrgUnitId IN ('g2D1','g2D2','g2D3')");
@@ -234,7 +234,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J13_BusinessPassportsExpiryAndLoans()
+        public void BusinessPassportsExpiryAndLoans()
         {
             db.Exec(@"INSERT INTO EHR_BUSINESSPASSPORT (BUSINESSPASSPORTID, USERID, USERNAME, USERCODE, FLAG) VALUES ('g2BP1', 'g2U1', '张三', 'g2001', 1);
                 INSERT INTO EHR_PASSPORTINFO (PASSPORTINFOID, BUSINESSPASSPORTID, PASSPORTENDDATE) VALUES
@@ -251,7 +251,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J14_PrivatePassportDueWithinSixMonths()
+        public void PrivatePassportDueWithinSixMonths()
         {
             db.Exec("INSERT INTO EHR_PRIVATEPASSPORT (PRIVATEPASSPORTID, USERID, PASSPORTENDDATE, FLAG) VALUES ('g2PP1', 'g2U1', " + Months(3) + ", 1)");
             PrivatePassport passport = ExternalAffairsHelper.GetPrivatePassport();
@@ -262,7 +262,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J15_AbroadInsuranceExpired()
+        public void AbroadInsuranceExpired()
         {
             db.Exec(@"INSERT INTO EHR_ABROADINSURANCE (ABROADINSURANCEID, USERID, INSURANCESTARTDATE, INSURANCEENDDATE, FLAG) VALUES
                 ('g2AI1', 'g2U1', '2020-01-02', current_date + 10, 1), ('g2AI2', 'g2U1', '2020-01-01', current_date - 1, 1)");
@@ -272,7 +272,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J16_LabourContractNumbersAndDueList()
+        public void LabourContractNumbersAndDueList()
         {
             db.Exec(@"INSERT INTO EHR_LABORCONTRACT (LABORCONTRACTID, USERID, USERCODE, FLAG) VALUES ('g2LC8', 'g2U9', 'E001', 2), ('g2LC9', 'g2U9', 'E001', 2);
                 INSERT INTO EHR_LABORCONTRACT (LABORCONTRACTID, USERID, USERCODE, CONTRACTTYPE, CONTRACTSTATE, STARTDATE, ENDDATE, FLAG) VALUES
@@ -291,7 +291,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J16_ExpireNoticeSkipsEmptyXmlAndContractsAlreadyListed()
+        public void ExpireNoticeSkipsEmptyXmlAndContractsAlreadyListed()
         {
             var contract = new LaborContract();
             DataSet notice = Belbeto.Portal.CommonHelper.GetTableStruct("EHR_LABORCONTRACTEXPIRENTDT").DataSet;
@@ -313,7 +313,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J17_ContractBorrowedAndReturned()
+        public void ContractBorrowedAndReturned()
         {
             db.Exec("INSERT INTO EHR_UC_ContractBorrowForm VALUES ('g2CB1', '借出', 1, now(), 'PID=g2P;FID=g2F')");
             Assert.Equal("g2F", ((DataRow)Assert.Single(ContractBorrow.GetListData("").Rows))["FID"]);
@@ -323,7 +323,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J18_EmploymentAgreementListAndDelete()
+        public void EmploymentAgreementListAndDelete()
         {
             db.Exec("INSERT INTO EHR_UC_EmployAgreement VALUES ('g2EA1', 1, now())");
             Assert.Single(EmployAgreement.GetListData("").Rows);

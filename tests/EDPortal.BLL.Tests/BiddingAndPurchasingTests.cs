@@ -10,10 +10,10 @@ namespace EDPortal.BLL.Tests
     /// <summary>Bidding and purchasing (MBM): bid plans, documents, results, tender register, purchase applications,
     /// tender approval, purchase contracts and payments, the leading group.</summary>
     [Collection("db")]
-    public class G7Tests
+    public class BiddingAndPurchasingTests
     {
         private readonly DbFixture db;
-        public G7Tests(DbFixture db) { this.db = db; }
+        public BiddingAndPurchasingTests(DbFixture db) { this.db = db; }
 
         private string Scalar(string sql) => db.Scalar(sql).ToString();
 

@@ -12,15 +12,15 @@ using Xunit;
 namespace EDPortal.BLL.Tests
 {
     [Collection("db")]
-    public class G5Tests
+    public class MarketProjectTests
     {
         private readonly DbFixture db;
         private static readonly int Y = DateTime.Now.Year;
 
-        public G5Tests(DbFixture db) { this.db = db; }
+        public MarketProjectTests(DbFixture db) { this.db = db; }
 
         [Fact]
-        public void J1_ObjectFactoryLoadsProjectsAndTaskFormsAndCommonParams()
+        public void ObjectFactoryLoadsProjectsAndTaskFormsAndCommonParams()
         {
             db.Exec(@"INSERT INTO MDM_MARKETPROJECTENTITY(MARKETPROJECTID,MARKETPROJECTCODE,MARKETPROJECTNAME) VALUES('g5j1mp','2020-001','Dam');
                       INSERT INTO MDM_PROJECTINFOFORM(PROJECTINFOID,TASKNAME) VALUES('g5j1pi','T1');
@@ -37,7 +37,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J2_ProjectTaskFormListsNumbersAndCopiesDraftProjects()
+        public void ProjectTaskFormListsNumbersAndCopiesDraftProjects()
         {
             db.Exec(@"INSERT INTO EPMS_ParamProjectType(ParamProjectTypeID,ProjectType) VALUES('g5j2pt','g5j2水利');
                       INSERT INTO MM_CITYENTITY(ID,NAME) VALUES('g5j2c','湖北');
@@ -64,7 +64,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J3_DraftProjectsOfATaskFormLoadWithPhasesAndValues()
+        public void DraftProjectsOfATaskFormLoadWithPhasesAndValues()
         {
             db.Exec(@"INSERT INTO MDM_PROJECTINFOFORM(PROJECTINFOID) VALUES('g5j3pi');
                       INSERT INTO MDM_MIDMARKETPROJECT(MIDMARKETPROJECTID,PROJECTINFOID,MARKETPROJECTID) VALUES('g5j3m','g5j3pi','g5j3mp');
@@ -93,7 +93,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J4_MarketProjectChecksCodesPhasesAndContracts()
+        public void MarketProjectChecksCodesPhasesAndContracts()
         {
             db.Exec(@"INSERT INTO MDM_MARKETPROJECTENTITY(MARKETPROJECTID,MARKETPROJECTCODE,MARKETPROJECTNAME,FLAG) VALUES('g5j4mp','G5-2020-001','Dam',1);
                       INSERT INTO MDM_MARKETPROJECTPHASE(MARKETPROJECTPHASEID,MARKETPROJECTID,PHASEID,PHASESTATE) VALUES('g5j4p1','g5j4mp','g5j4ph','已下达'),('g5j4p2','g5j4mp','g5j4ph2','未下达');
@@ -118,7 +118,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J5_ProjectTypeParameterLookups()
+        public void ProjectTypeParameterLookups()
         {
             db.Exec(@"INSERT INTO EPMS_ParamProjectType(ParamProjectTypeID,ProjectType) VALUES('g5j5pt','g5水利水电');
                       INSERT INTO EPMS_ParamProjectPhase(ParamPhaseID,PhaseName,SORT) VALUES('g5j5ph','g5规划',1);
@@ -134,7 +134,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J6_ProductionTaskCodesAndSignState()
+        public void ProductionTaskCodesAndSignState()
         {
             db.Exec(@"INSERT INTO MDM_TASKINFOFORM(TASKINFOFORMID,MARKETPROJECTID,TASKCODE,PROJECTINFOID) VALUES
                         ('g5j6t3','g5j6other','" + Y + "003-01','g5j6pi9'),('g5j6t0','g5j6other','" + Y + @"997-01','g5j6pi');
@@ -159,7 +159,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J7_TaskStateChangeSuspendsPhaseProjects()
+        public void TaskStateChangeSuspendsPhaseProjects()
         {
             db.Exec(@"INSERT INTO EPMS_ProjectEntity(OrganizationID,ProductionTaskID,ProjectState) VALUES('g5j7o','g5j7t',1);
                       INSERT INTO MDM_TASKINFOFORM(TASKINFOFORMID,TASKCODE) VALUES('g5j7t','2024001-01');
@@ -173,7 +173,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J8_NotSignedFormListsItsPhaseProjects()
+        public void NotSignedFormListsItsPhaseProjects()
         {
             db.Exec(@"INSERT INTO EPMS_ProjectEntity(OrganizationID,ProjectCode,ContractState) VALUES('g5j8o','P-01',2);
                       INSERT INTO MDM_PROJNOTSIGNDETAIL(PROJNOTSIGNDETAILID,PROJNOTSIGNFORMID,ORGANIZATIONID) VALUES('g5j8d','g5j8f','g5j8o')");
@@ -182,7 +182,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J9_PhaseProjectsByTaskAndContract()
+        public void PhaseProjectsByTaskAndContract()
         {
             db.Exec(@"INSERT INTO EPMS_ProjectEntity(OrganizationID,ProductionTaskID,ProjectCode) VALUES('g5j9o','g5j9t','P-01');
                       INSERT INTO MDM_TASKINFOFORM(TASKINFOFORMID,MARKETPROJECTID,TASKCODE) VALUES('g5j9t','g5j9mp','2024001-01');
@@ -203,7 +203,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J10_PublishApplicationFilesAndActivityNames()
+        public void PublishApplicationFilesAndActivityNames()
         {
             db.Exec(@"INSERT INTO MM_Publish_ApplyForm(ApplyFormId,ProjectId,Flag) VALUES('g5j10a','g5j10p',1),('g5j10b','g5j10p',2);
                       INSERT INTO MM_Publish_ApplyFormDetail(ApplyFormDetailId,ApplyFormId,FileCode,CreateDate) VALUES('g5j10d','g5j10a','F-01',now()),('g5j10e','g5j10b','F-02',now());
@@ -218,7 +218,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J11_CompanyQualificationsLeaveOutDeletedOnes()
+        public void CompanyQualificationsLeaveOutDeletedOnes()
         {
             db.Exec(@"INSERT INTO MQM_CompanyQualifiedEntity(CompanyQualifiedEntityId,QualifiedGrade,FLAG) VALUES('g5j11a','g5甲级',1),('g5j11b','g5甲级',2)");
             DataTable rows = QMHelper.CreateEmptyQualifiedInfo().GetCompanyQualifiedSelectData(" AND QualifiedGrade='g5甲级'");
@@ -226,7 +226,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J12_MoneySplitSumsSentMoneyAndConfirmsForms()
+        public void MoneySplitSumsSentMoneyAndConfirmsForms()
         {
             db.Exec(@"INSERT INTO MSM_ProjectSplitEntity(ProjectSplitEntityId,Flag) VALUES('g5j12s',0);
                       INSERT INTO MSM_ProjectMoneySplitFormDetail(ApplyFormDetailId,ProjectMoneySplitFormId,ProjectSplitEntityId,ProjectId,PhaseId,PlanMoney,Flag) VALUES

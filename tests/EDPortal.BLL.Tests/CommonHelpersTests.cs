@@ -16,15 +16,15 @@ using Xunit;
 
 namespace EDPortal.BLL.Tests
 {
-    /// <summary>g4: common table helpers, codes, organization look-ups, budget screens, workflow helpers, BM budget, to-do lists, bid plan change.</summary>
+    /// <summary>Common table helpers, codes, organization look-ups, budget screens, workflow helpers, BM budget, to-do lists, bid plan change.</summary>
     [Collection("db")]
-    public class G4Tests
+    public class CommonHelpersTests
     {
         private readonly DbFixture db;
-        public G4Tests(DbFixture db) { this.db = db; }
+        public CommonHelpersTests(DbFixture db) { this.db = db; }
 
         [Fact]
-        public void J1_TableHelpers()
+        public void TableHelpers()
         {
             string g = Guid.NewGuid().ToString().ToUpper();
             db.Exec("CREATE TABLE G4T (ID varchar(50) PRIMARY KEY, Name varchar(10), Amount numeric, Mark int); " +
@@ -49,7 +49,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J2_Codes()
+        public void Codes()
         {
             string year = DateTime.Now.Year.ToString();
             db.Exec("CREATE TABLE G4Approval (Code varchar(20) PRIMARY KEY); CREATE TABLE G4Doc (FileCode varchar(50) PRIMARY KEY)");
@@ -73,7 +73,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J3_OrganizationLookups()
+        public void OrganizationLookups()
         {
             string org = "59C68AF8-02A1-4FE9-A74D-6B9AB2655A16", dept = Guid.NewGuid().ToString().ToUpper(), user = Guid.NewGuid().ToString().ToUpper();
             db.Exec("INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitCode, OrgUnitName, OrgUnitLevel, Sort, Flag) VALUES ('" + dept + "', 'G401', 'G4设计一部', 2, 1, 1);" +
@@ -103,7 +103,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J4_BudgetScreenHelpers()
+        public void BudgetScreenHelpers()
         {
             db.Exec("INSERT INTO WarnData VALUES ('G4W1', 0, 0.6, '1', '/img/red.gif'), ('G4W2', 0.6, 1, '1', '/img/green.gif')");
             Assert.Equal("/img/green.gif", CommonFunction.GetImageByOutRate(0.6));
@@ -129,7 +129,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J5_SecondaryDatabasesAndUrls()
+        public void SecondaryDatabasesAndUrls()
         {
             Assert.Equal(new NpgsqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["DICP"].ConnectionString).Database, DatabaseExtend.DicpDBCatlog);
             Assert.NotNull(DatabaseExtend.BmKpmsWorkflowDataBase);
@@ -144,7 +144,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J6_UserOpinions()
+        public void UserOpinions()
         {
             var user = new User { Id = "0F8FAD5B-D9CB-469F-A165-70867728950E", UserName = "张三" };
             Assert.True(FormHelper.AddOpinion("同意", user));
@@ -164,7 +164,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J7_FormDefinitions()
+        public void FormDefinitions()
         {
             db.Exec("INSERT INTO WorkflowFormDefinition (ObjectId, FormId, FormName, PackageName, FormType, TypeIndex, ModuleId, Flag, Sort) " +
                     "VALUES ('G4A1', 101, '请假单', 'EHR.Leave', 'EHR', 1, 'G4M1', 1, 1)");
@@ -190,7 +190,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J8_ProcessTracking()
+        public void ProcessTracking()
         {
             db.Exec("INSERT INTO WorkflowProcessInstance (ProcessInstanceId, FormId, BusinessId, ProcessStatus) VALUES ('G4P1', 101, 'G4B1', " + (int)ProcessTypeStatus.Completed + ");" +
                     "INSERT INTO ProcessActivityInstance (ActivityInstanceId, ProcessInstanceId, ActivityName, ActivityStatus, PartId) VALUES ('G4A1', 'G4P1', '审批', 1, 'G4U1')");
@@ -213,7 +213,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J9_FormDetailLocator()
+        public void FormDetailLocator()
         {
             db.Exec("INSERT INTO WorkflowProcessInstance (ProcessInstanceId, FormId, BusinessId) VALUES ('G4P9', 109, 'G4B9');" +
                     "INSERT INTO ProcessActivityInstance (ActivityInstanceId, ProcessInstanceId, ActivityStatus, PartId) VALUES ('G4A9', 'G4P9', 1, 'G4U9');" +
@@ -231,7 +231,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J10_BudgetProjectLookup()
+        public void BudgetProjectLookup()
         {
             db.Exec("INSERT INTO ParamCostItems VALUES ('G4C1', '差旅费', NULL, 1), ('G4C2', '旧费用', NULL, 0);" +
                     "INSERT INTO BMISBudgetProjectExecuteEntity (BudgetProjectExecuteEntityId, CurrentRecordType, IsAddLower, FillInYear, BusinessDeptId, BusinessDeptCode, " +
@@ -251,15 +251,15 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J11_BudgetPosting()
+        public void BudgetPosting()
         {
             // X6 <- X4 (the project's row) <- X5 (its department row, charged): each gets the amount once
             string project = Guid.NewGuid().ToString().ToUpper();
             db.Exec("INSERT INTO BMISBudgetProjectExecuteEntity (BudgetProjectExecuteEntityId, ParentExeId, BudgetProjectId, FillInYear, PrepareDeptId, BusinessDeptId, YE, YF, ME3, MF3) VALUES " +
-                    "('G4X6', NULL, 'G4P6', 2024, 'G4D', NULL, 0, 0, 0, 0), ('G4X4', 'G4X6', '" + project + "', 2024, 'G4D', NULL, 0, 0, 0, 0), " +
-                    "('G4X5', 'G4X4', '" + project + "', 2024, 'G4D', 'G4B', 0, 0, 0, 0);" +
+                    "('G4X6', NULL, 'G4P6', 2023, 'G4D', NULL, 0, 0, 0, 0), ('G4X4', 'G4X6', '" + project + "', 2023, 'G4D', NULL, 0, 0, 0, 0), " +
+                    "('G4X5', 'G4X4', '" + project + "', 2023, 'G4D', 'G4B', 0, 0, 0, 0);" +
                     "INSERT INTO BM_BUDPROEXESHEET (BudProExeSheetId, RelBussinessId, IsConfirm, BudgetProjectId, BudProExeEntityId, ParentExeId, Year, Month, BusinessDeptId, PrepareDeptId, ThisYE) " +
-                    "VALUES ('G4S1', 'G4F1', 0, '" + project + "', 'G4X5', 'G4X4', '2024', '3', 'G4B', 'G4D', 20)");
+                    "VALUES ('G4S1', 'G4F1', 0, '" + project + "', 'G4X5', 'G4X4', '2023', '3', 'G4B', 'G4D', 20)");
             const string amounts = "SELECT string_agg(BudgetProjectExecuteEntityId || ' ' || YE || ' ' || YF || ' ' || ME3 || ' ' || MF3, ', ' ORDER BY BudgetProjectExecuteEntityId) FROM BMISBudgetProjectExecuteEntity WHERE BudgetProjectExecuteEntityId LIKE 'G4X%'";
             var user = new User { UserId = "G4U11", UserName = "张三" };
             BMHelper.RunBudProVal("G4F1", user);
@@ -275,7 +275,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J12_ToDoLists()
+        public void ToDoLists()
         {
             db.Exec("INSERT INTO App_Dict (App_Code, App_Name) VALUES (12, 'OA');" +
                     "INSERT INTO WF_Proc_Inst (Proc_Id, Impo_Level, Flow_Tag) VALUES (12, 1, 0), (13, 1, 0);" +
@@ -305,7 +305,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J13_BidPlanFixOrChange()
+        public void BidPlanFixOrChange()
         {
             db.Exec("INSERT INTO MBM_BIDPLANFIXORCHANGE (BidPlanFixOrChangeId) VALUES ('G4X1');" +
                     "INSERT INTO MBM_BIDFILEDETAIL VALUES ('G4F1', 'G4X1', 'S1'), ('G4F2', 'G4X1', 'S2')");

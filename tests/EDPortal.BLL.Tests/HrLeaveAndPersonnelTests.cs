@@ -12,12 +12,12 @@ using Xunit;
 namespace EDPortal.BLL.Tests
 {
     [Collection("db")]
-    public class G1Tests
+    public class HrLeaveAndPersonnelTests
     {
         private readonly DbFixture db;
         private static readonly int Year = DateTime.Now.Year;
 
-        public G1Tests(DbFixture db) { this.db = db; }
+        public HrLeaveAndPersonnelTests(DbFixture db) { this.db = db; }
 
         private void OrgUser(string userId, string workDate = null, string state = "在职", string inCorpDate = null)
         {
@@ -27,7 +27,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J1_LeaveApplicationDetails()
+        public void LeaveApplicationDetails()
         {
             db.Exec($@"INSERT INTO EHR_YearLeaveApply (YearLeaveApplyID, UserId, YearlLeaveType, YearlLeaveTypeName, Flag, CreateDate) VALUES ('g1A1', 'g1u1', 1, '年休假', 1, now());
                 INSERT INTO EHR_YearLeaveApplyDetail (YearLeaveApplyDetailID, YearLeaveApplyID, StartDate, BeginTime, EndDate, EndTime, ApplyHolidayDays)
@@ -55,7 +55,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J2_AnnualLeaveQuotaAndHourBalances()
+        public void AnnualLeaveQuotaAndHourBalances()
         {
             db.Exec(@"INSERT INTO EHR_AnnualLeaveSet VALUES ('g1S1', 2024, 'g1u2', 10);
                 INSERT INTO EHR_SwitchFestivalLeaveDays VALUES ('g1X1', 'g1u2', 'zhangsan', 16, 4, 12, 24, 0, 24)");
@@ -79,7 +79,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J3_AnnualLeaveApplications()
+        public void AnnualLeaveApplications()
         {
             db.Exec($@"INSERT INTO EHR_ANNUALLEAVEAPPLYFORM (ANNUALLEAVEAPPLYFORMID, APPLYUSERID, LEAVEYEAR, VACATIONDAYS, FLAG, EXTENDEDATTRIBUTE) VALUES
                 ('g1L1', 'g1u3', '{Year}', 2, 1, 'PID=p1;FID=f1'), ('g1L2', 'g1u3', '{Year}', 3, 1, NULL), ('g1L3', 'g1u3', '{Year - 1}', 4, 1, NULL)");
@@ -94,7 +94,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J4_AnnualLeaveApprovalBatch()
+        public void AnnualLeaveApprovalBatch()
         {
             OrgUser("g1u4", $"{Year - 15}-03-01");
             db.Exec($"INSERT INTO EHR_ANNUALLEAVEAPPLYFORM (ANNUALLEAVEAPPLYFORMID, APPLYUSERID, LEAVEYEAR, VACATIONDAYS, FLAG) VALUES ('g1L5', 'g1u4', '{Year}', 3, 1)");
@@ -126,7 +126,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J4_LeaveDaysBySeniorityAndApprovalYear()
+        public void LeaveDaysBySeniorityAndApprovalYear()
         {
             Assert.Equal("10", AnnualLeaveApprovalEntity.GetAnnualLeaveStDays("2010-03-01", "2024", 14));
             Assert.Equal("5", AnnualLeaveApprovalEntity.GetAnnualLeaveStDays("2014-08-01", "2024", 10));
@@ -147,7 +147,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J5_UserPositionsAndMonthlyChanges()
+        public void UserPositionsAndMonthlyChanges()
         {
             db.Exec(@"INSERT INTO EHR_Position VALUES ('g1p1', '工程师', 1), ('g1p2', '主任', 1), ('g1p3', '旧岗', 2);
                 INSERT INTO EHR_PositionUser VALUES ('g1p1', 'g1u6'), ('g1p2', 'g1u6'), ('g1p3', 'g1u6')");
@@ -171,7 +171,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J6_FamilyMembers()
+        public void FamilyMembers()
         {
             OrgUser("g1u8");
             db.Exec("INSERT INTO EHR_FAMILYMEMBER VALUES ('g1f1', 'g1u8', now())");
@@ -184,7 +184,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J7_PersonnelFiles()
+        public void PersonnelFiles()
         {
             OrgUser("g1u9");
             db.Exec("INSERT INTO EHR_UB_PersonnelFile VALUES ('g1pf1', 'g1u9', 1, now()), ('g1pf2', 'g1u9', 2, now())");
@@ -195,7 +195,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J8_RewardsAndPunishments()
+        public void RewardsAndPunishments()
         {
             db.Exec("INSERT INTO EHR_UB_RewardOrPunishEntity VALUES ('g1r1', NULL, '2024-05-01', 1, now())");
             DataTable dt = RewardOrPunishEntity.GetRewardOrPunishData(" AND RewardOrPunishID = 'g1r1'");
@@ -206,7 +206,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J9_J10_RetirementAndTransferForms()
+        public void RetirementAndTransferForms()
         {
             db.Exec(@"INSERT INTO EHR_EYPLOERETIREMENTFORM VALUES ('g1e1', 1), ('g1e2', 0);
                 INSERT INTO EHR_PERSONALMOVEMENTFORM VALUES ('g1m1', 1), ('g1m2', 0)");
@@ -218,7 +218,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J11_SecondmentAbroad()
+        public void SecondmentAbroad()
         {
             db.Exec("INSERT INTO EHR_UB_SendForeignApply VALUES ('g1s1', '0', 1, now(), 'PID=p9;FID=f9')");
             SendForeign.UpdateStatus("g1s1", ((int)SendForeign.SendStates.已回公司).ToString());
@@ -229,7 +229,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J12_OvertimeApplications()
+        public void OvertimeApplications()
         {
             db.Exec("INSERT INTO EHR_UA_OvertimeApplyForm VALUES ('g1t1', 1, now(), 'PID=p8;FID=f8'), ('g1t2', 2, now(), NULL)");
             DataTable dt = OvertimeApply.GetListData(" AND OvertimeApplyFormID LIKE 'g1%'");
@@ -239,7 +239,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J13_PayFormsWorkflowData()
+        public void PayFormsWorkflowData()
         {
             db.Exec(@"INSERT INTO EHR_BONUS VALUES ('g1b''1', 1); INSERT INTO EHR_CALLBACKPAYFORM VALUES ('g1c', 1);
                 INSERT INTO EHR_PAYFOROUTEMPLOYER VALUES ('g1p', 1); INSERT INTO EHR_SINGLEENCOURAGEMENT VALUES ('g1s', 1)");
@@ -252,37 +252,37 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("SELECT * FROM EHR_BONUS WHERE BONUSID=''", Bonus.GetBusinessObjectData(null)["EHR_BONUS"]);
         }
 
-        [Table("g1_form")]
-        public class G1Form : BaseEntity
+        [Table("sample_form")]
+        public class SampleForm : BaseEntity
         {
             [Key]
-            public string G1FormId { get; set; }
+            public string SampleFormId { get; set; }
             public string Title { get; set; }
         }
 
         [Fact]
-        public void J14_BaseEntityAndModule()
+        public void BaseEntityAndModule()
         {
-            db.Exec(@"CREATE TABLE IF NOT EXISTS g1_form (G1FormId varchar(50) PRIMARY KEY, Title varchar(50), CREATEUSERID varchar(50), CREATEUSERNAME varchar(50),
+            db.Exec(@"CREATE TABLE IF NOT EXISTS sample_form (SampleFormId varchar(50) PRIMARY KEY, Title varchar(50), CREATEUSERID varchar(50), CREATEUSERNAME varchar(50),
                 CREATEDATE timestamp, LASTMODIFYUSERID varchar(50), LASTMODIFYUSERNAME varchar(50), LASTMODIFYDATE timestamp, FLAG int, BUSINESSSTATUS varchar(50))");
-            G1Form form = BaseModule.CreateObj<G1Form>();
+            SampleForm form = BaseModule.CreateObj<SampleForm>();
             form.Title = "t";
             form.Flag = 1;
             form.Save();
-            Assert.False(string.IsNullOrEmpty(form.G1FormId));
+            Assert.False(string.IsNullOrEmpty(form.SampleFormId));
 
             form.BusinessStatusDict = new Dictionary<string, object> { { "流程.环节", "审批中" } };
             form.UpdateBusinessStatus("流程.其他");
             form.UpdateBusinessStatus("流程.环节");
-            Assert.Equal("审批中", BaseModule.GetObj<G1Form>(form.G1FormId).BusinessStatus);
+            Assert.Equal("审批中", BaseModule.GetObj<SampleForm>(form.SampleFormId).BusinessStatus);
             form.Delete(true);
-            Assert.Equal((int)PortalDataFlag.Deleted, BaseModule.GetObj<G1Form>(form.G1FormId).Flag);
+            Assert.Equal((int)PortalDataFlag.Deleted, BaseModule.GetObj<SampleForm>(form.SampleFormId).Flag);
             form.Delete(false);
-            Assert.Null(BaseModule.GetObj<G1Form>(form.G1FormId));
+            Assert.Null(BaseModule.GetObj<SampleForm>(form.SampleFormId));
         }
 
         [Fact]
-        public void J15_ConfigSingletons()
+        public void ConfigSingletons()
         {
             EHRConfig.Instance.Delete();
             EHRConfig config = EHRConfig.Instance;

@@ -14,15 +14,15 @@ using Xunit;
 
 namespace EDPortal.BLL.Tests
 {
-    /// <summary>g3: HR training (TrainManagement) and EPMS roles.</summary>
+    /// <summary>HR training (TrainManagement) and EPMS roles.</summary>
     [Collection("db")]
-    public class G3Tests
+    public class HrTrainingAndEpmsTests
     {
         private readonly DbFixture db;
-        public G3Tests(DbFixture db) { this.db = db; }
+        public HrTrainingAndEpmsTests(DbFixture db) { this.db = db; }
 
         [Fact]
-        public void J1_CourseFeeList_HidesDeletedAndReadsWorkflowIds()
+        public void CourseFeeList_HidesDeletedAndReadsWorkflowIds()
         {
             db.Exec(@"INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitCode, OrgUnitName) VALUES ('G3D1', 'G301', '技术部');
                 INSERT INTO EHR_COURSEFEEAPPLYFORM VALUES ('G3CF1', 'G3D1', '01', '2020-05-01', 'PID=P9;FID=F9', 0),
@@ -35,7 +35,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J2_DegreeEducation_ListsItsOwnFormsAndHireDate()
+        public void DegreeEducation_ListsItsOwnFormsAndHireDate()
         {
             db.Exec(@"INSERT INTO OrganizationUsers (UserId, UserCode, Flag) VALUES ('G3U2', 'G3002', 1);
                 INSERT INTO OrganizationUserProfile (UserId, InCorpDate) VALUES ('G3U2', '2015-03-02');
@@ -47,7 +47,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J3_DepartmentSurveyList()
+        public void DepartmentSurveyList()
         {
             db.Exec(@"INSERT INTO EHR_DEPARTMENTTRAINSURVEYFORM VALUES ('G3DS1', 'G3D3', '01', '2020-05-01', 'PID=P3;FID=F3', 0),
                                                                         ('G3DS3', 'G3D3', '01', '2020-05-01', NULL, 2);");
@@ -56,7 +56,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J4_PersonalSurvey_FillsAgeAndEducation()
+        public void PersonalSurvey_FillsAgeAndEducation()
         {
             int birthYear = DateTime.Today.Year - 35;
             db.Exec($@"INSERT INTO OrganizationUsers (UserId, UserCode, Flag) VALUES ('G3U4', 'G3004', 1), ('G3U5', 'G3005', 1);
@@ -71,7 +71,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J5_DeptDeclaration_DetailsAndLookups()
+        public void DeptDeclaration_DetailsAndLookups()
         {
             db.Exec(@"INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitCode, OrgUnitName) VALUES ('G3D5', 'G305', '技术部');
                 INSERT INTO OrganizationUsers (UserId, UserCode, Flag) VALUES ('G3U6', 'G3006', 1);
@@ -94,7 +94,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J6_AddTrainee_SkipsUsersAlreadyListed()
+        public void AddTrainee_SkipsUsersAlreadyListed()
         {
             const string xml = "<r><o id='G3U7' UserCode='0001' name='张三' Sex='男' DEPTID='D1' DEPTNAME='技术部' USERRANK='工程师' EDUCATION='本科'/></r>";
             var project = new EducationTrainProject("G3P6");
@@ -110,7 +110,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J7_Instructors_SavedPerProjectAndListed()
+        public void Instructors_SavedPerProjectAndListed()
         {
             db.Exec("INSERT INTO EHR_TRAININSTRUCTORENTITY VALUES ('G3I1', '李', 'AI', 'G3', 0), ('G3I2', '王', 'AI', 'G3', 2);");
             var instructor = new TrainInstructor();
@@ -126,7 +126,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J8_TrainContract_LinksProjectsOnceAndDeletes()
+        public void TrainContract_LinksProjectsOnceAndDeletes()
         {
             db.Exec("INSERT INTO EHR_TRAINCONTRACTENTITY VALUES ('G3C1', 0);");
             var contract = new TrainContract("G3C1");
@@ -142,7 +142,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J9_Feedback_SatisfactionAndInstructorCounts()
+        public void Feedback_SatisfactionAndInstructorCounts()
         {
             db.Exec(@"INSERT INTO EHR_EDUCATIONTRAINPROJECT (EDUCATIONTRAINPROJECTID, YEAR, INSTRUCTORIDS, ISPUBLICIZING, FLAG) VALUES ('G3P9', '2033', 'G3I1,G3I2', 1, 0);
                 INSERT INTO EHR_TRAINFEEDBACKFORM (TRAINFEEDBACKFORMID, EDUCATIONTRAINPROJECTID, YEAR, FLAG) VALUES ('G3FB1', 'G3P9', '2033', 1), ('G3FB2', 'G3P9', '2033', 0);
@@ -163,7 +163,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J10_YearPlan_ImportReviewAndSubmit()
+        public void YearPlan_ImportReviewAndSubmit()
         {
             db.Exec(@"INSERT INTO EHR_DEPTTRAINREQDECLAREFORM (DEPTTRAINREQDECLAREFORMID, FILLDEPTID, FILLDEPTNAME, FILLDEPTCODE, FLAG) VALUES ('G3F10', 'G3D10', '技术部', '01', 1);
                 INSERT INTO EHR_DEPTTRAINREQDECLAREDT (DEPTTRAINREQDECLAREDTID, DEPTTRAINREQDECLAREFORMID, YEAR, TRAINPROJECTNAME, FLAG) VALUES ('G3T10', 'G3F10', '2032', '安全', 0), ('G3T11', 'G3F10', '2032', '质量', 0);");
@@ -187,7 +187,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J11_PlanCancellation_RecordedOnceAndApplied()
+        public void PlanCancellation_RecordedOnceAndApplied()
         {
             db.Exec(@"INSERT INTO EHR_YEARINSTTRAINPLANENTITY (YEARINSTTRAINPLANENTITYID, YEAR, TRAINPROJECTNAME, FLAG) VALUES ('G3E1', '2034', '安全', 0);");
             var adjust = new YearInstituteTrainPlan("G3A1");
@@ -204,7 +204,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J11_AdjustRecord_ReplacesTheEarlierOneAndIsApplied()
+        public void AdjustRecord_ReplacesTheEarlierOneAndIsApplied()
         {
             db.Exec("INSERT INTO EHR_YEARINSTTRAINPLANENTITY (YEARINSTTRAINPLANENTITYID, YEAR, TRAINPROJECTNAME, FLAG) VALUES ('G3E2', '2035', '安全', 0);");
             var adjust = new YearInstituteTrainPlan("G3A2");
@@ -241,7 +241,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J12_EpmsProject_ParticipantsAndRoleUsers()
+        public void EpmsProject_ParticipantsAndRoleUsers()
         {
             Participant p = Assert.IsType<Participant>(Assert.Single(new EPMSProject().ResolveParticipant(null)));
             Assert.Equal(("9CA643E9-9E1E-4E29-9A70-89CBA0EF8147", "王小明", "技术部"), (p.Id, p.Name, p.OwnerOrgName));
@@ -269,14 +269,14 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J13_NotifyForm_WorkflowDataAndProjectsThroughTheLoadedDal()
+        public void NotifyForm_WorkflowDataAndProjectsThroughTheLoadedDal()
         {
             db.Exec(@"INSERT INTO EPMS_ProjectEntity (OrganizationID, ProjectCode, ProjectName) VALUES ('G3O13', 'G3-13', '规划项目');
                 INSERT INTO WorkflowProcessInstance (ProcessInstanceId, BusinessId) VALUES ('G3PI13', 'N1');");
             ProjectNotifyForm form = EPMSHelper.CreateProjectNotifyForm();
             form.ProjectNotifyFormId = "N1";
             Assert.Equal("SELECT * FROM EPMS_PROJECTNOTIFYFORM WHERE PROJECTNOTIFYFORMID='N1'", form.GetBussinessObjectData()["EPMS_PROJECTNOTIFYFORM"]);
-            Assert.Contains(form.GetProject().Rows.Cast<DataRow>(), r => (string)r["ProjectCode"] == "G3-13");
+            Assert.Contains(form.GetProject().Rows.Cast<DataRow>(), r => "G3-13".Equals(r["ProjectCode"]));
             Assert.Contains(form.GetProcess().Rows.Cast<DataRow>(), r => (string)r["ProcessInstanceId"] == "G3PI13");
         }
     }

@@ -9,12 +9,12 @@ using Xunit;
 
 namespace EDPortal.BLL.Tests
 {
-    /// <summary>g6: MM contracts and MM parameters.</summary>
+    /// <summary>MM contracts and MM parameters.</summary>
     [Collection("db")]
-    public class G6Tests
+    public class ContractTests
     {
         private readonly DbFixture db;
-        public G6Tests(DbFixture db) { this.db = db; }
+        public ContractTests(DbFixture db) { this.db = db; }
 
         private static DataRow One(DataTable table)
         {
@@ -411,7 +411,7 @@ namespace EDPortal.BLL.Tests
         [Fact]
         public void DalOfAModuleNotBuiltIsRefusedByName()
         {
-            Exception missing = Assert.ThrowsAny<Exception>(() => DALFactory.GetDALType<G6Tests>());
+            Exception missing = Assert.ThrowsAny<Exception>(() => DALFactory.GetDALType<ContractTests>());
             Assert.Contains("EDPortal.DALSql", missing.Message);
         }
     }

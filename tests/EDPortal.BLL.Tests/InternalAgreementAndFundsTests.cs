@@ -7,13 +7,13 @@ using Xunit;
 
 namespace EDPortal.BLL.Tests
 {
-    /// <summary>g8: internal agreements, personnel borrowing, guarantees, funds, receipts.</summary>
+    /// <summary>Internal agreements, personnel borrowing, guarantees, funds, receipts.</summary>
     [Collection("db")]
-    public class G8Tests
+    public class InternalAgreementAndFundsTests
     {
         private readonly DbFixture db;
 
-        public G8Tests(DbFixture db)
+        public InternalAgreementAndFundsTests(DbFixture db)
         {
             this.db = db;
             db.Exec(@"DELETE FROM MIM_INTERNALAGREEMENTMAGFORM; DELETE FROM MIM_INTERNALAGREEMENTENTITY; DELETE FROM MIM_INTAGREEPROMAGMAP;
@@ -33,7 +33,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J1_SigningFormBecomesAgreementWithPhases()
+        public void SigningFormBecomesAgreementWithPhases()
         {
             InternalAgreement ia = MIMHelper.GetInternalAgreement();
             Assert.Equal("0001", ia.GetMaxCode("2024"));
@@ -73,7 +73,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J2_ChangeFormNumbersAndOverwritesAgreement()
+        public void ChangeFormNumbersAndOverwritesAgreement()
         {
             db.Exec(@"INSERT INTO MIM_INTERNALAGREEMENTENTITY (INTERNALAGREEMENTID, INTERNALAGREEMENTCODE) VALUES ('G8E1', 'NBXY20240001'), ('G8E2', 'NBXY20240002BG01');
                       INSERT INTO MIM_INTERNALAGREEMENTMAGFORM (INTERNALAGREEMENTMAGID, INTERNALAGREEMENTCODE, SIGNORCHANGE) VALUES ('G8F1', 'NBXY20240001', '0');
@@ -100,7 +100,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J3_CompensationInTenThousands()
+        public void CompensationInTenThousands()
         {
             db.Exec(@"INSERT INTO MIM_INTERNALAGREEMENTENTITY (INTERNALAGREEMENTID, INTERNALAGREEMENTCODE) VALUES ('G8E1', 'NBXY20240001');
                       INSERT INTO MIM_INTAGREEPROMAP (INTAGREEPROMAPID, INTERNALAGREEMENTID) VALUES ('G8A1', 'G8E1');
@@ -118,7 +118,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J4_SettlementValuesAndClearing()
+        public void SettlementValuesAndClearing()
         {
             db.Exec(@"INSERT INTO MIM_INTERNALAGREEMENTENTITY (INTERNALAGREEMENTID, INTERNALAGREEMENTCODE) VALUES ('G8E1', 'NBXY20240001');
                       INSERT INTO MIM_INTAGREEPROMAP (INTAGREEPROMAPID, INTERNALAGREEMENTID, PROCONTVALNEW, JUDGEACCOUNTVAL, INTAGREEJUDGEID)
@@ -135,7 +135,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J5_StateFlagsAndApprovers()
+        public void StateFlagsAndApprovers()
         {
             db.Exec(@"INSERT INTO OrganizationOfficial (OrgUnitId, OrgUnitName, OrgUnitLevel, ParentID) VALUES ('G8O2', '设计一部', 2, NULL), ('G8O3', '一室', 3, 'G8O2');
                       INSERT INTO OrganizationRoles VALUES ('G8R1', '主任');
@@ -159,7 +159,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J6_BorrowingApplicationListsAndLendsPeople()
+        public void BorrowingApplicationListsAndLendsPeople()
         {
             db.Exec(@"INSERT INTO MIM_PERSONBORROWORBGFORM (PERSONBORROWORBGFORMID, INTERNALAGREEMENTID, PERSONBORROWCODE, FLAG)
                       VALUES ('G8B1', 'G8E1', 'RYJY20240003', 1), ('G8B2', NULL, 'RYJY20240003BG01', 1);");
@@ -180,7 +180,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J7_BorrowingChangeExtendsExistingPeople()
+        public void BorrowingChangeExtendsExistingPeople()
         {
             db.Exec(@"INSERT INTO MIM_INTERNALAGREEMENTENTITY (INTERNALAGREEMENTID, USERSTATE) VALUES ('G8E1', 1);
                       INSERT INTO MIM_PERSONBORROWORBGFORM (PERSONBORROWORBGFORMID, INTERNALAGREEMENTID, ISENABLED, PERSONBORROWCODE, PERSONBORROWBGCODE)
@@ -199,7 +199,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J8_GuaranteeListsAndFormData()
+        public void GuaranteeListsAndFormData()
         {
             db.Exec(@"INSERT INTO FM_HANDLEMARGIN (HANDLEMARGINID, FLAG, GUARANTEETYPEID, GUARANTEEFORMID, EXTENDEDATTRIBUTE, APPLYDATE)
                       VALUES ('G8H1', 1, 2, 1, 'PID=p1;FID=f1', '2024-01-01');");
@@ -217,7 +217,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J9_FundApplicationReadAndSaved()
+        public void FundApplicationReadAndSaved()
         {
             db.Exec("INSERT INTO FM_MONEYAPPLY (MONEYAPPLYID, LISTTYPE, DEPTCODE, FLAG, APPLYMONEY) VALUES ('G8M1', 'A', 'D01', 0, 100);");
             MoneyApply apply = new MoneyApply("G8M1");
@@ -234,7 +234,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J10_ReceiptLetters()
+        public void ReceiptLetters()
         {
             db.Exec(@"INSERT INTO FM_RECEIPTISSUED (RECEIPTISSUEDID, FLAG, RECEIVABLESTYPEID) VALUES ('G8R1', 0, 1), ('G8R2', 1, 2);");
             ReceiptIssued receipt = MMHelper.GetReceiptIssued();
@@ -243,7 +243,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J11_SerialCodes()
+        public void SerialCodes()
         {
             Assert.Equal("SF-2024-001", MMHelper.GetSerialCode("SF-2024", "RECEIPTCODE", "FM_RECEIPTISSUED", 3));
             db.Exec("INSERT INTO FM_RECEIPTISSUED (RECEIPTISSUEDID, RECEIPTCODE) VALUES ('G8R1', 'SF-2024-003'), ('G8R2', 'SF-2024-007'), ('G8R3', 'XX-2024-009');");
@@ -252,7 +252,7 @@ namespace EDPortal.BLL.Tests
         }
 
         [Fact]
-        public void J12_DepartmentShortNames()
+        public void DepartmentShortNames()
         {
             db.Exec("INSERT INTO MM_PARAMDEPTSHORTHAND VALUES ('G8O1', '1', 'SJ1'), ('G8O1', '2', 'SJ2');");
             ParamDeptShortHand shortHand = new ParamDeptShortHand();
