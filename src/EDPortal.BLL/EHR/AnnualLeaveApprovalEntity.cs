@@ -286,9 +286,9 @@ namespace EDPortal.BLL.EHR
                 var v = dtvacation.Compute("SUM(VACATIONDAYS)", "APPLYUSERID ='" + row["USERID"] + "'");
                 if (v != DBNull.Value)
                 {
-                    int vv = Convert.ToInt32(v);
-                    row["ACTLEAVEDAYS"] = vv;
-                    row["SURPLUSLEAVEDAYS"] = Convert.ToInt32(row["ANNUALLEAVESTDAYS"]) - vv;
+                    int actLeaveDays = Convert.ToInt32(v);
+                    row["ACTLEAVEDAYS"] = actLeaveDays;
+                    row["SURPLUSLEAVEDAYS"] = Convert.ToInt32(row["ANNUALLEAVESTDAYS"]) - actLeaveDays;
                 }              
             }
           
@@ -365,8 +365,8 @@ namespace EDPortal.BLL.EHR
         public static string GetAnnualLeaveStDays(string workDate, string leaveYear, int workingAge)
         {
             DateTime currWorkDate = Convert.ToDateTime(workDate);//入职日期
-            var vart = "-06-30";  //此处是规划统计年休天数的标准日期
-            DateTime cellDate = Convert.ToDateTime(currWorkDate.ToString("yyyy") + vart);
+            var standardMonthDay = "-06-30";  //此处是规划统计年休天数的标准日期
+            DateTime cellDate = Convert.ToDateTime(currWorkDate.ToString("yyyy") + standardMonthDay);
             if (workingAge < 2 && currWorkDate > cellDate)
             {     
                 return "0";

@@ -121,19 +121,19 @@ namespace EDPortal.BLL.EHR.TrainManagement
             //遍历数据
             foreach (DataRow dr in dt_BaseTraining.Rows)
             {
-                object bb = dt_TrainFeedBack.Compute("COUNT(TRAINFEEDBACKFORMID)", string.Format(@"YEAR ='{0}' AND EDUCATIONTRAINPROJECTID='{1}'", dr["YEAR"], dr["EDUCATIONTRAINPROJECTID"]));
-                if (bb != null)
+                object sendingCount = dt_TrainFeedBack.Compute("COUNT(TRAINFEEDBACKFORMID)", string.Format(@"YEAR ='{0}' AND EDUCATIONTRAINPROJECTID='{1}'", dr["YEAR"], dr["EDUCATIONTRAINPROJECTID"]));
+                if (sendingCount != null)
                 {
-                    dr["NUMBEROFSENDING"] = Convert.ToInt32(bb);
+                    dr["NUMBEROFSENDING"] = Convert.ToInt32(sendingCount);
                 }
                 else
                 {
                     dr["NUMBEROFSENDING"] = 0;
                 }
-                object cc = dt_TrainFeedBack.Compute("COUNT(TRAINFEEDBACKFORMID)", string.Format(@"YEAR ='{0}' AND EDUCATIONTRAINPROJECTID='{1}' AND FLAG = 1", dr["YEAR"], dr["EDUCATIONTRAINPROJECTID"]));
-                if (cc != null)
+                object takingBackCount = dt_TrainFeedBack.Compute("COUNT(TRAINFEEDBACKFORMID)", string.Format(@"YEAR ='{0}' AND EDUCATIONTRAINPROJECTID='{1}' AND FLAG = 1", dr["YEAR"], dr["EDUCATIONTRAINPROJECTID"]));
+                if (takingBackCount != null)
                 {
-                    dr["NUMBEROFTAKINGBACK"] = Convert.ToInt32(cc);
+                    dr["NUMBEROFTAKINGBACK"] = Convert.ToInt32(takingBackCount);
                 }
                 else
                 {

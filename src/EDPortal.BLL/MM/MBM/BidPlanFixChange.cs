@@ -313,12 +313,12 @@ namespace EDPortal.BLL.MM.MBM
                                             WHERE B.NOTRETURNAMOUNT IS NOT NULL AND B.FLAG=1
                                             ORDER BY A.MARKETPROJECTID) M");
             DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
-            string strreult = AppConfig.PortalDataBase.ExecuteScalar(cmd).ToString();
-            if (string.IsNullOrEmpty(strreult))
+            string result = AppConfig.PortalDataBase.ExecuteScalar(cmd).ToString();
+            if (string.IsNullOrEmpty(result))
             {
-                strreult = "0.00";
+                result = "0.00";
             }
-            return strreult;
+            return result;
         }
 
         /// <summary>
