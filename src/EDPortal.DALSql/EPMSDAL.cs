@@ -26,7 +26,7 @@ namespace EDPortal.DALSql
 
         public override DataTable Test()
         {
-            return AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, "SELECT * FROM WorkflowProcessInstance").Tables[0];
+            return AppConfig.WorkflowDataBase.ExecuteDataSet(CommandType.Text, "SELECT * FROM WorkflowProcessInstance").Tables[0];
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -10,6 +11,7 @@ using Belbeto.Organization.Standard;
 using Belbeto.XPDL.Common;
 using EDPortal.BLL.EPMS;
 using EDPortal.BLL.EPMS.Test;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 
 namespace EDPortal.BLL.Tests
@@ -278,6 +280,15 @@ namespace EDPortal.BLL.Tests
             Assert.Equal("SELECT * FROM EPMS_PROJECTNOTIFYFORM WHERE PROJECTNOTIFYFORMID='N1'", form.GetBussinessObjectData()["EPMS_PROJECTNOTIFYFORM"]);
             Assert.Contains(form.GetProject().Rows.Cast<DataRow>(), r => "G3-13".Equals(r["ProjectCode"]));
             Assert.Contains(form.GetProcess().Rows.Cast<DataRow>(), r => (string)r["ProcessInstanceId"] == "G3PI13");
+
+            // process instances come from the workflow database, also where it is not the portal's
+            db.Exec(@"CREATE SCHEMA G3Workflow; CREATE TABLE G3Workflow.WorkflowProcessInstance (ProcessInstanceId varchar(50), BusinessId varchar(50));
+                INSERT INTO G3Workflow.WorkflowProcessInstance VALUES ('G3WF13', 'N1');");
+            FieldInfo workflow = typeof(AppConfig).GetField("workflowDataBase", BindingFlags.NonPublic | BindingFlags.Static);
+            object configured = workflow.GetValue(null);
+            workflow.SetValue(null, new Database(db.ConnectionString + ";Search Path=g3workflow,dbo,public"));
+            try { Assert.Equal("G3WF13", Assert.Single(form.GetProcess().Rows.Cast<DataRow>())["ProcessInstanceId"]); }
+            finally { workflow.SetValue(null, configured); }
         }
     }
 }
